@@ -1,0 +1,15 @@
+/*
+ * Treats text as JSON when its first non-blank character is { or [.
+ */
+using System.Linq;
+
+namespace RailApp.Droid.Fragments.Utility
+{
+    public class CheckResponseType
+    {
+        public static bool IsJson(string jsonData)
+        {
+            return "{[".Contains(jsonData.Trim().Substring(0, 1));
+        }
+    }
+}
