@@ -18,7 +18,6 @@ using RailApp.Helpers;
 using RailApp.Services;
 using RailApp.Droid.Fragments.PNR;
 using RailApp.Droid.Fragments.Utility;
-using RailApp.Services.PNR;
 using RailApp.Droid.Fragments;
 using RailApp.Droid.Fragments.Notification;
 using Android.Gms.Location;
@@ -469,7 +468,7 @@ namespace RailApp.Droid
 
         public void OnStatusChanged(string provider, [GeneratedEnum] Availability status, Bundle extras) { }
 
-        public static void bringFragment(AppCompatActivity appCompatActivity, Android.Support.V4.App.Fragment fragment, bool backstack, string tag = null)
+        public static void bringFragment(AppCompatActivity appCompatActivity, Android.Support.V4.App.Fragment fragment, bool backstack = true, string tag = null)
         {
             try
             {

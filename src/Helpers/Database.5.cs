@@ -20,7 +20,6 @@ using Android.Widget;
 using SQLite;
 using RailApp.Droid;
 using Android.Util;
-using Xamarin;
 using Newtonsoft.Json;
 using RailApp.Services;
 

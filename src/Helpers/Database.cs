@@ -10,9 +10,8 @@
 namespace RailApp.Helpers
 {
     using Android.Content;
-    using MY_NAMESPACE;
     using Newtonsoft.Json;
-    using RailApp.Enums;
+    using static RailApp.Services.Enums;
     using RailApp.Services;
     using SQLite;
     using Square.Picasso;

@@ -140,6 +140,14 @@ namespace RailApp.Helpers
 		/// Zone.
 		/// </summary>
 		public string Zone { get; set; }
+		/// <summary>
+		/// Station not offered as a journey's start.
+		/// </summary>
+		public bool DisabledFrom { get; set; }
+		/// <summary>
+		/// Station not offered as a journey's end.
+		/// </summary>
+		public bool DisabledTo { get; set; }
 	}
 
 	/// <summary>

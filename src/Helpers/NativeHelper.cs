@@ -23,7 +23,7 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using RailApp.Droid;
-using RailApp.Droid.Fragments.CAB;
+using RailApp.Droid.Fragments.Cabs;
 using RailApp.Droid.Fragments.Home;
 using RailApp.Droid.Fragments.NearBy;
 using RailApp.Services;
@@ -94,19 +94,8 @@ namespace RailApp.Helpers
         {
             if (!System.IO.File.Exists(dbPath) | IsOverride)
             {
-                using (BinaryReader br = new BinaryReader(Android.App.Application.Context.Assets.Open(fileName)))
-                {
-                    using (BinaryWriter bw = new BinaryWriter(new FileStream(dbPath, FileMode.Create)))
-                    {
-                        byte[] buffer = new byte[4096];
-                        int length;
-
-                        while ((length = br.Read(buffer, 0, buffer.Length)) > 0)
-                        {
-                            bw.Write(buffer, 0, length);
-                        }
-                    }
-                }
+                // The app ships the reference data as the bundled lists, not as a database file.
+                Database.CreateAppData(dbPath);
                 using (var fOpenStream = new StreamReader(Android.App.Application.Context.Assets.Open("dbUpdate.txt")))
                 {
                     var records = fOpenStream.ReadToEnd().Trim();
@@ -166,7 +155,7 @@ namespace RailApp.Helpers
             }
         }
 
-        public static void InitToast(string message, bool isErrorMsg)
+        public static void InitToast(string message, bool isErrorMsg = false)
         {
             var act = MainActivity.Current;
             act.RunOnUiThread(() =>

@@ -19,7 +19,7 @@ using System.Linq.Expressions;
 using System.Net;
 using Newtonsoft.Json;
 using RailApp.Services;
-using RailApp.Services.Enums;
+using static RailApp.Services.Enums;
 
 namespace RailApp.Helpers
 {

@@ -13,7 +13,6 @@ using Android.Widget;
 using Java.IO;
 using Java.Lang;
 using Newtonsoft.Json;
-using RailApp.Droid.Helpers;
 using RailApp.Services;
 using Square.Picasso;
 using System;

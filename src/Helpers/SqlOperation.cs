@@ -1,7 +1,9 @@
 /*
  * Exposes a flat set of static data-access calls for rail, metro, devotional, rhyme and cricket
- * data, plus PNR, token and log writes. Every call except the coordinate distance helper finishes
- * at once with null, false, 0 or no effect, so callers must handle those results. Distance
+ * data, plus PNR, token and log writes. Every call except the coordinate distance helper, the
+ * saved-PNR lookup, the train-number lookup and the berth layouts finishes at once with null,
+ * false, 0 or no effect, so callers must handle those results. The three lookups read the local
+ * Database or fixed coach layouts. Distance
  * requests pass from GetLatitudeDistance into the nested GeoCodeCalc, which applies the haversine
  * formula. The radius it uses is chosen by the nested GeoCodeCalcMeasurement enum. No state is
  * shared between calls and no call order is required.
@@ -244,17 +246,21 @@ namespace RailApp.Helpers
         }
 
         /// <summary>
-        /// Station-name and train-number lookups return null for every code or name, including null
-        /// input.
+        /// The station-name lookup returns null for every code, including null input.
         /// </summary>
         public static string SelectStationName(string code)
         {
             return null;
         }
 
+        /// <summary>
+        /// Number of the first local train whose name contains trainName, ignoring case, or null
+        /// when none does.
+        /// </summary>
         public static string SelectTrainNumber(string trainName)
         {
-            return null;
+            var trains = Database.GetTrainCode(null, trainName);
+            return trains != null && trains.Count > 0 ? trains[0].TrainNo : null;
         }
 
         public static List<TrainLatLong> TrainLatLong(string stncode)
@@ -268,20 +274,114 @@ namespace RailApp.Helpers
         }
 
         /// <summary>
-        /// C# requires every out parameter to be assigned before returning, so both are set even
-        /// though the result itself is null.
+        /// The booking as the device saved it last, with its refresh time, or null when the PNR
+        /// is not saved. Dates go back to the dd-MM-yyyy form of a fresh reply. No page text is
+        /// kept, so LastResponse is empty.
         /// </summary>
         public static SearchResult PnrResult(int DeviceType, string Number, string DeviceId,
             out string LastRefreshed, out string LastResponse)
         {
             LastRefreshed = "";
             LastResponse = "";
-            return null;
+            long pnr;
+            if (string.IsNullOrEmpty(Number) || !long.TryParse(Number, out pnr))
+            {
+                return null;
+            }
+            var saved = Database.PnrStatusByNumber(Number);
+            if (saved == null)
+            {
+                return null;
+            }
+            LastRefreshed = saved.LastRefreshed ?? "";
+            return new SearchResult()
+            {
+                Pnr = saved.Pnr.ToString(),
+                Number = saved.Number.ToString(),
+                Pantry = saved.Pantry.ToString(),
+                TrainName = saved.TrainName,
+                Date = ReplyDate(saved.Date),
+                FromStation = saved.FromStation,
+                ToStation = saved.ToStation,
+                Classs = saved.Classs,
+                ClassName = saved.ClassName,
+                BoardingCode = saved.FromStation,
+                BoardingName = saved.BoardingName,
+                BoardingDate = ReplyDate(saved.Date),
+                BoardingTime = saved.BoardingTime,
+                DepartureHaltTime = saved.DepartureHaltTime,
+                DeparturePlatform = saved.DeparturePlatform,
+                DestinationCode = saved.ToStation,
+                DestinationName = saved.DestinationName,
+                ArrivalDate = ReplyDate(saved.ArrivalDate),
+                ArrivalTime = saved.ArrivalTime,
+                ArrivalHaltTime = saved.ArrivalHaltTime,
+                ArrivalPlatform = saved.ArrivalPlatform,
+                CoachPosition = saved.CoachPosition,
+                TotalFare = saved.TotalFare,
+                TrainType = saved.TrainType,
+                TravelDistance = saved.TravelDistance,
+                StatusList = string.IsNullOrEmpty(saved.StatusList) ? new List<CurrentStatus>() : Newtonsoft.Json.JsonConvert.DeserializeObject<List<CurrentStatus>>(saved.StatusList)
+            };
         }
 
+        /// <summary>
+        /// A saved dd MMM, yyyy date as dd-MM-yyyy; other text is returned as it is.
+        /// </summary>
+        static string ReplyDate(string date)
+        {
+            DateTime value;
+            if (!string.IsNullOrEmpty(date) && DateTime.TryParseExact(date, "dd MMM, yyyy", new System.Globalization.CultureInfo("en-US"), System.Globalization.DateTimeStyles.None, out value))
+            {
+                return value.ToString("dd-MM-yyyy");
+            }
+            return date;
+        }
+
+        /// <summary>
+        /// Berth names by seat number for one coach layout, the bay pattern repeating along the
+        /// coach: FC (first AC and cabins), 2A, 3A and SL, GR (Garib Rath), and the seats of CC, EC
+        /// and 2S. Any other layout gives null.
+        /// </summary>
         public static List<Berth> BerthList(string ClassCode)
         {
-            return null;
+            string[] bay;
+            int seats;
+            switch (ClassCode)
+            {
+                case "FC":
+                    bay = new[] { "Lower", "Upper", "Lower", "Upper" };
+                    seats = 24;
+                    break;
+                case "2A":
+                    bay = new[] { "Lower", "Upper", "Lower", "Upper", "Side Lower", "Side Upper" };
+                    seats = 54;
+                    break;
+                case "3A":
+                case "SL":
+                    bay = new[] { "Lower", "Middle", "Upper", "Lower", "Middle", "Upper", "Side Lower", "Side Upper" };
+                    seats = 72;
+                    break;
+                case "GR":
+                    bay = new[] { "Lower", "Middle", "Upper", "Lower", "Middle", "Upper", "Side Lower", "Side Middle", "Side Upper" };
+                    seats = 81;
+                    break;
+                case "CC":
+                    bay = new[] { "Window", "Middle", "Aisle", "Aisle", "Window" };
+                    seats = 80;
+                    break;
+                case "EC":
+                    bay = new[] { "Window", "Aisle", "Aisle", "Window" };
+                    seats = 56;
+                    break;
+                case "2S":
+                    bay = new[] { "Window", "Middle", "Aisle", "Aisle", "Middle", "Window" };
+                    seats = 108;
+                    break;
+                default:
+                    return null;
+            }
+            return Enumerable.Range(1, seats).Select(n => new Berth() { BerthPosition = n, BerthName = bay[(n - 1) % bay.Length] }).ToList();
         }
 
         /// <summary>

@@ -677,6 +677,16 @@ namespace RailApp.Services
 
         }
 
+        /// <summary>
+        /// Mode numbers of the fare-history screen, the values of the matching ProcessMode members.
+        /// </summary>
+        public enum FUNCTION_ID
+        {
+            FETCH_FARE_ENQUIRY_RECORDS = 30,
+            DELETE_ROW_FARE_ENQUIRY_RECORD = 32,
+            DELETE_FARE_ENQUIRY_RECORDS = 36
+        }
+
         //For getting the description on enum
         public static string GetDescription(Enum value)
         {

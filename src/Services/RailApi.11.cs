@@ -15,7 +15,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Globalization;
 using Newtonsoft.Json;
-using RailApp.Model;
 
 namespace RailApp.Services
 {

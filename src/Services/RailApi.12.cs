@@ -16,10 +16,8 @@ using System.Net.Http.Headers;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RailApp.Constants;
-using static RailApp.Helpers.Enums;
+using static RailApp.Services.Enums;
 using Android.Webkit;
-using static RailApp.Helpers.AppSession;
 using System.Security.Cryptography;
 using RailApp.Helpers;
 
@@ -32,7 +30,7 @@ namespace RailApp.Services
         /// train_class; callers read the outcome from response.Content, while the returned number
         /// only tells success from an exception.
         /// </summary>
-        public async Task<int> ClassSucheduleTrainwise()
+        public async Task<int> ProcessFindTrain()
         {
             try
             {
@@ -108,7 +106,7 @@ namespace RailApp.Services
                             if (TrainAvailableClasses[i].ToString() == "1" && i <= 12)
                             {
 
-                                var _Class = Helpers.Enums.GetDescription((Helpers.Enums.RailClass)i);
+                                var _Class = Enums.GetDescription((Enums.RailClass)i);
                                 if (!string.IsNullOrEmpty(_Class))
                                 {
                                     var classlist = new ClassnFare();
@@ -257,7 +255,7 @@ namespace RailApp.Services
                                 if (TrainAvailableClasses[i].ToString() == "1" && i <= 12)
                                 {
 
-                                    var _Class = Helpers.Enums.GetDescription((Helpers.Enums.RailClass)i);
+                                    var _Class = Enums.GetDescription((Enums.RailClass)i);
                                     if (!string.IsNullOrEmpty(_Class))
                                     {
                                         var classlist = new ClassnFare();
@@ -342,7 +340,7 @@ namespace RailApp.Services
                                         {
                                             if (arrRunok[i] == 'Y' && i <= 6)
                                             {
-                                                trns.Runsday += Enums.GetDescription((Helpers.Enums.Weekday)i);
+                                                trns.Runsday += Enums.GetDescription((Enums.Weekday)i);
                                             }
                                         }
                                     }

@@ -10,8 +10,6 @@
 using HtmlAgilityPack;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
-using RailApp.Core;
-using RailApp.Core.Models;
 using RailApp.Helpers;
 using Square.Picasso;
 using System;
@@ -32,7 +30,7 @@ namespace RailApp.Services
         /// header row and the second gives class headings and one row per date. The returned int is
         /// the status code; the JSON is delivered only through `response.Content`.
         /// </summary>
-        public async Task<int> ProcessSeatAvailability2()
+        public async Task<int> ProcessSeatAvailability()
         {
             // Stays 0 on every path that sets `response.Content`; other paths change it before the
             // final return.
@@ -307,7 +305,7 @@ namespace RailApp.Services
         /// and fare breakdown rows. Status codes and the JSON hand-off work as in the availability
         /// method.
         /// </summary>
-        public async Task<int> ProcessFareEnquiry2()
+        public async Task<int> ProcessFareEnquiry()
         {
             int returnvalue = 0;
             try

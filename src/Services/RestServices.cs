@@ -696,7 +696,7 @@ namespace RailApp.Services
     /// This type has the same three members as SearchTrainClassList at the end of the file, but the
     /// two are distinct types with no conversion between them.
     /// </summary>
-    public class searchTrainResponseClassList
+    public class ClassnFare
     {
 
         public string TrainAvailableClasses { get; set; }
@@ -743,7 +743,7 @@ namespace RailApp.Services
         public string FareFinder { get; set; }
         public string Trainclassesnum { get; set; }
         public string RinfoSourceStationCode { get; set; }
-        public List<searchTrainResponseClassList> ClassList { get; set; }
+        public List<ClassnFare> ClassList { get; set; }
     }
 
     public class LiveStatusResponse
@@ -780,7 +780,7 @@ namespace RailApp.Services
         public Boolean IsOnlyPassenger { get; set; }
 
     }
-    public class LiveStatusInternet
+    public class LiveStatus
     {
         public string Leftpart { get; set; }
         public string Rightpart { get; set; }
@@ -816,14 +816,14 @@ namespace RailApp.Services
     }
 
 
-    public class pnrStatusList
+    public class CurrentStatus
     {
         public string BookingStatus { get; set; }
         public string Status { get; set; }
         public string Detail { get; set; }
 
     }
-    public class pnrTime
+    public class TimeForAlarm
     {
         public string SourceTime { get; set; }
         public string DestinationTime { get; set; }

@@ -19,7 +19,6 @@ using Android.Views;
 using Android.Widget;
 using Java.IO;
 using Java.Lang;
-using RailApp.Droid.Fragments.TrainInfo;
 using RailApp.Helpers;
 using RailApp.Services;
 using System;

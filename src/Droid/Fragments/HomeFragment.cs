@@ -39,7 +39,6 @@ using RailApp.Droid.Fragments.NearBy;
 using RailApp.Droid.Fragments.Sports;
 using RailApp.Helpers;
 using RailApp.Services;
-using RailApp.Widgets;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using Square.Picasso;

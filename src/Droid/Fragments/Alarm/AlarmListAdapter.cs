@@ -13,7 +13,6 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using Newtonsoft.Json;
-using RailApp.Droid.Fragments.TrainInfo;
 using RailApp.Helpers;
 using RailApp.Services;
 using System;

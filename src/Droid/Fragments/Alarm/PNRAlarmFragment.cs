@@ -22,7 +22,6 @@ using System.Collections.Generic;
 using Android.Support.V7.Widget;
 using Android.Support.V7.App;
 using Android.Content.PM;
-using RailApp.Droid.Fragments.TrainInfo;
 using Java.Interop;
 
 namespace RailApp.Droid.Fragments.Alarm

@@ -106,7 +106,7 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
                     {
                         // Hides the soft keyboard from this fragment's window before any
                         // validation toast is shown.
-                        InputMethodManager inputMethodManager = (InputMethodManager)((MainActivity)MainActivity.Current).GetSystemService(Activity.InputMethodService);
+                        InputMethodManager inputMethodManager = (InputMethodManager)((MainActivity)MainActivity.Current).GetSystemService(Context.InputMethodService);
                         inputMethodManager.HideSoftInputFromWindow(View.WindowToken, HideSoftInputFlags.NotAlways);
 
                         // The checks run in order (name, age, ID length, age range), and only the
@@ -275,7 +275,7 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
                 // still available.
                 if (View != null)
                 {
-                    InputMethodManager inputMethodManager = (InputMethodManager)((MainActivity)MainActivity.Current).GetSystemService(Activity.InputMethodService);
+                    InputMethodManager inputMethodManager = (InputMethodManager)((MainActivity)MainActivity.Current).GetSystemService(Context.InputMethodService);
                     inputMethodManager.HideSoftInputFromWindow(View.WindowToken, HideSoftInputFlags.NotAlways);
                 }
             }

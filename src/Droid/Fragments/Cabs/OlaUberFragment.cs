@@ -14,7 +14,6 @@ using Android.Widget;
 using Android.Support.Design.Widget;
 using Newtonsoft.Json;
 using RailApp.Helpers;
-using RailApp.Library;
 using RailApp.Services;
 using Square.Picasso;
 using System;

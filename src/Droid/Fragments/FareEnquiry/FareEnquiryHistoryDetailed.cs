@@ -28,7 +28,6 @@ using RailApp.Droid.Fragments.Utility;
 using System.Threading.Tasks;
 using RailApp.Droid.Fragments.Route;
 using RailApp.Droid.Fragments.SeatAvailability;
-using RailApp.Services.AvlDatabase;
 using RailApp.Droid.Fragments.BookCancelTickets;
 
 namespace RailApp.Droid.Fragments.FareEnquiry

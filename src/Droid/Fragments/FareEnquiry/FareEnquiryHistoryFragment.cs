@@ -22,10 +22,8 @@ using Android.Widget;
 using Java.Lang;
 using Java.Util;
 using Newtonsoft.Json;
-using RailApp.Droid.Activity.Fragments;
 
 using RailApp.Droid.Fragments.FareEnquiry;
-using RailApp.Droid.Fragments.Main;
 using RailApp.Droid.Fragments.Utility;
 using RailApp.Helpers;
 using RailApp.Services;
@@ -33,7 +31,6 @@ using static Android.Widget.CompoundButton;
 using RailApp.Droid;
 using RailApp.Droid.Fragments.SearchTrains;
 using System.Collections.Generic;
-using RailApp.Helpers.Adapters;
 
 namespace RailApp.Droid.Fragments.FareEnquiry
 {

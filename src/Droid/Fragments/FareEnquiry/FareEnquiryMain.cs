@@ -27,10 +27,7 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Java.Lang;
 using RailApp.Droid.Fragments;
-using RailApp.Droid.Fragments.Main;
 using RailApp.Helpers;
-using RailApp.Helpers.Adapters;
-using RailApp.Helpers.Alarm;
 using RailApp.Services;
 using static Android.Support.V4.View.ViewPager;
 using static Android.Widget.AdapterView;
@@ -39,9 +36,7 @@ using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Newtonsoft.Json;
 using Android.Support.V7.Widget.Helper;
-using RailApp.Helpers.Utility;
-using RailApp.Helpers.Util;
-using static RailApp.Droid.Fragments.Main.MainActivity;
+using static RailApp.Droid.MainActivity;
 using RailApp.Droid.Fragments.FareEnquiry;
 
 namespace RailApp.Droid.Fragments.FareEnquiry

@@ -13,7 +13,6 @@ using Android.Support.V4.Content;
 using Android.Views;
 using Android.Widget;
 using RailApp.Droid.Fragments;
-using RailApp.Droid.Fragments.AlarmClock;
 using RailApp.Services;
 using System.Collections.Generic;
 using RailApp.Helpers;

@@ -25,7 +25,6 @@ using Fragment = Android.Support.V4.App.Fragment;
 using Android.Text;
 using Android.Support.V4.App;
 using Java.Lang;
-using RailApp.Droid.Fragments.TrainDetail;
 using Android.Net;
 using Newtonsoft.Json;
 using Android.Util;
@@ -36,10 +35,7 @@ using Android.Graphics.Drawables;
 using Android.Content.Res;
 using Square.Picasso;
 using Android.Preferences;
-using RailApp.Droid.Fragments.NTES;
 using Microsoft.AppCenter.Analytics;
-using RailApp.Droid.Fragments.PNRHistory;
-using RailApp.Droid.Fragments.Meal;
 
 namespace RailApp.Droid.Fragments.FareEnquiry
 {

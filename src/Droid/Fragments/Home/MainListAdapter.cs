@@ -28,7 +28,6 @@ using Android.Content.PM;
 using Android;
 using RailApp.Services;
 using Square.Picasso;
-using RailApp.Droid.VectorBitmap;
 using RailApp.Droid.Fragments.Guide;
 using RailApp.Droid.Fragments.TrainCancelled;
 using static RailApp.Droid.Fragments.TrainCancelled.CancelledTrainsBase;

@@ -8,6 +8,7 @@
  * LiveStationAdapter fetches that train's route and shows it in RouteResultList.
  */
 using System;
+using Android.Runtime;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.App;

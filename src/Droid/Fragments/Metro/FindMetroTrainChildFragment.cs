@@ -217,7 +217,7 @@ namespace RailApp.Droid.Fragments.Metro
         void SearchButtonClick(object sender, EventArgs e)
         {
             // The keyboard is hidden before validation, whether or not the search goes ahead.
-            InputMethodManager imm = (InputMethodManager)MainActivity.Current.GetSystemService(Activity.InputMethodService);
+            InputMethodManager imm = (InputMethodManager)MainActivity.Current.GetSystemService(Context.InputMethodService);
             imm.HideSoftInputFromWindow(edFROM_NAME.WindowToken, 0);
             string source = edFROM_NAME.Text.ToString();
             string destination = edTO_NAME.Text.ToString();

@@ -13,7 +13,6 @@ using Android.Runtime;
 using Android.Support.Design.Widget;
 using Android.Support.V4.App;
 using Android.Support.V4.View;
-using RailApp.Droid.Fragments.Admin;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
 using Android.Views;

@@ -28,7 +28,6 @@ using Android.OS.Storage;
 using Square.Picasso;
 using RailApp.Services;
 using Android.Gms.Ads;
-using RailApp.Constants;
 
 namespace RailApp.Droid.Fragments.PNR
 {

@@ -26,26 +26,21 @@ using Android.Content.PM;
 using Android.Provider;
 using Android.Gms.Maps;
 using Android.Support.V4.Content;
-using RailApp.Droid.Resources;
 using Android.Support.V4.Graphics.Drawable;
 using Android.Gms.Common.Apis;
 using Android.Net;
-using RailApp.Droid.Helpers;
 using Android.Runtime;
 using Android.Gms.Location;
 using Android.Locations;
 using System.Drawing;
 using Square.Picasso;
 using Newtonsoft.Json;
-using RailApp.Droid.Adapters.Holders;
 using RailApp.Droid.Fragments.Utility;
 using Android.Support.V4.View;
-using DiscreteSeekBar;
 using Android.Gms.Maps.Model;
 using Android.Support.Design.Widget;
 using Android.Gms.Ads;
 using System.Text;
-using RailApp.Constants;
 using static RailApp.Droid.Fragments.PNR.PNRMain;
 
 namespace RailApp.Droid.Fragments.PNR

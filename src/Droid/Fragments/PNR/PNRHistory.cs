@@ -37,8 +37,6 @@ using Square.Picasso;
 using static RailApp.Droid.Fragments.PNR.PNRMain;
 using Android.Gms.Maps.Model;
 using Android.Gms.Ads;
-using RailApp.Service;
-using RailApp.Droid.Resources;
 using System.Threading.Tasks;
 
 namespace RailApp.Droid.Fragments.PNR

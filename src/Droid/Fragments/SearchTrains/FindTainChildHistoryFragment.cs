@@ -27,7 +27,6 @@ using Android.Support.V7.Widget;
 using Android.Content;
 using Android.Text;
 using RailApp.Services;
-using DiscreteSeekBar;
 
 namespace RailApp.Droid.Fragments.SearchTrains
 {

@@ -21,7 +21,6 @@ using Android.Graphics;
 using Android.Support.V7.Widget;
 using Android.Content.Res;
 using Android.Widget;
-using RailApp.Resources.values;
 using Android.Views.InputMethods;
 namespace RailApp.Droid.Fragments.SearchTrains
 {
@@ -100,7 +99,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                 viewPager = fragmentView.FindViewById<ViewPager>(Resource.Id.pager);
                 progressBar = (ProgressBar)fragmentView.FindViewById(Resource.Id.progressBar);
                 messageText = (TextView)fragmentView.FindViewById(Resource.Id.textView_Error);
-                actionBarTitle = base.GetString(RailApp.Resources.values.Resource.String.menu_find_train_btwn_stn);
+                actionBarTitle = base.GetString(Resource.String.menu_find_train_btwn_stn);
                 string[] titles = new string[] { actionBarTitle, base.GetString(Resource.String.home_find_train_history) };
                 tablayout = fragmentView.FindViewById<TabLayout>(Resource.Id.tabs);
 
@@ -124,7 +123,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                     // The order sets the tab order: index 0 is the search page and index 1 is the
                     // history page, matching the titles array.
                     fragments = new Android.Support.V4.App.Fragment[] { FindTrainChildFragment.newInstance(bndl), FindTainChildHistoryFragment.newInstance(bndl) };
-                    actionBarTitle = base.GetString(RailApp.Resources.values.Resource.String.menu_find_train_btwn_stn);
+                    actionBarTitle = base.GetString(Resource.String.menu_find_train_btwn_stn);
                     titles = new string[] { actionBarTitle, base.GetString(Resource.String.home_find_train_history) };
                 }
 
@@ -140,7 +139,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
             {
                 MainActivity.Current.SetSupportActionBar(toolbar);
                 toolbar.SetBackgroundColor(Android.Graphics.Color.ParseColor("#125073"));
-                MainActivity.Current.SupportActionBar.Title = MainActivity.Current.GetString( RailApp.Resources.values.Resource.String.menu_find_train_btwn_stn);
+                MainActivity.Current.SupportActionBar.Title = MainActivity.Current.GetString( Resource.String.menu_find_train_btwn_stn);
                 MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             }
             return fragmentView;

@@ -35,7 +35,6 @@ using Java.Security;
 using Android.Content.Res;
 using static Android.Widget.AdapterView;
 using Android.Media;
-using DiscreteSeekBar;
 using Android.Net;
 using Android.Support.V4.View;
 

@@ -29,11 +29,9 @@ using System.Net.Http;
 using Java.Security;
 using Android.Content.Res;
 using Android.Media;
-using DiscreteSeekBar;
 using Android.Net;
 using Android.Support.V4.View;
 using Android.Support.V4.App;
-using RailApp.Droid.Fragments.ParseStationCode;
 
 namespace RailApp.Droid.Fragments.SearchTrains
 {

@@ -17,7 +17,6 @@ using Android.Runtime;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using RailApp.Droid.Interface;
 using RailApp.Services;
 using Newtonsoft.Json;
 using RailApp.Helpers;

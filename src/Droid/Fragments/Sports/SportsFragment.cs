@@ -31,7 +31,6 @@ using CultureInfo = System.Globalization.CultureInfo;
 using RailApp.Droid;
 using RailApp.Helpers;
 using RailApp.Services;
-using RailApp.Droid.Activities;
 
 namespace RailApp.Droid.Fragments.Sports
 {
