@@ -2,7 +2,7 @@
  * Stand-in (replaces the outside servers' databases): the small data set every server stand-in answers from,
  * loaded from the embedded Data/dataset.json (stations, trains with routes and run days, classes and fares per km,
  * quotas, bookings, exceptional trains per day, metro lines, matches, movies, places, photos, cabs, posts), plus
- * the clock the stand-ins use (IST, as the railway sites do).
+ * the clock the stand-ins use.
  */
 using System;
 using System.Collections.Generic;
@@ -214,8 +214,11 @@ namespace Servers
 		/// <summary>The newest change of any record (a device synced before it needs a sync).</summary>
 		public DateTime LatestUpdate => Urls.Select(UpdatedOf).Append(UpdatedDate).Max();
 
-		/// <summary>Now in India (UTC+5:30), the clock the railway sites use.</summary>
-		public static DateTime Now => DateTime.UtcNow.AddMinutes(330);
+		/// <summary>
+		/// The stand-ins' clock: the machine's local time, taken as Indian time, so that "today" is the day the app's
+		/// own screens (DateTime.Now) call today.
+		/// </summary>
+		public static DateTime Now => DateTime.Now;
 		public static DateTime Today => Now.Date;
 
 		public StationInfo Station(string code) => Stations.FirstOrDefault(s => string.Equals(s.Code, code?.Trim(), StringComparison.OrdinalIgnoreCase));

@@ -26,12 +26,12 @@ public sealed class AppFixture : IDisposable
     /// <summary>Backs out to the home tile grid (the home tab of the shell).</summary>
     public void Home()
     {
-        for (int i = 0; i < 8 && Device.Find("rvHome") == null; i++)
+        for (int i = 0; i < 8 && Device.Find("displayList") == null; i++)
         {
             Device.Back();
             Device.Wait();
         }
-        Assert.NotNull(Device.Find("rvHome"));
+        Assert.NotNull(Device.Find("displayList"));
     }
 
     /// <summary>Taps the home tile whose title is given and waits for the screen.</summary>
@@ -40,14 +40,16 @@ public sealed class AppFixture : IDisposable
         Home();
         int index = TileTitles().IndexOf(title);
         Assert.True(index >= 0, "no tile " + title);
-        Device.Pick("rvHome", index);
+        Device.Pick("displayList", index);
         Device.Wait();
     }
 
+    /// <summary>The home tiles' titles in grid order, as the screen shows them.</summary>
     public List<string> TileTitles()
     {
-        var app = Android.App.Application.Context;
-        return RailApp.Helpers.NativeHelper.HomeSelectionString().ToList();
+        var grid = (Android.Support.V7.Widget.RecyclerView)Device.Find("displayList");
+        return Enumerable.Range(0, grid.GetAdapter().ItemCount)
+            .Select(i => ((Android.Widget.TextView)grid.FindViewHolderForAdapterPosition(i).ItemView.FindViewById(RailApp.Droid.Resource.Id.sub_title_text)).Text).ToList();
     }
 
     public void Dispose()
