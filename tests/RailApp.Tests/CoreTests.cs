@@ -1,0 +1,59 @@
+using Newtonsoft.Json.Linq;
+using RailApp.Helpers;
+
+namespace RailApp.Tests;
+
+/// <summary>The settings sync and the bundled data that every job rests on, through Process.Data.</summary>
+[Collection("app")]
+public class CoreTests
+{
+    readonly AppFixture app;
+    public CoreTests(AppFixture app) { this.app = app; }
+
+    static string Ist(double hoursAgo) => DateTime.UtcNow.AddMinutes(330).AddHours(-hoursAgo).ToString("dd-MM-yyyy HH:mm:ss");
+
+    [Fact]
+    public void SyncCheckAsksForASyncOnlyWhenTheBackendIsMissingOrTheSettingsAreStale()
+    {
+        var props = Application.Current.Properties;
+        var saved = new Dictionary<string, object>(props);
+        try
+        {
+            props["SyncTime"] = "1";
+            props["LocalServerdate"] = Ist(0.5);
+            Assert.Equal("0", Process.Data(-1));
+            props["LocalServerdate"] = Ist(3);
+            Assert.Equal("2", Process.Data(-1));
+            props.TryRemove("siteUrlValue", out _);
+            Assert.Equal("1", Process.Data(-1));
+            Assert.Equal("1", props["WithToken"]);
+        }
+        finally
+        {
+            props.Clear();
+            foreach (var kv in saved) props[kv.Key] = kv.Value;
+        }
+    }
+
+    [Fact]
+    public void InitSyncsTheSettingsFromTheBackendAndReportsThem()
+    {
+        var props = Application.Current.Properties;
+        props["LocalServerdate"] = Ist(5);
+        props.TryRemove("metro_siteurlValue", out _);
+        var settings = JObject.Parse(Process.Data(0, "2"));
+        Assert.Equal("http://api.raillinks.example/api/rail3x/", (string)settings["siteUrlValue"]);
+        Assert.Equal("http://metro.raillinks.example/api/", props["metro_siteurlValue"]);
+        Assert.Equal("0", Process.Data(-1));
+    }
+
+    [Fact]
+    public void StationsAndRecentTrainsComeFromTheBundledDataAndTheUsersHistory()
+    {
+        var stations = JArray.Parse(Process.Data(21, "kanpur"));
+        Assert.Contains(stations, s => (string)s["StationCode"] == "CNB");
+        Assert.Equal("HWH", Process.Data(34, "Howrah Jn-HWH"));
+        Process.Data(401, "{\"TrainNo\":\"12951\",\"TrainName\":\"Mumbai Rajdhani\"}");
+        Assert.Contains("12951", Process.Data(402, ""));
+    }
+}
