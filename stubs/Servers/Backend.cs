@@ -45,7 +45,9 @@ namespace Servers
 		public Backend(DataSet data) { this.data = data; rail = new Rail(data); }
 
 		static string Json(object value) => JsonConvert.SerializeObject(value, Formatting.None);
-		static string SyncDate => DataSet.Now.ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+		/// <summary>Reply stamps are Indian time, as the railway backend writes them.</summary>
+		static DateTime Ist => DateTime.UtcNow.AddMinutes(330);
+		static string SyncDate => Ist.ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 		static string Envelope(bool status, string message, object payload = null)
 			=> Json(new { Status = status, Message = message, Data = payload, SyncDate });
 
@@ -159,7 +161,7 @@ namespace Servers
 					MetroCounter = "getmetros",
 					Timeout = int.Parse(data.Settings.TryGetValue("GlobalTimeout", out var t) ? t : "30"),
 				}),
-				["ServerDate"] = DataSet.Now.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture),
+				["ServerDate"] = Ist.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture),
 			};
 			return Json(new JObject
 			{

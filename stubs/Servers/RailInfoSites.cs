@@ -16,8 +16,7 @@ namespace Servers
 	public class IndiaRailInfoSite
 	{
 		readonly DataSet data;
-		readonly Rail rail;
-		public IndiaRailInfoSite(DataSet data) { this.data = data; rail = new Rail(data); }
+		public IndiaRailInfoSite(DataSet data) { this.data = data; }
 
 		public Task<Response> Handle(Request r)
 		{
