@@ -4,6 +4,7 @@
  * class is an exported service registered for the Firebase instance-ID event.
  */
 using Android.App;
+using Firebase.Iid;
 using RailApp.Helpers;
 using System;
 using Application = RailApp.Helpers.Application;
@@ -13,13 +14,14 @@ namespace RailApp.Busines
 {
     [Service(Exported = true)]
     [IntentFilter(new[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
-    public class MyFirebaseInstanceIdService
+    public class MyFirebaseInstanceIdService : FirebaseInstanceIdService
     {
         // SubscribeTopics loops over these topic names.
         static readonly string[] TOPICS = { "global", "RailwayNotifications" };
 
-        public void OnTokenRefresh()
+        public override void OnTokenRefresh()
         {
+            SendRegistrationToServer(FirebaseInstanceId.Instance.Token);
         }
 
         void SendRegistrationToServer(string token)

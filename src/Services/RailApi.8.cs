@@ -32,7 +32,7 @@ namespace RailApp.Services
             try
             {
                 // folder_path is prefixed to each relative folder, so every File_Url starts with a
-                // slash followed by the folder and then the FileInfo's string form.
+                // slash followed by the folder and then the file name.
                 string  folder_path = "/", meal_folder_path = "files/menumeals/", meal_menu_folder_path = "files/meal_menu/", budget_folder_path = "files/railway_budget/", refund_rules_folder_path = "files/refund_rules/";
                 List<MealCharge> MealChargeData = new List<MealCharge>();
                 List<MealMenu> MealMenuData = new List<MealMenu>();
@@ -46,14 +46,14 @@ namespace RailApp.Services
                 for (int t = 0; t < mej.Count(); t++)
                 {
                     MealCharge md = new MealCharge();
-                    md.File_Url = folder_path + meal_folder_path + mej[t].ToString();
+                    md.File_Url = folder_path + meal_folder_path + mej[t].Name;
                     md.File_type = "image";
                     MealChargeData.Add(md);
                 }
                 for (int t = 0; t < mdj.Count(); t++)
                 {
                     MealMenu md = new MealMenu();
-                    md.File_Url = folder_path + meal_menu_folder_path + mdj[t].ToString();
+                    md.File_Url = folder_path + meal_menu_folder_path + mdj[t].Name;
                     md.File_type = "html";
                     MealMenuData.Add(md);
                 }
@@ -63,7 +63,7 @@ namespace RailApp.Services
                 for (int t = 0; t < bj.Count(); t++)
                 {
                     Budget md = new Budget();
-                    md.File_Url = folder_path + budget_folder_path + bj[t].ToString();
+                    md.File_Url = folder_path + budget_folder_path + bj[t].Name;
                     if (Path.GetExtension(md.File_Url) == ".html" || Path.GetExtension(md.File_Url) == ".htm")
                     {
                         md.File_type = "html";
@@ -79,7 +79,7 @@ namespace RailApp.Services
                 for (int t = 0; t < rrf.Count(); t++)
                 {
                     RefundRules md = new RefundRules();
-                    md.File_Url = folder_path + refund_rules_folder_path + rrf[t].ToString();
+                    md.File_Url = folder_path + refund_rules_folder_path + rrf[t].Name;
                     md.File_type = "html";
                     RefundRulesData.Add(md);
                 }

@@ -1,6 +1,6 @@
 // Stand-in for the Android device: starts the app at its launcher activity (with the server stand-ins when asked),
 // reads a user's touches as text commands on standard input, one a line, and prints the screen.
-// Commands: screen | tap ID | type ID TEXT | pick ID INDEX | menu ID | back | location LAT LON | open URI | wait | quit
+// Commands: screen | tap ID | type ID TEXT | pick ID INDEX | menu ID | back | location LAT LON | open URI | push K=V|K=V... | wait | quit
 using AndroidStandIn;
 
 string dataDir = Path.GetFullPath(".appdata/device");
@@ -42,6 +42,9 @@ while ((line = Console.ReadLine()) != null)
             case "back": device.Back(); break;
             case "location": device.SetLocation(double.Parse(parts[1]), double.Parse(parts[2])); break;
             case "open": device.Open(line.Substring(line.IndexOf(' ') + 1).Trim()); break;
+            // push title=Platform change|message=12301 now leaves from platform 5|notifURL=http://...
+            case "push": device.Push(line.Substring(4).Split('|', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)).ToDictionary(p => p[0].Trim(), p => p.Length > 1 ? p[1].Trim() : "")); break;
+            case "navigate": device.Navigate(parts[1], parts[2]); break;
             case "wait": device.Wait(); break;
             case "quit": servers?.Stop(); return;
             default: Console.WriteLine("unknown command: " + cmd); break;

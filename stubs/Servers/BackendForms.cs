@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -29,7 +30,7 @@ namespace Servers
 			}
 			switch (mode)
 			{
-				case "setting": return Setting();
+				case "setting": return Setting(fields);
 				case "routebynumber": return RouteByNumber(F("trnno").Length > 0 ? F("trnno") : F("trncode"));
 				case "findtrain": return FindTrain(F("trnno"), F("trnname"), F("src_stncode"), F("dstn_stncode"), F("train_class"), F("day"), F("month"), F("year"));
 				case "stationlist": return Envelope(true, "Success", data.Stations.Select(s => new { StationCode = s.Code, StationName = s.Name }));
@@ -38,17 +39,37 @@ namespace Servers
 			}
 		}
 
-		string Setting()
+		static readonly object siteFolderLock = new object();
+
+		/// <summary>The backend answers mode=setting with the app's own RailApi.ProcessSetting, which lists the site's
+		/// files/ folders relative to the current directory: it runs in a folder holding this site's pages, and the
+		/// site-relative File_Urls it gives are made absolute, as the app downloads and opens them directly.</summary>
+		string Setting(Dictionary<string, string> fields)
 		{
-			var payload = new
+			string root = Path.Combine(Path.GetTempPath(), "railapp-standin-site", Environment.ProcessId.ToString(CultureInfo.InvariantCulture));
+			var files = new List<(string Path, string Text)> { ("files/meal_menu/meal_menu.html", MealMenu()), ("files/refund_rules/refund_rules.html", RefundRules()) };
+			files.AddRange(data.Classes.Where(c => c.Catering > 0).Select(c => ("files/menumeals/" + c.Code + ".png", "")));
+			string reply;
+			lock (siteFolderLock)
 			{
-				MealChargeData = data.Classes.Where(c => c.Catering > 0).Select(c => new { File_Url = SiteRoot + "/files/menumeals/" + c.Code + ".png", File_type = "image" }),
-				MealMenuData = new[] { new { File_Url = SiteRoot + "/files/meal_menu/meal_menu.html", File_type = "html" } },
-				BudgetData = new object[0],
-				BudgetImageData = new object[0],
-				RefundRulesData = new[] { new { File_Url = SiteRoot + "/files/refund_rules/refund_rules.html", File_type = "html" } },
-			};
-			return Envelope(true, "Success", payload);
+				Directory.CreateDirectory(Path.Combine(root, "files", "railway_budget"));
+				foreach (var f in files)
+				{
+					Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, f.Path)));
+					File.WriteAllText(Path.Combine(root, f.Path), f.Text);
+				}
+				string cwd = Environment.CurrentDirectory;
+				try
+				{
+					Environment.CurrentDirectory = root;
+					reply = new RailApp.Services.RailApi(new Dictionary<string, string>(fields)).ProcessRequest().GetAwaiter().GetResult().Content.ReadAsStringAsync().GetAwaiter().GetResult();
+				}
+				finally { Environment.CurrentDirectory = cwd; }
+			}
+			var json = JObject.Parse(reply);
+			foreach (var url in json.SelectTokens("Data.*[*].File_Url").OfType<JValue>().Where(u => ((string)u).StartsWith("/")))
+				url.Value = SiteRoot + (string)url;
+			return json.ToString(Newtonsoft.Json.Formatting.None);
 		}
 
 		static string TimeText(int minutes) => (minutes / 60).ToString("00") + ":" + (minutes % 60).ToString("00");

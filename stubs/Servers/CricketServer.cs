@@ -75,7 +75,7 @@ namespace Servers
 				n++;
 				feeds.Add(new
 				{
-					Id = 0, item.Title, item.Content, ImageURL = Root + "/images/news-" + n + ".png",
+					Id = 0, item.Title, item.Content, ImageURL = Root + "/images/news-" + n + ".png", URL = Root + "/api/geturlcontent?Url=" + Uri.EscapeDataString(item.Title),
 					PublishDate = DataSet.Today.AddDays(item.DayOffset).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
 					MatchDate = "", MatchNumber = "", MatchPlace = "", MatchStart = "", MatchTime = "", Score1 = "", Score2 = "", Status = "", Team1 = "", Team2 = "",
 				});
@@ -166,8 +166,8 @@ namespace Servers
 			var found = data.Movies.Where(m => nowPlaying ? m.NowPlaying && (query.Length == 0 || m.Title.IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0)
 				: query.Length > 0 && (m.Title.IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0 || m.Cast.Any(c => c.IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0)))
 				.OrderBy(m => m.DayOffset > 0).ThenByDescending(m => m.Vote).Select(MovieRow).ToList();
-			if (found.Count == 0) return Fail(query.Length == 0 ? "No movies playing now" : "No movie found for " + query);
-			return Response.Json(Json(new { Message = "Success", results = found }));
+			// No match is an empty list (the screens show no suggestions), not a failure.
+			return Response.Json(Json(new { Message = found.Count == 0 ? (query.Length == 0 ? "No movies playing now" : "No movie found for " + query) : "Success", results = found }));
 		}
 
 		Response MovieDetails(string idText)

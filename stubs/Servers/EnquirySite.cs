@@ -79,11 +79,13 @@ namespace Servers
 			var now = DataSet.Now;
 			var run = rail.Run(train, start.Value, now);
 			int current = Rail.Current(run);
+			// A run that has reached its destination has no current-position arrow.
+			bool reached = run[run.Count - 1].Arrived;
 			body.Append("<table id=\"fullRunningDataTbl\"><tr><th>S.No</th><th>Station</th><th>Day</th><th>Sch Arr</th><th>Sch Dep</th><th>Act/Exp Arr</th><th>Arr Status</th><th>Act/Exp Dep</th><th>Dep Status</th><th>Km</th><th>PF</th></tr>");
 			foreach (var rs in run)
 			{
 				bool first = rs.Index == 0, last = rs.Index == run.Count - 1;
-				string location = (rs.Index == current ? "<img src=\"imgs/green-down-arrow.png\">" : "") + rs.Stop.Km;
+				string location = (rs.Index == current && !reached ? "<img src=\"imgs/green-down-arrow.png\">" : "") + rs.Stop.Km;
 				body.Append(Html.RawRow(
 					(rs.Index + 1).ToString(),
 					Html.E(data.StationName(rs.Stop.Code) + " [" + rs.Stop.Code + "]"),

@@ -94,11 +94,13 @@ namespace Servers
 				// The terminal of the line in the direction of travel.
 				string endPoint = Name(dirLine, toIdx >= fromIdx ? dirLine.Stations.Count - 1 : 0);
 				var station = n.Line.Stations[n.Index];
+				// The other line at a junction: the one changed to, else another line through the station.
+				var other = change ? path[i + 1].Line : city.Lines.FirstOrDefault(l => l != n.Line && l.Stations.Any(s => (string)s[0] == Name(n.Line, n.Index)));
 				route.Add(new
 				{
 					StopId = (long)(DataSet.Hash(Name(n.Line, n.Index)) % 100000), LineId = (long)n.Line.Id, StopName = Name(n.Line, n.Index),
-					LineColor = n.Line.Color, JuncColor = change ? path[i + 1].Line.Color : "", ColorCode = n.Line.ColorCode, JuncColorCode = change ? path[i + 1].Line.ColorCode : "",
-					EndPoint = endPoint, JuncLineId = change ? (long)path[i + 1].Line.Id : 0L, Distance = Math.Round((decimal)segKm, 1), Time = Math.Round(i == 0 ? 0 : n.Line.Minutes, 1).ToString(CultureInfo.InvariantCulture),
+					LineColor = n.Line.Color, JuncColor = other?.Color ?? "", ColorCode = n.Line.ColorCode, JuncColorCode = other?.ColorCode ?? "",
+					EndPoint = endPoint, JuncLineId = other != null ? (long)other.Id : 0L, Distance = Math.Round((decimal)segKm, 1), Time = Math.Round(i == 0 ? 0 : n.Line.Minutes, 1).ToString(CultureInfo.InvariantCulture),
 					IsJunction = city.Lines.Count(l => l.Stations.Any(s => (string)s[0] == Name(n.Line, n.Index))) > 1, IsChange = change,
 					Latitude = (double)station[2], Longitude = (double)station[3],
 				});

@@ -206,8 +206,7 @@ namespace RailApp.Droid.Fragments
                 FeedBackSection.SetOnClickListener(this);
                 ReportBug = view.FindViewById<LinearLayout>(Resource.Id.ReportBugSection);
                 ReportBug.SetOnClickListener(this);
-                // Runs before the badge views are looked up; it does nothing while
-                // feedbackNotificationCount is null.
+                feedbackNotificationCount = (TextView)view.FindViewById(Resource.Id.feedback_count);
                 SetFeedBackCount();
 
                 // Must be assigned before AddBadgesNew, which writes to this static view without a
@@ -407,7 +406,7 @@ namespace RailApp.Droid.Fragments
             {
                 RailApp.Helpers.Application.Current.Properties["feedCount"] = 0;
                 RailApp.Helpers.Application.Current.SavePropertiesAsync();
-                notificationCountTextiew.Visibility = ViewStates.Gone;
+                feedbackNotificationCount.Visibility = ViewStates.Gone;
             }
             MainActivity.bringFragment(MainActivity.Current, FeedbackChatThreadFragment.newInstance(null), true);
             MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);

@@ -2,6 +2,7 @@
 // Typeface, and drawables (a resource id or a color; nothing is drawn).
 using System;
 using System.IO;
+using System.Linq;
 using AndroidStandIn;
 
 namespace Android.Graphics
@@ -154,6 +155,17 @@ namespace Android.Graphics.Drawables
             var r = AppResources.Lookup(id);
             if (r == null) throw new Android.Content.Res.Resources.NotFoundException("Drawable resource ID #0x" + id.ToString("x"));
             if (r.Value.kind == "color") return new ColorDrawable(new Color(AppResources.GetColor(id))) { ResourceId = id };
+            // A <shape> drawable inflates as a GradientDrawable, as on Android; a picture (an image file, or the
+            // shape holding only a transparent fill that stands in for a picture the project lacks) as a BitmapDrawable.
+            string file = AppResources.FindFile(r.Value.kind, r.Value.name);
+            if (file != null && !file.EndsWith(".xml")) return new BitmapDrawable(new Bitmap(48, 48)) { ResourceId = id };
+            var root = file == null ? null : System.Xml.Linq.XDocument.Load(file).Root;
+            if (root?.Name.LocalName == "shape")
+            {
+                var parts = root.Elements().ToList();
+                bool placeholder = parts.Count == 1 && parts[0].Name.LocalName == "solid" && parts[0].Attributes().All(a => a.Name.LocalName != "color" || a.Value == "#00000000");
+                return placeholder ? new BitmapDrawable(new Bitmap(48, 48)) { ResourceId = id } : new GradientDrawable { ResourceId = id };
+            }
             return new ResourceDrawable { ResourceId = id };
         }
         public virtual int IntrinsicWidth => 48;

@@ -285,6 +285,8 @@ namespace Android.Support.Design.Widget
             var layout = new Android.Widget.LinearLayout(ctx);
             text = new Android.Widget.TextView(ctx) { Id = AppResources.IdOf("id", "snackbar_text"), Text = message ?? "" };
             layout.AddView(text);
+            // as on Android, the bar sits in the window's content FrameLayout (no CoordinatorLayout here)
+            layout.LayoutParameters = new Android.Widget.FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             view = layout;
             Duration = duration;
         }

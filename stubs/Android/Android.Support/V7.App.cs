@@ -71,7 +71,25 @@ namespace Android.Support.V7.App
     public class ActionBarDrawerToggle : Java.Lang.Object, Android.Support.V4.Widget.DrawerLayout.IDrawerListener
     {
         public ActionBarDrawerToggle(Android.App.Activity activity, Android.Support.V4.Widget.DrawerLayout drawerLayout, int openDrawerContentDescRes, int closeDrawerContentDescRes) { }
-        public ActionBarDrawerToggle(Android.App.Activity activity, Android.Support.V4.Widget.DrawerLayout drawerLayout, Android.Support.V7.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes) { }
+        /// <summary>As on Android, the toolbar's navigation button then toggles the drawer; once the drawer is no longer on
+        /// the activity's screen (a child screen replaced it), the button is the action bar's home item again.</summary>
+        public ActionBarDrawerToggle(Android.App.Activity activity, Android.Support.V4.Widget.DrawerLayout drawerLayout, Android.Support.V7.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes)
+        {
+            toolbar?.SetNavigationOnClickListener(new NavigationListener(() =>
+            {
+                if (DrawerIndicatorEnabled && drawerLayout != null && activity.FindViewById(drawerLayout.Id) == drawerLayout)
+                {
+                    if (drawerLayout.IsDrawerOpen(GravityFlags.Start)) drawerLayout.CloseDrawers(); else drawerLayout.OpenDrawer(GravityFlags.Start);
+                }
+                else Device.DispatchMenu(activity, new StandInMenuItem(activity, Android.Resource.Id.Home, 0, 0, "home"));
+            }));
+        }
+        sealed class NavigationListener : Java.Lang.Object, View.IOnClickListener
+        {
+            readonly Action action;
+            public NavigationListener(Action action) { this.action = action; }
+            public void OnClick(View v) => action();
+        }
         public bool DrawerIndicatorEnabled { get; set; } = true;
         public void SyncState() { }
         public bool OnOptionsItemSelected(IMenuItem item) => false;

@@ -122,7 +122,13 @@ namespace Android.Text.Util
     public static class Linkify
     {
         public static bool AddLinks(Android.Widget.TextView text, MatchOptions mask) => true;
-        public static void AddLinks(Android.Widget.TextView text, Java.Util.Regex.Pattern pattern, string scheme) { }
+        /// <summary>Each match becomes a link "scheme + match"; as on Android, the view gets the link movement method.</summary>
+        public static void AddLinks(Android.Widget.TextView text, Java.Util.Regex.Pattern pattern, string scheme)
+        {
+            var m = pattern.Matcher(text.Text);
+            while (m.Find()) text.LinkUrls.Add((scheme ?? "") + m.Group());
+            if (text.LinkUrls.Count > 0 && text.MovementMethod == null) text.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
+        }
     }
 }
 

@@ -109,7 +109,7 @@ namespace Android.Views
             if (cd != null) ContentDescription = AppResources.Resolve(cd);
             string bg = a.GetRaw("background", true);
             var r = AppResources.ParseRef(bg);
-            if (r != null && (r.Value.kind == "drawable" || r.Value.kind == "mipmap")) backgroundResource = AppResources.IdOf(r.Value.kind, r.Value.name);
+            if (r != null && (r.Value.kind == "drawable" || r.Value.kind == "mipmap")) { backgroundResource = AppResources.IdOf(r.Value.kind, r.Value.name); Background = Drawable.FromResource(backgroundResource); }
             if (a.GetRaw("clickable", true) == "true") Clickable = true;
             if (a.GetRaw("focusable", true) == "false") Focusable = false;
         }

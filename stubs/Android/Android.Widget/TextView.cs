@@ -132,7 +132,17 @@ namespace Android.Widget
         public TextUtils.TruncateAt Ellipsize { get; set; }
         public PaintFlags PaintFlags { get; set; }
         public int LineCount => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length;
-        public Android.Text.Method.LinkMovementMethod MovementMethod { get; set; }
+        Android.Text.Method.LinkMovementMethod movementMethod;
+        /// <summary>Setting a movement method makes the view clickable and focusable, as on Android.</summary>
+        public Android.Text.Method.LinkMovementMethod MovementMethod { get => movementMethod; set { movementMethod = value; if (value != null) { Clickable = true; Focusable = true; } } }
+        /// <summary>The URLs of the links Linkify made in the text; a tap opens the first one (ACTION_VIEW), as a URLSpan does.</summary>
+        internal List<string> LinkUrls { get; } = new List<string>();
+
+        internal override void Tap()
+        {
+            if (movementMethod != null && LinkUrls.Count > 0) { Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(LinkUrls[0]))); return; }
+            base.Tap();
+        }
         public int CompoundDrawablePadding { get; set; }
         public bool Selectable { get; set; }
         public void SetTextIsSelectable(bool selectable) => Selectable = selectable;

@@ -108,10 +108,29 @@ namespace Java.Lang
         public virtual float FloatValue() => (float)DoubleValue();
     }
 
-    public sealed class Integer : Number
+    /// <summary>As Xamarin's, it is IConvertible (Convert.ToInt32(view.Tag) works on a boxed int tag).</summary>
+    public sealed class Integer : Number, System.IConvertible
     {
         readonly int value;
         public Integer(int value) { this.value = value; }
+        System.IConvertible V => value;
+        System.TypeCode System.IConvertible.GetTypeCode() => System.TypeCode.Int32;
+        bool System.IConvertible.ToBoolean(System.IFormatProvider p) => V.ToBoolean(p);
+        byte System.IConvertible.ToByte(System.IFormatProvider p) => V.ToByte(p);
+        char System.IConvertible.ToChar(System.IFormatProvider p) => V.ToChar(p);
+        System.DateTime System.IConvertible.ToDateTime(System.IFormatProvider p) => V.ToDateTime(p);
+        decimal System.IConvertible.ToDecimal(System.IFormatProvider p) => V.ToDecimal(p);
+        double System.IConvertible.ToDouble(System.IFormatProvider p) => V.ToDouble(p);
+        short System.IConvertible.ToInt16(System.IFormatProvider p) => V.ToInt16(p);
+        int System.IConvertible.ToInt32(System.IFormatProvider p) => value;
+        long System.IConvertible.ToInt64(System.IFormatProvider p) => value;
+        sbyte System.IConvertible.ToSByte(System.IFormatProvider p) => V.ToSByte(p);
+        float System.IConvertible.ToSingle(System.IFormatProvider p) => value;
+        string System.IConvertible.ToString(System.IFormatProvider p) => value.ToString(p);
+        object System.IConvertible.ToType(System.Type t, System.IFormatProvider p) => V.ToType(t, p);
+        ushort System.IConvertible.ToUInt16(System.IFormatProvider p) => V.ToUInt16(p);
+        uint System.IConvertible.ToUInt32(System.IFormatProvider p) => V.ToUInt32(p);
+        ulong System.IConvertible.ToUInt64(System.IFormatProvider p) => V.ToUInt64(p);
         public static Integer ValueOf(int value) => new Integer(value);
         public static Integer ValueOf(string value) => new Integer(int.Parse(value));
         public static int ParseInt(string value) => int.Parse(value);

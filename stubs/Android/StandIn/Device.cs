@@ -116,6 +116,11 @@ namespace AndroidStandIn
             lock (Host.Gate) listDialog = Host.Dialogs.OfType<AlertDialog>().LastOrDefault(x => x.Items != null && x.Items.Contains(idName));
             if (listDialog != null) { PickDialogItem(listDialog, Array.IndexOf(listDialog.Items, idName)); return; }
             if (MenuItem(idName) != null) { SelectMenu(idName); return; }
+            // A label with no id (a cell the app fills in code) is tapped by its text: "CC", or "T#1" for the second "T".
+            int hash = idName.LastIndexOf('#'), nth = 0;
+            string label = hash > 0 && int.TryParse(idName.Substring(hash + 1), out nth) ? idName.Substring(0, hash) : idName;
+            var labelled = Roots().SelectMany(ScreenPrinter.Visible).Where(x => x is TextView t && t.HasClickHandler && t.Text == label).ToList();
+            if (nth < labelled.Count) { TapView(labelled[nth]); return; }
             throw new InvalidOperationException("nothing to tap named '" + idName + "' on the screen");
         });
 
@@ -145,8 +150,8 @@ namespace AndroidStandIn
             throw new InvalidOperationException("'" + idName + "' is not a text field");
         });
 
-        /// <summary>Picks item #index of a list, spinner, recycler view, auto-complete drop-down, tab layout, pager, radio group
-        /// or map (marker), or of the open dialog's item list (idName "dialog").</summary>
+        /// <summary>Picks item #index of a list, spinner, recycler view, auto-complete drop-down, tab layout, pager, radio group,
+        /// rating bar (stars) or map (marker), or of the open dialog's item list (idName "dialog").</summary>
         public void Pick(string idName, int index) => Act(() =>
         {
             if (idName == "dialog")
@@ -186,6 +191,10 @@ namespace AndroidStandIn
                 case Android.Support.V4.View.ViewPager pager:
                     pager.SetCurrentItem(index, true);
                     Host.RunLayoutPasses();
+                    break;
+                case RatingBar bar when !bar.IsIndicator:
+                    // the user touches star #index (0 clears)
+                    bar.SetRating(index, true);
                     break;
                 case RadioGroup group:
                     var buttons = group.Children.OfType<RadioButton>().ToList();
@@ -228,6 +237,21 @@ namespace AndroidStandIn
             Host.SendBroadcast(Host.AppContext, intent, false);
             Host.StartService(Host.AppContext, intent);
         });
+
+        /// <summary>A push message arrives as Firebase hands it to the phone: its data pairs go to the app's messaging service.</summary>
+        public void Push(IDictionary<string, string> data)
+        {
+            var intent = new Intent(Firebase.Messaging.FirebaseMessagingService.MessagingEvent);
+            foreach (var p in data) intent.PutExtra(p.Key, p.Value);
+            Deliver(intent);
+        }
+
+        /// <summary>Firebase issues the app a new registration token: the app's instance-id service is told.</summary>
+        public void NewToken(string token)
+        {
+            Firebase.Iid.FirebaseInstanceId.Instance.Token = token;
+            Deliver(new Intent(Firebase.Iid.FirebaseInstanceIdService.InstanceIdEvent));
+        }
 
         /// <summary>Taps notification #index (as posted): its content intent is sent.</summary>
         public void OpenNotification(int index) => Act(() =>
@@ -362,7 +386,7 @@ namespace AndroidStandIn
             if (item.ActionView != null && (item.Show & ShowAsAction.CollapseActionView) != 0) item.ExpandActionView();
         }
 
-        static void DispatchMenu(Activity a, IMenuItem item)
+        internal static void DispatchMenu(Activity a, IMenuItem item)
         {
             if (a.OnOptionsItemSelected(item)) return;
             foreach (var f in a.MenuFragments().Where(f => f.Core.HasOptionsMenu && f.Core.MenuVisible).ToList())

@@ -415,7 +415,12 @@ namespace AndroidStandIn
             lock (Gate) { WebLoads.Add(line); Events.Add((Mark, "web " + line)); }
         }
 
-        internal static void RecordScript(Android.Webkit.WebView view, string script) => RecordWeb(view, "js " + Clip(script));
+        /// <summary>WebLoads keeps the whole script (what the page receives); the screen print shows it clipped.</summary>
+        internal static void RecordScript(Android.Webkit.WebView view, string script)
+        {
+            string line = (view.Id != View.NoId ? "[" + (AppResources.NameOf(view.Id) ?? view.Id.ToString()) + "] " : "") + "js ";
+            lock (Gate) { WebLoads.Add(line + script); Events.Add((Mark, "web " + line + Clip(script))); }
+        }
 
         internal static string Clip(string s)
         {

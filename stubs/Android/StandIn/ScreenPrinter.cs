@@ -184,6 +184,7 @@ namespace AndroidStandIn
                     state.Add("page " + vp.CurrentItem + "/" + vp.PageCount);
                     break;
             }
+            if (v.backgroundResource != 0) state.Add("background @" + (AppResources.NameOf(v.backgroundResource) ?? v.backgroundResource.ToString()));
             if (!v.Enabled) state.Add("disabled");
             if (v.IsFocused) state.Add("focused");
             bool interesting = id != null || !string.IsNullOrEmpty(text) || state.Any(s => s.StartsWith("image ") || s.StartsWith("checked") || s.StartsWith("unchecked") || s.StartsWith("url ") || s.StartsWith("hint "))

@@ -138,7 +138,7 @@ namespace RailApp.Droid.Fragments.Cabs
                         case 0:
                             // The fragment switch is posted to the activity's UI thread, and the
                             // final true argument is passed through to MainActivity.bringFragment.
-                            bundle.PutString("cabsType", "Uber");
+                            bundle.PutString("cabsType", "Ola");
                             ((MainActivity)MainActivity.Current).RunOnUiThread(() => 
                             {
 
@@ -149,7 +149,7 @@ namespace RailApp.Droid.Fragments.Cabs
                             break;
 
                         case 1:
-                            bundle.PutString("cabsType", "Ola");
+                            bundle.PutString("cabsType", "Uber");
 
                             ((MainActivity)MainActivity.Current).RunOnUiThread(() =>
                             {

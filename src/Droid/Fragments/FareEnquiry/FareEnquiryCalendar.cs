@@ -498,7 +498,8 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                                     // If the last list entry has RightPart "0", only the tapped
                                     // row is refreshed. Any other value also opens the detailed
                                     // screen, passing fareRoot.Data as JSON under "fare_data", the
-                                    // key FareEnquiryHistoryDetailed reads.
+                                    // key FareEnquiryHistoryDetailed reads, and the train under
+                                    // "fareHistoryResult" for its seat availability button.
                                     if (fareRoot.Data.List[fareRoot.Data.List.Count - 1].RightPart == "0")
                                     {
                                         modifyFareList(dispData);
@@ -508,6 +509,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                                     {
                                         Bundle bndl = new Bundle();
                                         bndl.PutString("fare_data", JsonConvert.SerializeObject(fareRoot.Data));
+                                        bndl.PutString("fareHistoryResult", JsonConvert.SerializeObject(new FareEnquiryHistroy { train = result.TrainNumber + " " + result.TrainName, from_code = result.SourceStationCode, to_code = result.DestinationStationCode, runsday = result.RunsOn, coach = result.TrainAvailableClasses }));
                                         ((Android.App.Activity)MainActivity.Current).RunOnUiThread(() =>
                                         {
                                             MainActivity.bringFragment(MainActivity.Current, FareEnquiryHistoryDetailed.newInstance(bndl), true);

@@ -74,6 +74,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
             if (extras != null)
             {
                 bundleDataSub = JsonConvert.DeserializeObject<FareData>(extras.GetString("fare_data"));
+                bundleData = JsonConvert.DeserializeObject<Helpers.FareEnquiryHistroy>(extras.GetString("fareHistoryResult", "null"));
                 // A null FareData leaves the list empty, but the toolbar is still set.
                 if (bundleDataSub != null)
                 {

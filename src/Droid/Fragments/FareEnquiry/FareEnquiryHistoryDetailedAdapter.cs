@@ -154,6 +154,12 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                 TextView distance = itemView.FindViewById<TextView>(Resource.Id.fareEnquiryDetailedDistanceTextView);
                 TextView quota = itemView.FindViewById<TextView>(Resource.Id.fareEnquiryDetailedQuotaTextView);
                 TextView amt = itemView.FindViewById<TextView>(Resource.Id.fareEnquiryDetailedAmtTextView);
+                LinearLayout trainRoute = itemView.FindViewById<LinearLayout>(Resource.Id.btn_Route);
+                LinearLayout getAvailability = itemView.FindViewById<LinearLayout>(Resource.Id.SeatAvailabilityBtn);
+                LinearLayout bookTicket = itemView.FindViewById<LinearLayout>(Resource.Id.bookNow);
+                trainRoute.Click += (sender, e) => iOnClickListener.OnButtonClicked(trainRoute, 0);
+                getAvailability.Click += (sender, e) => iOnClickListener.OnButtonClicked(getAvailability, 0);
+                bookTicket.Click += (sender, e) => iOnClickListener.OnButtonClicked(bookTicket, 0);
 
                 MyView vh = new MyView(itemView)
                 {
@@ -161,7 +167,10 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                     to = to,
                     distance = distance,
                     quota = quota,
-                    amt = amt
+                    amt = amt,
+                    trainRoute = trainRoute,
+                    getAvailability = getAvailability,
+                    bookTicket = bookTicket
                 };
 
                 return vh;

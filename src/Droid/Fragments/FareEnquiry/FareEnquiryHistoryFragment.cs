@@ -531,10 +531,12 @@ namespace RailApp.Droid.Fragments.FareEnquiry
 
                     Bundle bndl = new Bundle();
                     // The whole record, not only its data string, is serialized and passed under
-                    // "fareHistoryResult" to the detail fragment.
+                    // "fareHistoryResult" to the detail fragment, and its data string (the FareData
+                    // JSON) under "fare_data", the key the detail reads the fare from.
                     string jsonString = JsonConvert.SerializeObject(responseFareHistory);
 
                     bndl.PutString("fareHistoryResult", jsonString);
+                    bndl.PutString("fare_data", responseFareHistory.data);
 
              
 

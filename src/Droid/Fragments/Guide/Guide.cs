@@ -98,10 +98,10 @@ namespace RailApp.Droid.Fragments.Guide
                     forgotPassword.SetOnClickListener(this);
                     cancelTickets = (TextView)rootView.FindViewById(Resource.Id.cancelTickets);
                     cancelTickets.SetOnClickListener(this);
-                    // The URL lookup starts here only when neither "mealMenuDataPath" nor
+                    // The URL lookup starts here only when neither "mealMenuData" nor
                     // "refundRuleDataPath" is in the application properties. It is not awaited, so
                     // the view returns at once while the request runs.
-                    if (!Helpers.Application.Current.Properties.ContainsKey("mealMenuDataPath") && !Helpers.Application.Current.Properties.ContainsKey("refundRuleDataPath"))
+                    if (!Helpers.Application.Current.Properties.ContainsKey("mealMenuData") && !Helpers.Application.Current.Properties.ContainsKey("refundRuleDataPath"))
                     {
                         GetURLInfo();
                     }

@@ -131,7 +131,7 @@ namespace RailApp.Droid.Fragments.Movies
             try {
                 // The progress bar is shown first. setupMainViewAsync hides it when its load ends.
                 RailApp.Droid.MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Visible;
-                var checkFragment = RailApp.Droid.MainActivity.Current.FindViewById<FrameLayout>(Resource.Id.content_frame);
+                var checkFragment = rootView.FindViewById<FrameLayout>(Resource.Id.content_frame);
                 // Work runs only when content_frame exists and already holds a child view.
                 if (checkFragment != null && checkFragment.ChildCount > 0)
                 {

@@ -91,8 +91,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             TextView DivertedFrom = itemView.FindViewById<TextView>(Resource.Id.txtDivertedsource);
             TextView DivertedTo = itemView.FindViewById<TextView>(Resource.Id.txtDivertedDestination);
             CardView Card_View = itemView.FindViewById<CardView>(Resource.Id.card_view);
-            TextView DivertedToLable = itemView.FindViewById<TextView>(Resource.Id.txtDivertedsourceLable);
-            TextView DivertedFromLable = itemView.FindViewById<TextView>(Resource.Id.txtDivertedDestinationLable);
+            TextView DivertedToLable = itemView.FindViewById<TextView>(Resource.Id.txtDivertedDestinationLable);
+            TextView DivertedFromLable = itemView.FindViewById<TextView>(Resource.Id.txtDivertedsourceLable);
  
             // Views are looked up once per holder, so binding does not search the view tree again.
             ViewHolder viewHolder = new ViewHolder(itemView) { TrainNumberWithName = TrainNumberWithName, Source = Source, Destination = Destination, StartTime = StartTime, DivertedFrom= DivertedFrom , DivertedTo= DivertedTo , Card_View= Card_View,DivertedFromLable= DivertedFromLable, DivertedToLable= DivertedToLable
