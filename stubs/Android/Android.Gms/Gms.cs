@@ -545,7 +545,7 @@ namespace Android.Gms.Maps
         public Polyline AddPolyline(PolylineOptions options) { var p = new Polyline(options) { Map = this }; Polylines.Add(p); return p; }
         internal void RemoveMarker(Marker m) => Markers.Remove(m);
         internal void RemovePolyline(Polyline p) => Polylines.Remove(p);
-        public void Clear() { Markers.Clear(); Polylines.Clear(); }
+        public void Clear() { Markers.Clear(); Polylines.Clear(); InfoWindow = null; }
         public void MoveCamera(CameraUpdate update) => Move(update);
         public void AnimateCamera(CameraUpdate update) => Move(update);
         public void AnimateCamera(CameraUpdate update, int durationMs, Java.Lang.Object callback) => Move(update);

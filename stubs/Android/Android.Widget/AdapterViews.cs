@@ -316,6 +316,8 @@ namespace Android.Widget
                 adapter = value;
                 observer ??= new Observer(this);
                 adapter?.RegisterDataSetObserver(observer);
+                // as on Android, a drop-down on screen shows the new adapter's rows
+                if (IsPopupShowing) Host.RequestLayout(this);
             }
         }
 

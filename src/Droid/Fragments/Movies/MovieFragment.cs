@@ -481,7 +481,7 @@ namespace RailApp.Droid.Fragments.Movies
             base.OnCreate(savedInstanceState);
 
         }
-        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        public override async void OnViewCreated(View view, Bundle savedInstanceState)
         {
             try { 
             // The title is set here so that the toolbar block below can copy it into the support
@@ -519,10 +519,12 @@ namespace RailApp.Droid.Fragments.Movies
             if (checkFragment != null && checkFragment.ChildCount > 0)
             {
                 this.viewx = view;
-                // The string "null" is the default for both keys, so the detail loads only when
-                // both arguments are present.
+                // The string "null" is the default for both keys. A picked search suggestion
+                // carries no details, so they are fetched here with mode 245.
                 string Movie_obj = Arguments.GetString("movie_obj", "null");
                 string MovieDetailsRes = Arguments.GetString("movie_dtls", "null");
+                if (!Movie_obj.Equals("null") && MovieDetailsRes.Equals("null"))
+                    MovieDetailsRes = JsonConvert.SerializeObject(await processCall(245, JsonConvert.DeserializeObject<RailApp.Services.results>(Movie_obj).id.ToString()));
                 if (!Movie_obj.Equals("null") && !MovieDetailsRes.Equals("null"))
                 {
                     RailApp.Services.results ItemList = JsonConvert.DeserializeObject<RailApp.Services.results>(Movie_obj);
