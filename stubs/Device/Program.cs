@@ -45,6 +45,7 @@ while ((line = Console.ReadLine()) != null)
             // push title=Platform change|message=12301 now leaves from platform 5|notifURL=http://...
             case "push": device.Push(line.Substring(4).Split('|', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)).ToDictionary(p => p[0].Trim(), p => p.Length > 1 ? p[1].Trim() : "")); break;
             case "navigate": device.Navigate(parts[1], parts[2]); break;
+            case "alarms": device.RunAlarms(); break;
             case "wait": device.Wait(); break;
             case "quit": servers?.Stop(); return;
             default: Console.WriteLine("unknown command: " + cmd); break;
