@@ -1,6 +1,7 @@
 // Stand-in for the Android device: starts the app at its launcher activity (with the server stand-ins when asked),
 // reads a user's touches as text commands on standard input, one a line, and prints the screen.
-// Commands: screen | tap ID | type ID TEXT | pick ID INDEX | menu ID | back | location LAT LON | open URI | push K=V|K=V... | wait | quit
+// Commands: screen | tap ID | type ID TEXT | pick ID INDEX | menu ID | back | location LAT LON | open URI |
+// navigate WEBVIEW URL | alarms (the time of every pending alarm comes) | push K=V|K=V... | wait | quit
 using AndroidStandIn;
 
 string dataDir = Path.GetFullPath(".appdata/device");

@@ -125,7 +125,8 @@ namespace Servers
 				var inn = m.Innings.Count >= n ? m.Innings[n - 1] : null;
 				card["Team" + n] = inn?.Team ?? "";
 				card["Score" + n] = Score(inn);
-				card["Batsman" + n] = new JArray((inn?.Batsmen ?? new List<JArray>()).Select(b => new JObject
+				// An innings not played yet is null (the app shows the Next button only when Batsman3 is set).
+				card["Batsman" + n] = inn == null ? JValue.CreateNull() : new JArray(inn.Batsmen.Select(b => new JObject
 				{
 					["Name"] = (string)b[0], ["V1"] = (string)b[1], ["V2"] = b[2].ToString(), ["V3"] = b[3].ToString(), ["V4"] = b[4].ToString(), ["V5"] = b[5].ToString(),
 					["V6"] = (int)b[3] > 0 ? ((int)b[2] * 100.0 / (int)b[3]).ToString("0.00", CultureInfo.InvariantCulture) : "0.00", ["V7"] = "",

@@ -57,7 +57,7 @@ public class FindTrainSeatTests
         Assert.Contains("\"12001  Bhopal Shatabdi\"", s);
         Assert.Contains("\"06:00  New Delhi\"", s);
         Assert.Contains("\"14:40  Bhopal Jn\"", s);
-        Assert.Contains("[weekFri] TextView (background @textview_background_stroke)", s);
+        Assert.Contains("[weekFri] TextView \"F\" (background @textview_background_stroke)", s);
         Assert.Contains("\"21:05  New Delhi\"", s);
         foreach (var (no, cls) in new[] { ("12001", "CC"), ("12001", "EC"), ("12621", "SL") })
             Assert.Contains("[fareText] TextView \"₹" + rail.FareTotal(app.Servers.Data.Train(no), "NDLS", "BPL", cls) + "\"", s);

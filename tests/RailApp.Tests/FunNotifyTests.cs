@@ -106,6 +106,14 @@ public class FunNotifyTests
         Assert.Contains("[team_name] TextView \"South Africa 101/2 (33 ov)\"", D.Screen());
         Do(() => D.Pick("tabs", 1));
         Assert.Contains("[team_name] TextView \"England 83/0 (9 ov)\"", D.Screen());
+
+        // A one-innings match: one tab and no Next.
+        for (int i = 0; i < 4 && D.Find("refresh_sports") == null; i++) Do(() => D.Back());
+        Do(() => D.Pick("recyclerview", 0));
+        Do(() => D.Tap("hint"));
+        screen = D.Screen();
+        Assert.Contains("tabs [*India*]\n", screen);
+        Assert.DoesNotContain("[ngBtn]", screen);
     });
 
     [Fact]

@@ -103,7 +103,7 @@ namespace RailApp.Droid.Fragments.Movies
         {
             // rootView is kept across OnCreateView calls, so a recreated view reuses the inflated
             // layout and the loaded list. Setting the title, hiding the progress bar and the first
-            // load happen only on the first call.
+            // load happen only on the first call; an off-screen page loads once it is shown.
             if (rootView == null)
             {
                 rootView = inflater.Inflate(Resource.Layout.MovieIndex, container, false);
@@ -112,7 +112,7 @@ namespace RailApp.Droid.Fragments.Movies
 
                 refresh_movies = (FloatingActionButton)rootView.FindViewById(Resource.Id.refresh_movies);
                 
-                bindMovies();
+                if (UserVisibleHint) bindMovies();
             }
 
             // The floating button reloads the list and wires the search box again through
