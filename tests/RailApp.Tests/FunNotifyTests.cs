@@ -51,7 +51,10 @@ public class FunNotifyTests
         Assert.Contains("\"Night Mail to Howrah (Hindi)\"", screen);
         Assert.DoesNotContain("Monsoon Metro", screen);
 
-        // Suggestions come from the reply to the text typed so far and narrow as the user types on.
+        // Suggestions come from the reply to the text typed so far and narrow as the user types on,
+        // also after the user has left the tab and come back.
+        Do(() => D.Pick("tabLayout", 0));
+        Do(() => D.Pick("tabLayout", 5));
         Do(() => D.Type("autocomplete_movies", "Nig"));
         Do(() => D.Type("autocomplete_movies", "Night"));
         screen = D.Screen();
@@ -61,7 +64,8 @@ public class FunNotifyTests
         screen = D.Screen();
         Assert.Contains("[duration] TextView \"1 hrs 58 min\"", screen);
         Assert.Contains("[crew_name] TextView \"Sana Qureshi\"", screen);
-        for (int i = 0; i < 3 && D.Find("autocomplete_movies") == null; i++) Do(() => D.Back());
+        // One pick opens one detail page: a single Back returns to the list.
+        Do(() => D.Back());
         Do(() => D.Type("autocomplete_movies", "Zzzz"));
         Assert.DoesNotContain("[station_code]", D.Screen());
         Assert.Equal(0, ((Android.Widget.AutoCompleteTextView)D.Find("autocomplete_movies")).Adapter.Count);

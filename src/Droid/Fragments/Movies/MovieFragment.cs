@@ -62,6 +62,7 @@ namespace RailApp.Droid.Fragments.Movies
         /// </summary>
         VideoObject response;
         FloatingActionButton refresh_movies;
+        bool searchWired;
 
         public override void OnAttach(Android.Content.Context context)
         {
@@ -115,8 +116,7 @@ namespace RailApp.Droid.Fragments.Movies
                 if (UserVisibleHint) bindMovies();
             }
 
-            // The floating button reloads the list and wires the search box again through
-            // bindMovies.
+            // The floating button reloads the list through bindMovies.
             refresh_movies.Click += (object o, EventArgs e) =>
             {
                 bindMovies();
@@ -139,6 +139,9 @@ namespace RailApp.Droid.Fragments.Movies
                     // background while the search handlers are attached right after it.
                     setupMainViewAsync();
                     var autockomplete = rootView.FindViewById<AutoCompleteTextView>(Resource.Id.autocomplete_movies);
+                    // The search box is wired once; a reload must not add its handlers again.
+                    if (searchWired) return;
+                    searchWired = true;
                     autockomplete.TextChanged += autoText;
                     autockomplete.ItemClick += (object s, AdapterView.ItemClickEventArgs ar ) =>
                     {
