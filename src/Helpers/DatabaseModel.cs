@@ -141,12 +141,15 @@ namespace RailApp.Helpers
 		/// </summary>
 		public string Zone { get; set; }
 		/// <summary>
-		/// Station not offered as a journey's start.
+		/// Station not offered as a journey's start. Not a column of the table the first sync
+		/// creates.
 		/// </summary>
+		[Ignore]
 		public bool DisabledFrom { get; set; }
 		/// <summary>
-		/// Station not offered as a journey's end.
+		/// Station not offered as a journey's end. Not a column either.
 		/// </summary>
+		[Ignore]
 		public bool DisabledTo { get; set; }
 	}
 

@@ -94,8 +94,19 @@ namespace RailApp.Helpers
         {
             if (!System.IO.File.Exists(dbPath) | IsOverride)
             {
-                // The app ships the reference data as the bundled lists, not as a database file.
-                Database.CreateAppData(dbPath);
+                using (BinaryReader br = new BinaryReader(Android.App.Application.Context.Assets.Open(fileName)))
+                {
+                    using (BinaryWriter bw = new BinaryWriter(new FileStream(dbPath, FileMode.Create)))
+                    {
+                        byte[] buffer = new byte[4096];
+                        int length;
+
+                        while ((length = br.Read(buffer, 0, buffer.Length)) > 0)
+                        {
+                            bw.Write(buffer, 0, length);
+                        }
+                    }
+                }
                 using (var fOpenStream = new StreamReader(Android.App.Application.Context.Assets.Open("dbUpdate.txt")))
                 {
                     var records = fOpenStream.ReadToEnd().Trim();
