@@ -114,7 +114,7 @@ public class FindTrainSeatTests
         D.Tap("seataval_layout_table_sl#1"); D.Wait();
         Assert.Equal(Expected("SL", "TQ", Row(1, "sl").date), Row(1, "sl").status);
         D.Tap("seataval_layout_table_sl#5"); D.Wait();
-        Assert.Contains("toast: Date is outside of Tatkal!", D.Screen());
+        Assert.Contains("toast: date outside tatkal arp", D.Screen());
 
         int requests = app.Servers.Log.Count(l => l.Contains("accavl"));
         D.Back(); D.Wait();

@@ -104,7 +104,7 @@ namespace RailApp.Droid.Fragments.Movies
         {
             // rootView is kept across OnCreateView calls, so a recreated view reuses the inflated
             // layout and the loaded list. Setting the title, hiding the progress bar and the first
-            // load happen only on the first call; an off-screen page loads once it is shown.
+            // load happen only on the first call.
             if (rootView == null)
             {
                 rootView = inflater.Inflate(Resource.Layout.MovieIndex, container, false);
@@ -113,7 +113,7 @@ namespace RailApp.Droid.Fragments.Movies
 
                 refresh_movies = (FloatingActionButton)rootView.FindViewById(Resource.Id.refresh_movies);
                 
-                if (UserVisibleHint) bindMovies();
+                bindMovies();
             }
 
             // The floating button reloads the list through bindMovies.
@@ -131,7 +131,7 @@ namespace RailApp.Droid.Fragments.Movies
             try {
                 // The progress bar is shown first. setupMainViewAsync hides it when its load ends.
                 RailApp.Droid.MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Visible;
-                var checkFragment = rootView.FindViewById<FrameLayout>(Resource.Id.content_frame);
+                var checkFragment = RailApp.Droid.MainActivity.Current.FindViewById<FrameLayout>(Resource.Id.content_frame);
                 // Work runs only when content_frame exists and already holds a child view.
                 if (checkFragment != null && checkFragment.ChildCount > 0)
                 {
@@ -143,7 +143,7 @@ namespace RailApp.Droid.Fragments.Movies
                     if (searchWired) return;
                     searchWired = true;
                     autockomplete.TextChanged += autoText;
-                    autockomplete.ItemClick += (object s, AdapterView.ItemClickEventArgs ar ) =>
+                    autockomplete.ItemClick += async (object s, AdapterView.ItemClickEventArgs ar ) =>
                     {
                         var texxt = s as EditText;
                         // The picked text is trimmed and compared exactly with each title in the
@@ -161,6 +161,9 @@ namespace RailApp.Droid.Fragments.Movies
                                 // The whole result is serialized so that MovieDetail can
                                 // deserialize the same results type from "movie_obj".
                                 bndl.PutString("movie_obj", JsonConvert.SerializeObject(chkselection));
+                                // A suggestion carries no details, so they are fetched here with
+                                // mode 245, as MovieAdapter does for a tapped card.
+                                bndl.PutString("movie_dtls", JsonConvert.SerializeObject(await NativeHelper.processCall(245, chkselection.id.ToString())));
                                 RailApp.Droid.MainActivity.Current.RunOnUiThread(() =>
                                 {
                                     MainActivity.bringFragment(MainActivity.Current, MovieDetail.newInstance(bndl), true);
@@ -484,7 +487,7 @@ namespace RailApp.Droid.Fragments.Movies
             base.OnCreate(savedInstanceState);
 
         }
-        public override async void OnViewCreated(View view, Bundle savedInstanceState)
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             try { 
             // The title is set here so that the toolbar block below can copy it into the support
@@ -522,12 +525,10 @@ namespace RailApp.Droid.Fragments.Movies
             if (checkFragment != null && checkFragment.ChildCount > 0)
             {
                 this.viewx = view;
-                // The string "null" is the default for both keys. A picked search suggestion
-                // carries no details, so they are fetched here with mode 245.
+                // The string "null" is the default for both keys, so the detail loads only when
+                // both arguments are present.
                 string Movie_obj = Arguments.GetString("movie_obj", "null");
                 string MovieDetailsRes = Arguments.GetString("movie_dtls", "null");
-                if (!Movie_obj.Equals("null") && MovieDetailsRes.Equals("null"))
-                    MovieDetailsRes = JsonConvert.SerializeObject(await processCall(245, JsonConvert.DeserializeObject<RailApp.Services.results>(Movie_obj).id.ToString()));
                 if (!Movie_obj.Equals("null") && !MovieDetailsRes.Equals("null"))
                 {
                     RailApp.Services.results ItemList = JsonConvert.DeserializeObject<RailApp.Services.results>(Movie_obj);

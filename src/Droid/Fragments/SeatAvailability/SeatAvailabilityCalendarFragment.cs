@@ -481,11 +481,11 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                                 {
                                     NativeHelper.ShowToast(JsonConvert.DeserializeObject<MetroRootObject>(response).Message);
                                 }
-                                else if (response.IndexOf("Date outside Tatkal ARP", StringComparison.OrdinalIgnoreCase) >= 0)
+                                else if (response.Contains("Date outside Tatkal ARP"))
                                 {
                                     NativeHelper.ShowToast("Date is outside of Tatkal!");
                                 }
-                                else if (response.IndexOf("Please enter a valid train number", StringComparison.OrdinalIgnoreCase) >= 0)
+                                else if (response.Contains("Please enter a valid train number"))
                                 {
                                     MetroRootObject result = JsonConvert.DeserializeObject<MetroRootObject>(response);
                                     NativeHelper.ShowToast("Train is Partially Cancelled!");
