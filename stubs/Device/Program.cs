@@ -1,7 +1,9 @@
 // Stand-in for the Android device: starts the app at its launcher activity (with the server stand-ins when asked),
 // reads a user's touches as text commands on standard input, one a line, and prints the screen.
 // Commands: screen | tap ID | type ID TEXT | pick ID INDEX | menu ID | back | location LAT LON | open URI |
-// navigate WEBVIEW URL | alarms (the time of every pending alarm comes) | push K=V|K=V... | wait | quit
+// navigate WEBVIEW URL | alarms (the time of every pending alarm comes) | push K=V|K=V... |
+// notification N (taps notification N, counted from 0 in the order posted) | token TEXT (Firebase issues a new token) |
+// wait | quit
 using AndroidStandIn;
 
 string dataDir = Path.GetFullPath(".appdata/device");
@@ -47,6 +49,8 @@ while ((line = Console.ReadLine()) != null)
             case "push": device.Push(line.Substring(4).Split('|', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)).ToDictionary(p => p[0].Trim(), p => p.Length > 1 ? p[1].Trim() : "")); break;
             case "navigate": device.Navigate(parts[1], parts[2]); break;
             case "alarms": device.RunAlarms(); break;
+            case "notification": device.OpenNotification(int.Parse(parts[1])); break;
+            case "token": device.NewToken(parts[1]); break;
             case "wait": device.Wait(); break;
             case "quit": servers?.Stop(); return;
             default: Console.WriteLine("unknown command: " + cmd); break;

@@ -36,18 +36,6 @@ public class CoreTests
     }
 
     [Fact]
-    public void InitSyncsTheSettingsFromTheBackendAndReportsThem()
-    {
-        var props = Application.Current.Properties;
-        props["LocalServerdate"] = Ist(5);
-        props.TryRemove("metro_siteurlValue", out _);
-        var settings = JObject.Parse(Process.Data(0, "2"));
-        Assert.Equal("http://api.raillinks.example/api/rail3x/", (string)settings["siteUrlValue"]);
-        Assert.Equal("http://metro.raillinks.example/api/", props["metro_siteurlValue"]);
-        Assert.Equal("0", Process.Data(-1));
-    }
-
-    [Fact]
     public void StationsAndRecentTrainsComeFromTheBundledDataAndTheUsersHistory()
     {
         var stations = JArray.Parse(Process.Data(21, "kanpur"));

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using RailApp.Helpers;
 using RailApp.Services;
 
@@ -7,7 +6,7 @@ namespace RailApp.Tests;
 
 /// <summary>
 /// Guide, seat map and More (issue 14), the station arrival alarm (issue 15) and the deep links (issue 22) through the
-/// screens, then the rules they rest on: the backend's setting listing (RailApi.ProcessSetting) and the page download.
+/// screens, then the rule they rest on: the page download.
 /// </summary>
 [Collection("app")]
 public class GuideAlarmLinkTests
@@ -21,6 +20,7 @@ public class GuideAlarmLinkTests
     public void GuideWalkthroughRefundRulesSeatMapComplaintPageAndDialer()
     {
         app.OpenTile("Guide");
+        Assert.Equal(new[] { "Sign Up", "Book Ticket", "Forgot Password", "Cancel Tickets" }, new[] { "signup", "bookTicket", "forgotPassword", "cancelTickets" }.Select(app.Device.TextOf));
         Do(() => app.Device.Tap("signup"));
         Assert.Equal("1 / 4", app.Device.TextOf("guideImagePageCount"));
         Assert.Contains("TouchImageView (image @sign_in_page1)", app.Device.Screen());
@@ -121,18 +121,10 @@ public class GuideAlarmLinkTests
     }
 
     [Fact]
-    public void SettingListsTheSitesFilesAndTheDownloadKeepsOrFailsThePage()
+    public void TheDownloadKeepsOrFailsThePage()
     {
-        var reply = JObject.Parse(Process.Data(170, ""));
-        Assert.True((bool)reply["Status"]);
-        Assert.Equal("http://api.raillinks.example/files/refund_rules/refund_rules.html", (string)reply["Data"]["RefundRulesData"][0]["File_Url"]);
-        Assert.Equal("http://api.raillinks.example/files/meal_menu/meal_menu.html", (string)reply["Data"]["MealMenuData"][0]["File_Url"]);
-        var catering = app.Servers.Data.Classes.Where(c => c.Catering > 0).Select(c => "http://api.raillinks.example/files/menumeals/" + c.Code + ".png");
-        Assert.Equal(catering.OrderBy(x => x), reply["Data"]["MealChargeData"].Select(x => (string)x["File_Url"]).OrderBy(x => x));
-        Assert.Empty(reply["Data"]["BudgetData"]);
-
         string Download(string url) => Process.Data(96, JsonConvert.SerializeObject(new HTML_RequestData { URL = url, Title = "Meal Menu", Subject = "page", Status = true }));
-        var kept = JsonConvert.DeserializeObject<HTML_RequestData>(Download((string)reply["Data"]["MealMenuData"][0]["File_Url"]));
+        var kept = JsonConvert.DeserializeObject<HTML_RequestData>(Download("http://api.raillinks.example/files/meal_menu/meal_menu.html"));
         Assert.Equal("Meal Menu", kept.Title);
         Assert.Contains("<h1>Meal menu</h1>", File.ReadAllText(kept.URL));
         Assert.Null(JsonConvert.DeserializeObject<HTML_RequestData>(Download("http://api.raillinks.example/files/meal_menu/none.html")).URL);

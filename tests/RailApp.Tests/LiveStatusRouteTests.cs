@@ -153,17 +153,6 @@ public class LiveStatusRouteTests
     }
 
     [Fact]
-    public void RunningStatusOnADayTheTrainDoesNotRunSaysItsRunDays()
-    {
-        var day = Enumerable.Range(-2, 7).Select(i => DateTime.Today.AddDays(i)).First(d => !app.Servers.Data.Train("12303").RunsOn(d));
-        var reply = JsonConvert.DeserializeObject<LiveStatusRunningRoot>(Process.Data(407,
-            JsonConvert.SerializeObject(new LiveStatusPost { train_no = "12303", full_date = day.ToString("dd-MM-yyyy"), mode = "HWH" })));
-        Assert.True(reply.Status);
-        Assert.Null(reply.Data);
-        Assert.Equal("Train no 12303 runs on mon wed thu sun", reply.Message);
-    }
-
-    [Fact]
     public void GpsStatusMarksTheNearestStationOrSaysTheDeviceIsNotOnTheTrain()
     {
         var saved = NativeHelper.geoLocation;

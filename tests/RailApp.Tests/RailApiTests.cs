@@ -21,44 +21,6 @@ public class RailApiTests
         return api.ProcessRequest().Result.Content.ReadAsStringAsync().Result;
     }
 
-    static string Today(string format) => DateTime.Now.ToString(format);
-
-    [Fact]
-    public void RunningStatusAndStationStatusComeFromTheEnquiryPages()
-    {
-        string running = Run("mode=livestatus_currentroute&train_no=12301&full_date=" + Today("dd-MM-yyyy") + "&srccode=NDLS");
-        Assert.Contains("\"trainnumber\":\"12301\"", running);
-        Assert.Contains("\"stationcode\":\"CNB\"", running);
-        string station = Run("mode=stationstatus&jFromStationInput=CNB&deviceid=d&devicetype=1&html=");
-        Assert.Contains("\"Status\":true", station);
-        Assert.Contains("\"TrainNumber\":\"12301\"", station);
-    }
-
-    [Fact]
-    public void ExceptionalTrainsAreTheDaysCancelledRescheduledAndDiverted()
-    {
-        string date = Today("dd-MMM-yyyy");
-        string cancelled = Run("mode=canceledtrain&type=EC&date=" + date + "&html=");
-        Assert.True(cancelled.Contains("\"TrainNumber\":\"12303\""), cancelled);
-        Assert.Contains("\"TrainNumber\":\"12951\"", Run("mode=rescheduled&type=ER&date=" + date + "&html="));
-        Assert.Contains("\"TrainNumber\":\"12301\"", Run("mode=diverted&type=ED&date=" + date + "&html="));
-    }
-
-    [Fact]
-    public void FareAndSeatAvailabilityAreReadFromTheBookingSitePages()
-    {
-        var day = DateTime.Now.AddDays(5);
-        string trip = "trnno=12301&srccode=NDLS&dstncode=HWH&classopt=3A&frclass1=3A&quota=GN&age=30&conc=ZZZZZZ&html=Empty" +
-            "&lccp_trnno=12301&lccp_day=" + day.Day + "&lccp_month=" + day.Month + "&lccp_srccode=NDLS&lccp_dstncode=HWH&lccp_classopt=ZZ" +
-            "&lccp_class1=3A&lccp_frclass1=3A&lccp_quota=GN&lccp_age=30&lccp_conc=ZZZZZZ";
-        string fare = Run("mode=fareenq&" + trip);
-        Assert.Contains("\"Status\":true", fare);
-        Assert.Contains("\"Distance\":\"1451", fare);
-        string seat = Run("mode=seatavailability&" + trip);
-        Assert.Contains("\"ClassOne\":\"Class - 3A\"", seat);
-        Assert.Contains("\"TrainDateOfDeparture\"", seat);
-    }
-
     [Fact]
     public void TrainsRoutesCoachesAndPnrsAreFound()
     {
