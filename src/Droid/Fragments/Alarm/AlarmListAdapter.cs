@@ -53,13 +53,13 @@ namespace RailApp.Droid.Fragments.Alarm
                 // Commas are removed for display, so an alarm time stored as day, date, month,
                 // comma, year shows without the comma after the month; the ticket times get the
                 // same treatment.
-                holderView.AlarmTime.Text = dataList[position].alarm_time.Replace(",", "");
+                holderView.AlarmTime.Text = dataList[position].alarm_time?.Replace(",", "");
                 holderView.From.Text = dataList[position].from_station;
                 holderView.To.Text = dataList[position].to_station;
                 holderView.FromStationCode.Text = "(" + dataList[position].from_station_code + ")";
                 holderView.ToStationCode.Text = "(" + dataList[position].to_station_code + ")";
-                holderView.FromDateTime.Text = dataList[position].sourcetime.Replace(",", "");
-                holderView.ToDateTime.Text = dataList[position].destinationtime.Replace(",", "");
+                holderView.FromDateTime.Text = dataList[position].sourcetime?.Replace(",", "");
+                holderView.ToDateTime.Text = dataList[position].destinationtime?.Replace(",", "");
                 // Tag carries the bound position, which ShowAlert reads to find the item; a new
                 // listener is attached on every bind, each with the same behaviour.
                 holderView.Delete.Tag = position;
@@ -67,8 +67,8 @@ namespace RailApp.Droid.Fragments.Alarm
             }
             catch (System.Exception ex)
             {
-                // Any failure while filling the row, such as a null text reaching Replace, is
-                // logged and the row keeps whatever was set before it.
+                // Any failure while filling the row is logged and the row keeps whatever was set
+                // before it.
                 NativeHelper.LogException("PNRAlarmListAdapter OnBindViewHolder", ex);
             }
 
