@@ -33,8 +33,9 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
         Context context;
         PassengerInfo passinfo;
         /// <summary>
-        /// Set only by OnClick on the senior toggle, to "YES" or "NO". It stays empty if the toggle
-        /// is never tapped, and that value is what gets saved.
+        /// Set by OnClick on the senior toggle, or from the saved age in edit mode, to "YES" or
+        /// "NO". It stays empty for a new passenger if the toggle is never tapped, and that value
+        /// is what gets saved.
         /// </summary>
         String isSeniorCityzen = "";
         /// <summary>
@@ -180,16 +181,8 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
                         passAge.Text = passinfo.Age;
                         passAadhar.Text = passinfo.AdharNo;
 
-                        if (Convert.ToInt32(passinfo.Age) >= GetSeniorCitizedAge())
-                        {
-                            isSenior.Checked = true;
-                        }
-                        else
-                        {
-                            isSenior.Checked = false;
-                        }
-
-                        // Any gender value other than exactly "Male" checks the female button.
+                        // Any gender value other than exactly "Male" checks the female button. The
+                        // button is set first, because GetSeniorCitizedAge reads it.
                         if (passinfo.Gender.Equals("Male"))
                         {
                             rb_group.Check(Resource.Id.radioMale);
@@ -197,6 +190,17 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
                         else
                         {
                             rb_group.Check(Resource.Id.radioFemale);
+                        }
+
+                        if (Convert.ToInt32(passinfo.Age) >= GetSeniorCitizedAge())
+                        {
+                            isSenior.Checked = true;
+                            isSeniorCityzen = "YES";
+                        }
+                        else
+                        {
+                            isSenior.Checked = false;
+                            isSeniorCityzen = "NO";
                         }
 
                         // Looks up the saved preference text in the berth array so the spinner
