@@ -444,6 +444,7 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
                 }
 
                 // IsChecked is stored as 1 or 0; any value other than 1 shows as unticked.
+                myHolder.PassSelected.SetOnCheckedChangeListener(null);
                 if (passList[position].IsChecked == 1)
                 {
                     myHolder.PassSelected.Checked = true;
@@ -583,8 +584,7 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
         /// <param name="isChecked">The new checked state of buttonView.</param>
         public void OnCheckedChanged(CompoundButton buttonView, bool isChecked)
         {
-            // Any toggle, whether by the user or by binding, updates the in-memory passenger and
-            // saves it at once.
+            // Any toggle by the user updates the in-memory passenger and saves it at once.
             int position = Convert.ToInt32(buttonView.Tag);
 
             if (position >= 0 && position < passList.Count)
