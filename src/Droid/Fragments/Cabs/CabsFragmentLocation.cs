@@ -75,7 +75,8 @@ namespace RailApp.Droid.Fragments.Cabs
         {
             // The inflated view is kept in fragmentView, so a recreated view reuses the same
             // widgets and the lookups below run only once.
-            if (fragmentView == null)
+            bool newView = fragmentView == null;
+            if (newView)
             {
                 fragmentView = inflater.Inflate(Resource.Layout.cabsLocationLayout, null);
                 recyclerView = (RecyclerView)fragmentView.FindViewById(Resource.Id.rvCabsListing);
@@ -91,24 +92,27 @@ namespace RailApp.Droid.Fragments.Cabs
             // The dropdown may open after one character, while FindStationNameCodeTextChange only
             // queries once there are two.
             stationName.Threshold = 1;
-            stationName.TextChanged += FindStationNameCodeTextChange;
-            stationName.ItemClick += (s, ar) =>
+            if (newView)
             {
-                // Picking a suggestion closes the soft keyboard tied to the field's window.
-                InputMethodManager imm = (InputMethodManager)MainActivity.Current.GetSystemService(Context.InputMethodService);
-                imm.HideSoftInputFromWindow(stationName.WindowToken, 0);
-            };
-
-            btnSearch.Click += (sender, e) =>
-            {
-                // An empty field shows a prompt and sends no request.
-                if (stationName.Text == "")
+                stationName.TextChanged += FindStationNameCodeTextChange;
+                stationName.ItemClick += (s, ar) =>
                 {
-                    NativeHelper.ShowToast(Resources.GetString(Resource.String.cab_txt_enter_location));
-                    return;
-                }
-                findCabsResultAsync();
-            };
+                    // Picking a suggestion closes the soft keyboard tied to the field's window.
+                    InputMethodManager imm = (InputMethodManager)MainActivity.Current.GetSystemService(Context.InputMethodService);
+                    imm.HideSoftInputFromWindow(stationName.WindowToken, 0);
+                };
+
+                btnSearch.Click += (sender, e) =>
+                {
+                    // An empty field shows a prompt and sends no request.
+                    if (stationName.Text == "")
+                    {
+                        NativeHelper.ShowToast(Resources.GetString(Resource.String.cab_txt_enter_location));
+                        return;
+                    }
+                    findCabsResultAsync();
+                };
+            }
 
             Bundle tmpBundlea = Arguments;
             if (tmpBundlea != null)
@@ -116,10 +120,13 @@ namespace RailApp.Droid.Fragments.Cabs
                 // Read again on each view creation. It stays null when no arguments were given.
                 cabType = tmpBundlea.GetString("cabsType");
             }
-            btnOpenapp.Click += (sender, e) =>
+            if (newView)
             {
-                openApp(cabType);
-            };
+                btnOpenapp.Click += (sender, e) =>
+                {
+                    openApp(cabType);
+                };
+            }
 
             // Sets the header label and icon from the cab type before any search runs.
             setCabIcon(cabType);
@@ -154,17 +161,17 @@ namespace RailApp.Droid.Fragments.Cabs
                 try
                 {
                     // The intent here always targets the store listing through the market scheme,
-                    // not an installed app. The https link is used only if building this intent
+                    // not an installed app. The https link is used only if starting this intent
                     // throws ActivityNotFoundException.
                     intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + aapPkg));
+                    StartActivity(intent);
                 }
                 catch (ActivityNotFoundException)
                 {
                     intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://play.google.com/store/apps/details?id=" + aapPkg));
+                    StartActivity(intent);
                 }
             }
-
-            StartActivity(intent);
         }
 
         //Find cabs result
@@ -186,7 +193,7 @@ namespace RailApp.Droid.Fragments.Cabs
                 cabResponseData = JsonConvert.DeserializeObject<CabResponse>(content);
                 // A false Status shows the response's Message as a toast and leaves the current
                 // list unchanged.
-                if (cabResponseData.Status)
+                if (cabResponseData == null || cabResponseData.Status)
                 {
                     if (cabResponseData != null)
                     {
