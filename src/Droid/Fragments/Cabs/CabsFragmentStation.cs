@@ -75,6 +75,16 @@ namespace RailApp.Droid.Fragments.Cabs
                 cabNameText = (TextView)fragmentView.FindViewById(Resource.Id.uberTypeName);
                 refreshCab = (FloatingActionButton)fragmentView.FindViewById(Resource.Id.fab_charts);
 
+                btnOpenapp.Click += (sender, e) =>
+                {
+                    openApp(cabType);
+                };
+
+                // The floating button and the refreshCab menu item both rerun the same fetch.
+                refreshCab.Click += (o, e) =>
+                {
+                    findCabsResultAsync();
+                };
             }
 
             Bundle tmpBundle = Arguments;
@@ -85,16 +95,6 @@ namespace RailApp.Droid.Fragments.Cabs
                 cabType = tmpBundle.GetString("cabsType");
             }
             setCabIcon(cabType);
-            btnOpenapp.Click += (sender, e) =>
-            {
-                openApp(cabType);
-            };
-
-            // The floating button and the refreshCab menu item both rerun the same fetch.
-            refreshCab.Click += (o, e) =>
-            {
-                findCabsResultAsync();
-            };
             // Every view creation starts a fetch, so returning to this fragment reloads the list.
             findCabsResultAsync();
             return fragmentView;
@@ -237,13 +237,20 @@ namespace RailApp.Droid.Fragments.Cabs
                 }
                 catch (ActivityNotFoundException)
                 {
-                    // This https store link is built only if the code above throws
-                    // ActivityNotFoundException.
+                    // The lookup above does not throw this; the https store link is used when
+                    // StartActivity below throws ActivityNotFoundException.
                     intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://play.google.com/store/apps/details?id=" + aapPkg));
                 }
             }
 
-            StartActivity(intent);
+            try
+            {
+                StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+                StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://play.google.com/store/apps/details?id=" + aapPkg)));
+            }
         }
 
         //Set Icon Image
