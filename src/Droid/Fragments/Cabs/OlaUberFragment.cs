@@ -66,6 +66,12 @@ namespace RailApp.Droid.Fragments.Cabs
                 cabsTypeLayout = (LinearLayout)fragmentView.FindViewById(Resource.Id.cabs_type_layout);
 
                 refresh_ola_uber = (FloatingActionButton)fragmentView.FindViewById(Resource.Id.refresh_ola_uber);
+
+                // Each tap reruns the whole fetch and rebuilds both lists with fresh adapters.
+                refresh_ola_uber.Click += delegate
+                {
+                    findCabsResultAsync();
+                };
             }
 
             Bundle args = Arguments;
@@ -73,13 +79,6 @@ namespace RailApp.Droid.Fragments.Cabs
             {
                 cabType = (args.GetString("cabsType"));
             }
-
-            // Each tap reruns the whole fetch and rebuilds both lists with fresh adapters.
-            refresh_ola_uber.Click += delegate
-            {
-                findCabsResultAsync();
-            };
-
 
             // Starts the first load every time the view is created.
             findCabsResultAsync();
@@ -118,7 +117,7 @@ namespace RailApp.Droid.Fragments.Cabs
                         {
                             address.Visibility = ViewStates.Gone;
                         }
-                        if (cabResponseData.Data.categories != null)
+                        if (cabResponseData.Data.categories != null || cabResponseData.Data.products != null)
                         {
                             if (cabResponseData.Data.categories != null)
                             {
@@ -129,8 +128,8 @@ namespace RailApp.Droid.Fragments.Cabs
                                 olaView.Visibility = ViewStates.Visible;
                             }
 
-                            // This check sits inside the categories branch, so products are shown
-                            // only when categories is also non-null.
+                            // Products are shown whenever they are non-null, independent of
+                            // categories.
                             if (cabResponseData.Data.products != null)
                             {
                                 cabResponseData.Data.products = cabResponseData.Data.products.Where(x => x.eta >= 0).ToList();
@@ -140,7 +139,7 @@ namespace RailApp.Droid.Fragments.Cabs
                         }
                         else
                         {
-                            // With no categories, the whole cab type layout is hidden.
+                            // With neither categories nor products, the whole cab type layout is hidden.
                             cabsTypeLayout.Visibility = ViewStates.Gone;
                         }
                         
@@ -156,9 +155,10 @@ namespace RailApp.Droid.Fragments.Cabs
                     NativeHelper.ShowToast(GetString(Resource.String.nodatatxt));
                 }
 
-                // Hides the shared progress bar that was shown at the start of the fetch.
-                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
             }
+
+            // Hides the shared progress bar that was shown at the start of the fetch.
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
         }
 
         /// <summary>
