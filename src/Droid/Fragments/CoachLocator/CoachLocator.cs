@@ -264,6 +264,8 @@ namespace RailApp.Droid.Fragments.CoachLocator
                                 {
                                     System.Console.WriteLine(e);
                                     NativeHelper.LogException("CoachLoacator SearchButton", e);
+                                    ((ProgressBar)MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen)).Visibility = ViewStates.Gone;
+                                    searchBtn.Enabled = true;
                                 }
                             };
                         }
