@@ -172,8 +172,12 @@ namespace RailApp.Droid.Fragments.FareEnquiry
             // "AgeSelection", and quota entries are all entries with a nonzero Type, each kept in
             // response order.
             string railwaysDataJson = await processCall(20, "");
-            List<RestRailwayInfo> railwaysReferenceData =
-                    JsonConvert.DeserializeObject<List<RestRailwayInfo>>(railwaysDataJson);
+            List<RestRailwayInfo> railwaysReferenceData = CheckResponseType.IsJson(railwaysDataJson)
+                    ? JsonConvert.DeserializeObject<List<RestRailwayInfo>>(railwaysDataJson) : null;
+            if (railwaysReferenceData == null)
+            {
+                return;
+            }
             List<RestRailwayInfo> ageSpinnerList = railwaysReferenceData.Where(x => x.ModeName == "AgeSelection").ToList();
             prepareAgeSpinnerData(ageSpinnerList);
 
@@ -340,7 +344,10 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                 age = selectedAgeCode
             });
             string fareStatusData = await processCall(901, Preferences);            
-            fareStatus = JsonConvert.DeserializeObject<List<FareResponse>>(fareStatusData);
+            if (CheckResponseType.IsJson(fareStatusData))
+            {
+                fareStatus = JsonConvert.DeserializeObject<List<FareResponse>>(fareStatusData);
+            }
             // A null or empty response leaves the previous grid on screen; the progress bar is
             // hidden either way.
             if (fareStatus != null && fareStatus.Count >= 1)
