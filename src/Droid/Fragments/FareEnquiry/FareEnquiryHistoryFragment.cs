@@ -149,6 +149,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                                 recyclerview_adapter = new FindTrainHistoryAdapter(MainActivity.Current, fareHistoryResponseList);
 
                                 recyclerView.SetAdapter(recyclerview_adapter);
+                                Activity?.InvalidateOptionsMenu();
 
 
 
@@ -377,10 +378,10 @@ namespace RailApp.Droid.Fragments.FareEnquiry
 
                     // QuotaCode is split on '-': the part before the first dash goes to the class
                     // view and the part after it to the quota view, so "A-B" gives "A" and "B". A
-                    // code without a dash makes index 1 throw. The catch then ends this bind, so
-                    // distance, total and click handlers are not updated for that card.
-                    view.ClassTextView.Text = jsonObject.QuotaCode.Split('-')[0];
-                    view.QuotaTextView.Text = jsonObject.QuotaCode.Split('-')[1];
+                    // code without a dash leaves the quota view empty.
+                    string[] quotaParts = jsonObject.QuotaCode.Split('-');
+                    view.ClassTextView.Text = quotaParts[0];
+                    view.QuotaTextView.Text = quotaParts.Length > 1 ? quotaParts[1] : "";
 
                     view.DistanceTextView.Text = jsonObject.Distance;
 
