@@ -154,7 +154,7 @@ namespace RailApp.Droid.Fragments.Games
             ViewHolder.Text.Text = game[position].Name;
             // The image index wraps every three positions, so position 4 would use resId[1].
             Square.Picasso.Picasso.With(cntx).Load(resId[position%3]).Into(ViewHolder.Img);
-            (ViewHolder.Ll.Background as Android.Graphics.Drawables.GradientDrawable).SetColor(Android.Graphics.Color.ParseColor(clr[position]));
+            (ViewHolder.Ll.Background.Mutate() as Android.Graphics.Drawables.GradientDrawable).SetColor(Android.Graphics.Color.ParseColor(clr[position]));
             // The boxed int position is stored here so that OnClick can read it back.
             ViewHolder.Ll.Tag =position;
             ViewHolder.Ll.SetOnClickListener(this);
