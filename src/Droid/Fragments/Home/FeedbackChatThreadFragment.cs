@@ -140,7 +140,7 @@ namespace RailApp.Droid.Fragments.Home
                                         feedbacklist.SetAdapter(recyclerview_adapter);
                                         recyclerview_adapter.UpdateList(null);
                                     }
-                                    NativeHelper.ShowToast(Resources.GetString(Resource.String.feedback_submitted));
+                                    NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.feedback_submitted));
                                     feedbackEditText.Text = "";
                                 }
                                 else
