@@ -22,8 +22,8 @@ namespace RailApp.Droid.Fragments
     public class HtmlFragment : Android.Support.V4.App.Fragment
     {
         /// <summary>
-        /// Held in a plain field, not in Arguments; when it is null, no title is set and no page is
-        /// bound.
+        /// Held in a plain field, with its title and URL also copied into Arguments; when it is null,
+        /// those copies are used instead.
         /// </summary>
         HTML_RequestData webData;
 
@@ -41,6 +41,15 @@ namespace RailApp.Droid.Fragments
                 fragment.Arguments = bundle;
             }
             fragment.webData = data;
+            if (data != null)
+            {
+                if (fragment.Arguments == null)
+                {
+                    fragment.Arguments = new Bundle();
+                }
+                fragment.Arguments.PutString("html_title", data.Title);
+                fragment.Arguments.PutString("html_url", data.URL);
+            }
             return fragment;
         }
 
@@ -54,11 +63,13 @@ namespace RailApp.Droid.Fragments
         {
             try
             {
+                string pageTitle = webData != null ? webData.Title : (Arguments != null ? Arguments.GetString("html_title") : null);
+                string pageUrl = webData != null ? webData.URL : (Arguments != null ? Arguments.GetString("html_url") : null);
                 ((Activity)MainActivity.Current).Title = "";
-                // The title is cleared first, so a missing webData.Title leaves it blank.
-                if (webData != null && !string.IsNullOrEmpty(webData.Title))
+                // The title is cleared first, so a missing page title leaves it blank.
+                if (!string.IsNullOrEmpty(pageTitle))
                 {
-                    ((Activity)MainActivity.Current).Title = webData.Title;
+                    ((Activity)MainActivity.Current).Title = pageTitle;
                 }
                 ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.pBarHTMLfragmentView).Visibility = ViewStates.Visible;
                 Android.Support.V7.Widget.Toolbar toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
@@ -67,13 +78,13 @@ namespace RailApp.Droid.Fragments
                 {
                     toolbar.SetBackgroundColor(Color.ParseColor("#125073"));
                     MainActivity.Current.SetSupportActionBar(toolbar);
-                    // Copies the title set above, so it is either webData.Title or empty.
+                    // Copies the title set above, so it is either the page title or empty.
                     MainActivity.Current.SupportActionBar.Title = ((Activity)MainActivity.Current).Title;
                 }
 
-                if (webData != null && !string.IsNullOrEmpty(webData.URL))
+                if (!string.IsNullOrEmpty(pageUrl))
                 {
-                    NativeHelper.BindWebView(view, webData.URL);
+                    NativeHelper.BindWebView(view, pageUrl);
                 }
 
                 view.ViewTreeObserver.AddOnGlobalLayoutListener(new Helpers.AdmobKeyboardListener());
