@@ -285,6 +285,8 @@ namespace RailApp.Droid.Fragments.LiveStationAndPlatform
                             {
                                 Console.WriteLine(e);
                                 NativeHelper.LogException("PlatformLoacator GetPlatformInfo Button", e);
+                                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
+                                NativeHelper.ShowToast((MainActivity.Current).GetString(Resource.String.toast_failure_platform));
                             }
                         };
 
@@ -405,6 +407,8 @@ namespace RailApp.Droid.Fragments.LiveStationAndPlatform
         /// </summary>
         private async void AutoFillPageAsync(string trainNum, string fromStation)
         {
+            try
+            {
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Visible;
 
             string data = await processCall(156, trainNum);
@@ -515,6 +519,13 @@ namespace RailApp.Droid.Fragments.LiveStationAndPlatform
             }
             else
             {
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
+            }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                NativeHelper.LogException("PlatformLoacator AutoFillPageAsync", e);
                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
             }
         }
