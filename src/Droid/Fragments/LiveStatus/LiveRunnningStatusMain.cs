@@ -102,7 +102,9 @@ namespace RailApp.Droid.Fragments.LiveStatus
                 }
             }
             catch(Exception aw)
-            { }
+            {
+                System.Console.WriteLine(aw.ToString());
+            }
 
 
         }
