@@ -175,7 +175,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
                                 {
                                     // The button stays disabled while the request runs, which
                                     // blocks repeated searches. It is enabled again below once
-                                    // data comes back.
+                                    // the request finishes.
                                     searchBtn.Enabled = false;
                                     progressBar = ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbarmain);
                                     progressBar.Visibility = ViewStates.Visible;
@@ -226,8 +226,8 @@ namespace RailApp.Droid.Fragments.LiveStatus
                                                 liRunningStatusRoute.halt = try21.HaltTime;
                                                 liRunningStatusRoute.platform = try21.PlatForm;
                                                 liRunningStatusRoute.day = Convert.ToInt32(try21.Days);
-                                                liRunningStatusRoute.latitude = Convert.ToDouble(try21.Lattitude);
-                                                liRunningStatusRoute.longitude = Convert.ToDouble(try21.Longitude);
+                                                liRunningStatusRoute.latitude = Convert.ToDouble(try21.Lattitude, System.Globalization.CultureInfo.InvariantCulture);
+                                                liRunningStatusRoute.longitude = Convert.ToDouble(try21.Longitude, System.Globalization.CultureInfo.InvariantCulture);
                                                 liRunningStatusData.route.Add(liRunningStatusRoute);
                                             }
                                             liResponse.Data = liRunningStatusData;
@@ -250,9 +250,13 @@ namespace RailApp.Droid.Fragments.LiveStatus
                                         {
                                             NativeHelper.ShowToast(routeObj.Message);
                                         }
-                                        progressBar.Visibility = ViewStates.Gone;
-                                        searchBtn.Enabled = true;
                                     }
+                                    else
+                                    {
+                                        NativeHelper.ShowToast(Resources.GetString(Resource.String.server_error), MainActivity.Current, true);
+                                    }
+                                    progressBar.Visibility = ViewStates.Gone;
+                                    searchBtn.Enabled = true;
                                 }//end of fullname check
                             }
                             else
@@ -292,6 +296,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
                                 NativeHelper.ShowToast(Resources.GetString(Resource.String.server_error), MainActivity.Current, true);
                             }
                             progressBar.Visibility = ViewStates.Gone;
+                            searchBtn.Enabled = true;
                         }
                     };
 
