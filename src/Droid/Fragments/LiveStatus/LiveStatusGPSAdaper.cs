@@ -7,6 +7,7 @@
  * choose a train icon or a green circle for each row.
  */
 using System;
+using System.Globalization;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
@@ -117,13 +118,13 @@ namespace RailApp.Droid.Fragments.LiveStatus
             depTime = depTime.Replace(':', '.');
             narrTime = narrTime.Replace(':', '.');
 
-            float arr = float.Parse(arrTime);
-            float dep = float.Parse(depTime);
-            float narr = float.Parse(narrTime);
+            float arr = float.Parse(arrTime, CultureInfo.InvariantCulture);
+            float dep = float.Parse(depTime, CultureInfo.InvariantCulture);
+            float narr = float.Parse(narrTime, CultureInfo.InvariantCulture);
 
             bool atStation = false;
             // The current time is built the same way, for example 09:07 becomes 9.07.
-            float now = float.Parse(DateTime.Now.ToString("HH") + "." + DateTime.Now.Minute.ToString("00"));
+            float now = float.Parse(DateTime.Now.ToString("HH") + "." + DateTime.Now.Minute.ToString("00"), CultureInfo.InvariantCulture);
 
             if ((now >= arr && now <= dep) || (now >= dep && now < narr))
             {
