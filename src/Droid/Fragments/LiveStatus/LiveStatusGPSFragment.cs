@@ -95,6 +95,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
 
             List<LiveStatusResponse> results = sym(JsonConvert.DeserializeObject<List<LiveStatusResponse>>(data));
 
+            recyclerview = view.FindViewById<RecyclerView>(Resource.Id.recyclerview);
             recyclerview_layoutmanger = new LinearLayoutManager(cntx, LinearLayoutManager.Vertical, false);
             recyclerview.SetLayoutManager(recyclerview_layoutmanger);
             recyclerview_adapter = new LiveStatusGPSAdaper(results);
