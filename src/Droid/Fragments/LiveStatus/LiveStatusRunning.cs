@@ -549,7 +549,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
             {
                 GetSetGPSDataAsync();
             }
-            else if (e.Position == 0)
+            else if (e.Position == 0 && ResultBundle != null)
             {
                 MainActivity.Current.FindViewById<Android.Widget.ProgressBar>(Resource.Id.progress_loader).Visibility = ViewStates.Visible;
                 getRunningDateAsync(ResultBundle);
@@ -564,7 +564,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
         {
             MainActivity.Current.FindViewById<Android.Widget.ProgressBar>(Resource.Id.progress_loader).Visibility = ViewStates.Visible;
             var liveStatusRunningRoot = JsonConvert.DeserializeObject<LiveStatusRunningRoot>(await LiveStatusHTTPCall.LiveStatusGPSAsync(result.Data.trainnumber));
-            if (liveStatusRunningRoot.Status)
+            if (liveStatusRunningRoot != null && liveStatusRunningRoot.Status)
             {
                 result = liveStatusRunningRoot;
                 RecyclerView.LayoutManager layoutManager = new Android.Support.V7.Widget.LinearLayoutManager(MainActivity.Current, Android.Support.V7.Widget.LinearLayoutManager.Vertical, false);
@@ -582,7 +582,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
             }
             else
             {
-                NativeHelper.InitToast(liveStatusRunningRoot.Message, true);
+                NativeHelper.InitToast(liveStatusRunningRoot?.Message ?? MainActivity.Current.GetString(Resource.String.server_down_error), true);
                 // A failure shows the message and resets the spinner. Changing the selection back
                 // to 0 raises ItemSelected, which falls back to the date-based reload.
                 typeSpinner.SetSelection(0);
@@ -840,7 +840,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
         /// <summary>
         /// Shows the delay banner for one route entry. It needs non-empty scharr, scharrdate and
         /// actarrdate, and is hidden otherwise. Usable arrival times give a delay amount from the
-        /// adapter, and the colour comes from SetIsEarly on departure times. At position 0
+        /// adapter, and the colour comes from SetIsEarly on the same times. At position 0
         /// departure times are used, because the origin has no arrival. Entries without usable
         /// arrival data fall back to departure times, and show a delay only at position 0.
         /// </summary>
@@ -878,7 +878,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
                             var arrivalData = liveStatusAdapter.calculateArrivalTime(liveStatusData.route[position].scharrdate, liveStatusData.route[position].actarrdate);
 
                             delayStatus.Visibility = ViewStates.Visible;
-                            if (liveStatusAdapter.SetIsEarly(liveStatusData.route[position].schdepdate, liveStatusData.route[position].actdepdate))
+                            if (liveStatusAdapter.SetIsEarly(liveStatusData.route[position].scharrdate, liveStatusData.route[position].actarrdate))
                             {
                                 delayStatus.SetBackgroundColor(Color.ParseColor("#009688"));
                             }
