@@ -248,10 +248,10 @@ namespace RailApp.Droid.Fragments.LiveStatus
                         }
                         else if (liveStatusData.route[position].scharr != "RT")
                         {
-                            // For later stations the minute count uses the arrival pair, while the
-                            // early flag is read from the departure pair.
+                            // For later stations both the minute count and the early flag use the
+                            // arrival pair.
                             double ArriveTime = calculateArrivalTime(liveStatusData.route[position].scharrdate, liveStatusData.route[position].actarrdate);
-                            bool IsEarly = SetIsEarly(liveStatusData.route[position].schdepdate, liveStatusData.route[position].actdepdate);
+                            bool IsEarly = SetIsEarly(liveStatusData.route[position].scharrdate, liveStatusData.route[position].actarrdate);
                             Holder.delayTextView.Text = CalculateDelayHours(ArriveTime, IsEarly);
                             if (ArriveTime == 0)
                             {
