@@ -300,11 +300,19 @@ namespace RailApp.Droid.Fragments.Metro
                     Application.Current.SavePropertiesAsync();
                     Bundle bndl = new Bundle();
                     bndl.PutString("findtrainresult", result);
-                    // With at most one route, the first route is serialized alone under
-                    // "SearchMetroRoute" and the tabbed single-route screen opens. With more
-                    // routes, the whole response goes under "findtrainresult" to the route list,
-                    // so Data.Count 3 opens MetroRouteFragment with all three.
-                    if (metroInfos.Data.Count <= 1)
+                    // With no route, the no-routes message is shown. With one route, the route
+                    // is serialized alone under "SearchMetroRoute" and the tabbed single-route
+                    // screen opens. With more routes, the whole response goes under
+                    // "findtrainresult" to the route list, so Data.Count 3 opens
+                    // MetroRouteFragment with all three.
+                    if (metroInfos.Data.Count == 0)
+                    {
+                        if (this.IsAdded)
+                        {
+                            NativeHelper.ShowToast(this.GetString(Resource.String.NoRoutesAvailable));
+                        }
+                    }
+                    else if (metroInfos.Data.Count <= 1)
                     {
                         string resDirect = JsonConvert.SerializeObject(metroInfos.Data[0]);
                         Bundle bundleData = new Bundle();
@@ -401,7 +409,7 @@ namespace RailApp.Droid.Fragments.Metro
 
         /// <summary>
         /// Set only when the start field is tapped and cleared once the picker's choice fills that
-        /// field.
+        /// field or the end field is tapped.
         /// </summary>
         bool fromStationClicked = false;
         public void OnClick(View v)
@@ -419,6 +427,7 @@ namespace RailApp.Droid.Fragments.Metro
             }
             else if (v.Id == Resource.Id.to_station)
             {
+                fromStationClicked = false;
                 Bundle extras = new Bundle();
                 extras.PutInt("metro_type", this.metroType);
 
