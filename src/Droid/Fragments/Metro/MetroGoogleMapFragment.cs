@@ -38,19 +38,17 @@ namespace RailApp.Droid.Fragments.Metro
         }
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            // The view and its MapView are kept across recreation, but the MapView lifecycle calls
-            // and the map request run every time.
+            // The view and its MapView are kept across recreation, but the map request runs
+            // every time.
             if (fragmentView == null)
             {
                 fragmentView = inflater.Inflate(Resource.Layout.activity_metro_map, null);
 
                 mapView = (MapView)fragmentView.FindViewById(Resource.Id.mapView);
+                // MapView needs the host's lifecycle forwarded to it. OnCreate is forwarded once
+                // here; resume, pause and destroy are forwarded by the overrides below.
+                mapView.OnCreate(savedInstanceState);
             }
-            // MapView needs the host's lifecycle forwarded to it. OnCreate and OnResume are
-            // forwarded here, and this class forwards no other lifecycle events.
-            mapView.OnCreate(savedInstanceState);
-
-            mapView.OnResume();
             // An initialization failure is logged and printed but not rethrown, so the map request
             // still goes ahead.
             try { MapsInitializer.Initialize(MainActivity.Current.ApplicationContext); }
@@ -66,6 +64,24 @@ namespace RailApp.Droid.Fragments.Metro
             return fragmentView;
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+            mapView?.OnResume();
+        }
+
+        public override void OnPause()
+        {
+            mapView?.OnPause();
+            base.OnPause();
+        }
+
+        public override void OnDestroy()
+        {
+            mapView?.OnDestroy();
+            base.OnDestroy();
+        }
+
         public void OnMapReady(GoogleMap googleMap)
         {
             GMap = googleMap;
@@ -78,7 +94,7 @@ namespace RailApp.Droid.Fragments.Metro
             PolylineOptions po = new PolylineOptions();
 
 
-            po.InvokeColor(Resource.Color.line);
+            po.InvokeColor(Android.Support.V4.Content.ContextCompat.GetColor(Context, Resource.Color.line));
             po.InvokeWidth(3f);
 
             List<Marker> markers = new List<Marker>();
