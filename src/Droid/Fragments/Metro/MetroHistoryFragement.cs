@@ -257,6 +257,8 @@ namespace RailApp.Droid.Fragments.Metro
                     // A single saved route goes straight to the detail tabs under the
                     // SearchMetroRoute key. Several routes open the route list with the
                     // findtrainresult bundle instead.
+                    if (metroRootObjectList.Count == 0)
+                        return;
                     if (metroRootObjectList.Count <= 1)
                     {                        
                         string searchTrainResult = JsonConvert.SerializeObject(metroRootObjectList[0]);
