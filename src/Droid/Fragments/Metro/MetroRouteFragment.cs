@@ -80,7 +80,9 @@ namespace RailApp.Droid.Fragments.Metro
                 MainActivity.Current.SetSupportActionBar(toolbar);
                 toolbar.SetBackgroundColor(Android.Graphics.Color.ParseColor("#125073"));
                 // The title uses the first route in Data, from its first stop to its last.
-                MainActivity.Current.SupportActionBar.Title = metroRootObject.Data[0].Route[0].StopName + " to " + metroRootObject.Data[0].Route[metroRootObject.Data[0].Route.Count - 1].StopName;
+                if (metroRootObject != null && metroRootObject.Data != null && metroRootObject.Data.Any()
+                    && metroRootObject.Data[0].Route != null && metroRootObject.Data[0].Route.Count > 0)
+                    MainActivity.Current.SupportActionBar.Title = metroRootObject.Data[0].Route[0].StopName + " to " + metroRootObject.Data[0].Route[metroRootObject.Data[0].Route.Count - 1].StopName;
                 MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             }
 
