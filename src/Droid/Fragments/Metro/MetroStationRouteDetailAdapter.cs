@@ -59,11 +59,15 @@ namespace RailApp.Droid.Fragments.Metro
                 myHolder.stationNameTextView.Text = MetroData.Route[position].StopName ?? "";
                 
                 // Only a non-empty EndPoint sets this text, as the MetroTowards string resource
-                // followed by the end point. The towards text is cleared only in the plain-stop
-                // branch below.
+                // followed by the end point. The towards text is cleared otherwise, and also in the
+                // plain-stop branch below.
                 if (MetroData.Route[position].EndPoint !="")
                 {
                     myHolder.towardsstation.Text = context.Resources.GetString(Resource.String.MetroTowards)+ MetroData.Route[position].EndPoint;
+                }
+                else
+                {
+                    myHolder.towardsstation.Text = "";
                 }
 
                 if (MetroData.Route[position] != null)
