@@ -136,10 +136,9 @@ namespace RailApp.Droid.Fragments.Movies
         private async void getMoviesDetailsAsync(View v)
         {
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_toolbar).Visibility = ViewStates.Visible;
-            // Takes the first item whose title equals the tapped one, so with duplicate titles an
-            // earlier item can be passed on while the id sent below still comes from the tapped
-            // position.
-            var selectedObj = response.Where(x => x.title.Equals(response[Convert.ToInt32(v.Tag)].title)).FirstOrDefault();
+            // Takes the item at the tapped position, so the object passed on and the id sent below
+            // come from the same film.
+            var selectedObj = response[Convert.ToInt32(v.Tag)];
             var _json = await processCall(245, response[Convert.ToInt32(v.Tag)].id.ToString());
             // An empty object, or text that NativeHelper.IsJson rejects, counts as no details and
             // shows a toast instead of navigating.
