@@ -211,6 +211,10 @@ namespace RailApp.Droid.Fragments.NearBy
                     // OnMapReady stores the map later; until then googleMap is null.
                     mapView.GetMapAsync(this);
 
+                    // The reused view keeps the handlers attached on its first pass.
+                    if (actv != null)
+                        return;
+
                     ImageView ivClose = (ImageView)view.FindViewById(Resource.Id.ivClose);
                     // actv is assigned further down, but this handler runs only after a click, by
                     // which time it is set. Emptying the text also raises TextChanged.
@@ -276,7 +280,7 @@ namespace RailApp.Droid.Fragments.NearBy
             imm.HideSoftInputFromWindow(actv.WindowToken, HideSoftInputFlags.NotAlways);
             if (actv.Text != String.Empty)
             {
-                var strPlaceId = placeIdArray[e.Position];
+                var strPlaceId = placeIdArray[Array.IndexOf(strPredictiveText, adapter.GetItem(e.Position).ToString())];
                 placeInfo = await DownloadString(strPlaceLatLong + "placeid=" + strPlaceId + "&key=" + strGoogleApiKey);
                 if (placeInfo != "Exception" && !String.IsNullOrEmpty(placeInfo))
                 {
@@ -370,7 +374,7 @@ namespace RailApp.Droid.Fragments.NearBy
             var nearByBuilder = new StringBuilder(strNearbyUrl);
             // For a centre of 28.6, 77.2 and type "hospital", the query becomes
             // location=28.6,77.2&radius=5000&types=hospital&sensor=true, followed by the key.
-            nearByBuilder.Append("location=" + currentLatitude.ToString() + "," + currentLongitude.ToString());
+            nearByBuilder.Append("location=" + currentLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + currentLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
             nearByBuilder.Append("&radius=" + 5000);
             nearByBuilder.Append("&types=" + searchType);
             nearByBuilder.Append("&sensor=true");
