@@ -133,6 +133,11 @@ namespace RailApp.Droid.Fragments.Notification
             {
                 System.Console.WriteLine(err);
                 NativeHelper.LogException("TwitterFragment GetSocialData", err);
+                var progressBar = MainActivity.Current?.FindViewById<ProgressBar>(Resource.Id.progressbar);
+                if (progressBar != null)
+                {
+                    progressBar.Visibility = ViewStates.Gone;
+                }
             }
             
 
