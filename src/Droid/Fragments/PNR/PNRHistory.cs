@@ -164,7 +164,7 @@ namespace RailApp.Droid.Fragments.PNR
                         list = JsonConvert.DeserializeObject<List<RestPnrFetch>>(data);
                         // filterPNRHistory writes its result back into list instead of returning
                         // it, so the adapter below must be built from list after this call.
-                        filterPNRHistory(list);
+                        await filterPNRHistory(list);
                         WrapContentLinearLayoutManager mLayoutManager = new WrapContentLinearLayoutManager(Context, LinearLayoutManager.Vertical, false);
                         recyclerview.SetLayoutManager(mLayoutManager);
                         // The adapter is given position as well as being scrolled to it.
@@ -202,7 +202,7 @@ namespace RailApp.Droid.Fragments.PNR
                             textView.Visibility = ViewStates.Gone;
                             recyclerview.Visibility = ViewStates.Visible;
                             list = JsonConvert.DeserializeObject<List<RestPnrFetch>>(data);
-                            filterPNRHistory(list);
+                            await filterPNRHistory(list);
                             // There is no break, so if the same booking number appears twice, the
                             // last matching index wins. For example, a number at indexes 1 and 4
                             // of list leaves position at 4.
@@ -246,20 +246,27 @@ namespace RailApp.Droid.Fragments.PNR
         /// </summary>
         private async void getRecyclerItemPos(string pnrNumber)
         {
-            string data = await processCall(11, "");
-            if (IsJson(data))
+            try
             {
-                textView.Visibility = ViewStates.Gone;
-                recyclerview.Visibility = ViewStates.Visible;
-                list = JsonConvert.DeserializeObject<List<RestPnrFetch>>(data);
-                filterPNRHistory(list);
-                for (int j = 0; j < list.Count; j++)
+                string data = await processCall(11, "");
+                if (IsJson(data))
                 {
-                    if (list[j].Data.Pnr.Equals(pnrNumber))
+                    textView.Visibility = ViewStates.Gone;
+                    recyclerview.Visibility = ViewStates.Visible;
+                    list = JsonConvert.DeserializeObject<List<RestPnrFetch>>(data);
+                    await filterPNRHistory(list);
+                    for (int j = 0; j < list.Count; j++)
                     {
-                        position = j;
+                        if (list[j].Data.Pnr.Equals(pnrNumber))
+                        {
+                            position = j;
+                        }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                NativeHelper.LogException("PNR History getRecyclerItemPos", ex);
             }
         }
 
@@ -271,7 +278,7 @@ namespace RailApp.Droid.Fragments.PNR
         /// ascending. Earlier ones form the previous group, sorted ascending, with undated entries
         /// added at its end. Last, the groups are flagged and joined.
         /// </summary>
-        private async void filterPNRHistory(List<RestPnrFetch> unfilterdItem)
+        private async Task filterPNRHistory(List<RestPnrFetch> unfilterdItem)
         {
             try
             {
