@@ -271,7 +271,7 @@ namespace RailApp.Droid.Fragments.PNR
             }
 
             // The tapped view is disabled so repeated taps cannot start parallel fetches. The view
-            // is enabled again and the spinner hidden only when the try block runs to its end.
+            // is enabled again and the spinner hidden when the try block ends or fails.
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBarPnrFetch).Visibility = ViewStates.Visible;
             view.Enabled = false;
 
@@ -342,6 +342,8 @@ namespace RailApp.Droid.Fragments.PNR
             catch (Exception ex)
             {
                 NativeHelper.LogException("PNR Recycler OpenRefund-->" + result + "-->" + data, ex);
+                view.Enabled = true;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBarPnrFetch).Visibility = ViewStates.Gone;
             }
         }
 
@@ -392,33 +394,39 @@ namespace RailApp.Droid.Fragments.PNR
                 {
                     vh.Title.Text = Mitems[position].Data.Pnr;
                 }
+                else vh.Title.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.Number))
                 {
                     // Shown as the train number and name separated by a space.
                     vh.TrainName.Text = Mitems[position].Data.Number + " " + Mitems[position].Data.TrainName;
                 }
+                else vh.TrainName.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.BoardingName))
                 {
                     vh.From.Text = Mitems[position].Data.BoardingName;
                 }
+                else vh.From.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.DestinationName))
                 {
                     vh.To.Text = Mitems[position].Data.DestinationName;
                 }
+                else vh.To.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.FromStation))
                 {
                     // Station codes are shown in brackets next to the station names.
                     vh.FromCode.Text = "(" + Mitems[position].Data.FromStation + ")";
                 }
+                else vh.FromCode.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.ToStation))
                 {
                     vh.ToCode.Text = "(" + Mitems[position].Data.ToStation + ")";
                 }
+                else vh.ToCode.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.BoardingDate))
                 {
@@ -431,6 +439,7 @@ namespace RailApp.Droid.Fragments.PNR
                     else
                         vh.SrcDate.Text = Mitems[position].Data.BoardingDate.Replace(",", "") + " " + Mitems[position].Data.BoardingTime;
                 }
+                else vh.SrcDate.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.ArrivalDate))
                 {
@@ -441,6 +450,7 @@ namespace RailApp.Droid.Fragments.PNR
                     else
                         vh.DesDate.Text = Mitems[position].Data.ArrivalDate.Replace(",", "") + " " + Mitems[position].Data.ArrivalTime;
                 }
+                else vh.DesDate.Text = "";
 
 
                 // Platform and halt views are hidden when their value is empty. The platform label
@@ -452,6 +462,7 @@ namespace RailApp.Droid.Fragments.PNR
                 }
                 else
                 {
+                    vh.SourcePltNo.Visibility = ViewStates.Visible;
                     vh.SourcePltNo.Text = MainActivity.Current.Resources.GetString(Resource.String.platform) + " " + Mitems[position].Data.DeparturePlatform;
                 }
 
@@ -461,6 +472,7 @@ namespace RailApp.Droid.Fragments.PNR
                 }
                 else
                 {
+                    vh.SrcPlat.Visibility = ViewStates.Visible;
                     vh.SrcPlat.Text = " (" + Mitems[position].Data.DepartureHaltTime + ")";
                 }
 
@@ -470,6 +482,7 @@ namespace RailApp.Droid.Fragments.PNR
                 }
                 else
                 {
+                    vh.DestPltNo.Visibility = ViewStates.Visible;
                     vh.DestPltNo.Text = MainActivity.Current.Resources.GetString(Resource.String.platform) + " " + Mitems[position].Data.ArrivalPlatform;
                 }
 
@@ -479,6 +492,7 @@ namespace RailApp.Droid.Fragments.PNR
                 }
                 else
                 {
+                    vh.DesPlat.Visibility = ViewStates.Visible;
                     vh.DesPlat.Text = " (" + Mitems[position].Data.ArrivalHaltTime + ")";
                 }
 
@@ -486,11 +500,13 @@ namespace RailApp.Droid.Fragments.PNR
                 {
                     vh.Fare.Text = Mitems[position].Data.TotalFare;
                 }
+                else vh.Fare.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.TravelDistance))
                 {
                     vh.Dist.Text = Mitems[position].Data.TravelDistance;
                 }
+                else vh.Dist.Text = "";
 
                 // ClassName is preferred; the short Classs code is shown only when the name is
                 // missing.
@@ -516,11 +532,13 @@ namespace RailApp.Droid.Fragments.PNR
                 {
                     vh.Chart.Text = Mitems[position].Data.ChartPrepair;
                 }
+                else vh.Chart.Text = "";
 
                 if (!string.IsNullOrEmpty(Mitems[position].Data.CoachPosition))
                 {
                     vh.Coach.Text = Mitems[position].Data.CoachPosition;
                 }
+                else vh.Coach.Text = "";
 
                 // The section header is hidden first and then shown only on the items
                 // RefilterPNRHistory flagged as first of their group. If an item carried both
@@ -663,7 +681,7 @@ namespace RailApp.Droid.Fragments.PNR
                     //Filter Upcoming Trip and add its indicator
                     upcomingList = unfilterdItem.Where(x => !String.IsNullOrEmpty(x.Data.BoardingDate) && (x.Data.BoardingDate.Contains(",") ? DateTime.ParseExact(x.Data.BoardingDate, "dd MMM, yyyy", CultureInfo.InvariantCulture) >= DateTime.Today : DateTime.ParseExact(x.Data.BoardingDate, "dd-MM-yyyy", null) >= DateTime.Today)).ToList().OrderBy(x => x.Data.BoardingDate.Contains(",") ? DateTime.ParseExact(x.Data.BoardingDate, "dd MMM, yyyy", CultureInfo.InvariantCulture) : DateTime.ParseExact(x.Data.BoardingDate, "dd-MM-yyyy", null)).ToList();
                     //Filter Previous Trip and add its indicator
-                    previousList = unfilterdItem.Where(x => String.IsNullOrEmpty(x.Data.BoardingDate) || (x.Data.BoardingDate.Contains(",") ? DateTime.ParseExact(x.Data.BoardingDate, "dd MMM, yyyy", CultureInfo.InvariantCulture) < DateTime.Today : DateTime.ParseExact(x.Data.BoardingDate, "dd-MM-yyyy", null) < DateTime.Today)).ToList().OrderBy(x => x.Data.BoardingDate.Contains(",") ? DateTime.ParseExact(x.Data.BoardingDate, "dd MMM, yyyy", CultureInfo.InvariantCulture) : DateTime.ParseExact(x.Data.BoardingDate, "dd-MM-yyyy", null)).ToList();
+                    previousList = unfilterdItem.Where(x => String.IsNullOrEmpty(x.Data.BoardingDate) || (x.Data.BoardingDate.Contains(",") ? DateTime.ParseExact(x.Data.BoardingDate, "dd MMM, yyyy", CultureInfo.InvariantCulture) < DateTime.Today : DateTime.ParseExact(x.Data.BoardingDate, "dd-MM-yyyy", null) < DateTime.Today)).ToList().OrderBy(x => String.IsNullOrEmpty(x.Data.BoardingDate) ? DateTime.MaxValue : (x.Data.BoardingDate.Contains(",") ? DateTime.ParseExact(x.Data.BoardingDate, "dd MMM, yyyy", CultureInfo.InvariantCulture) : DateTime.ParseExact(x.Data.BoardingDate, "dd-MM-yyyy", null))).ToList();
                     // The flags are set on the same objects that stay in the shared list;
                     // showDeletDialog later reads isPrevious to select a whole group.
                     for (int i = 0; i < previousList.Count; i++)
@@ -879,6 +897,8 @@ namespace RailApp.Droid.Fragments.PNR
             }
             catch (Exception ee)
             {
+                view.Enabled = true;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBarPnrFetch).Visibility = ViewStates.Gone;
                 NativeHelper.LogException("PNR History Recycler LiveStatus BTN-->" + Mitems[position].Data?.ToString(), ee);
             }
         }
@@ -956,6 +976,8 @@ namespace RailApp.Droid.Fragments.PNR
             }
             catch (Exception e)
             {
+                view.Enabled = true;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBarPnrFetch).Visibility = ViewStates.Gone;
                 string dataS = JsonConvert.SerializeObject(Mitems[position].Data);
                 NativeHelper.LogException("PNR History Recycler GetRoute BTN:-->" + dataS, e);
             }
