@@ -161,6 +161,10 @@ namespace RailApp.Droid.Fragments.Route
                 {
                     view.platformNo.Text = "PF(" + routeListObjectsList.Data.RouteListObjectsList[position].PlatForm + ")";
                 }
+                else
+                {
+                    view.platformNo.Text = "";
+                }
 
             }
             catch (Exception e)
