@@ -73,6 +73,7 @@ namespace Android.Support.V4.App
         public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
+        public virtual void OnLowMemory() { }
         public virtual void OnHiddenChanged(bool hidden) { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }

@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Android.Content;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
@@ -110,8 +111,27 @@ namespace RailApp.Droid.Fragments.Route
         public override void OnResume()
         {
             base.OnResume();
+            mapView?.OnResume();
 
 
+        }
+
+        public override void OnPause()
+        {
+            mapView?.OnPause();
+            base.OnPause();
+        }
+
+        public override void OnDestroyView()
+        {
+            mapView?.OnDestroy();
+            base.OnDestroyView();
+        }
+
+        public override void OnLowMemory()
+        {
+            base.OnLowMemory();
+            mapView?.OnLowMemory();
         }
 
         public override void OnStop()
@@ -152,7 +172,7 @@ namespace RailApp.Droid.Fragments.Route
                 {
                     if (latlon.Lattitude != null && latlon.Lattitude != "0" && latlon.Longitude != null && latlon.Longitude != "0")
                     {
-                        var latlng = new LatLng(Convert.ToDouble(latlon.Lattitude), Convert.ToDouble(latlon.Longitude));
+                        var latlng = new LatLng(Convert.ToDouble(latlon.Lattitude, CultureInfo.InvariantCulture), Convert.ToDouble(latlon.Longitude, CultureInfo.InvariantCulture));
                         opts.Add(latlng);
 
                         // The first plotted stop gets the start pin. The title shows the running
