@@ -274,6 +274,7 @@ namespace RailApp.Droid.Fragments.Route
                                     // Any failure in the handler ends here, including bad JSON, an
                                     // empty list or a null progressBar. It shows a toast and hides
                                     // the progress bar.
+                                    searchBtn.Enabled = true;
                                     NativeHelper.InitToast(GetString(Resource.String.noresultsfound));
                                     progressBar.Visibility = ViewStates.Gone;
                                 }
