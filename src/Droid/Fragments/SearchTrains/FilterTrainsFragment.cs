@@ -110,8 +110,8 @@ namespace RailApp.Droid.Fragments.SearchTrains
         }
 
         /// <summary>
-        /// trainType holds the types selected on this screen. OnCreateView may replace it with the
-        /// restored model's list. traingfullName collects "number name" strings built by
+        /// trainType holds the types selected on this screen. OnCreateView may replace it with a
+        /// copy of the restored model's list. traingfullName collects "number name" strings built by
         /// createTrainFullName.
         /// </summary>
         private List<string> trainType = new List<string>(), traingfullName = new List<string>();
@@ -169,7 +169,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                 pantryAvailable = trainFilterModel.pantry;
                 if (trainFilterModel.trainType != null)
                 {
-                    trainType = trainFilterModel.trainType;
+                    trainType = new List<string>(trainFilterModel.trainType);
                 }
 
                 trainsSearch.Text = trainFilterModel.trainNumberName;
@@ -572,8 +572,8 @@ namespace RailApp.Droid.Fragments.SearchTrains
         /// <summary>
         /// Builds a new model only when Reset has not been confirmed in this visit. After a reset,
         /// the null model that refreshScreen left on findTrainResult is kept. The train number is
-        /// taken from the search text by GetTrainNameNumber. Day and class selections come straight
-        /// from the static lists.
+        /// taken from the search text by GetTrainNameNumber. Day, class and type selections are
+        /// copied, so later toggles change nothing until the next Apply.
         /// </summary>
         private void applyFilterAndExit()
         {
@@ -582,10 +582,10 @@ namespace RailApp.Droid.Fragments.SearchTrains
                 TrainFilterModel trainFilterModel = new TrainFilterModel();
                 var TrainNumber = GetTrainNameNumber.getTrainNumberFromTrainFullName(trainsSearch.Text.ToString());
                 trainFilterModel.trainNumberName = TrainNumber;
-                trainFilterModel.classSet = classList;
-                trainFilterModel.weekDays = daysList;
+                trainFilterModel.classSet = new List<string>(classList);
+                trainFilterModel.weekDays = new List<string>(daysList);
                 trainFilterModel.pantry = pantryAvailable;
-                trainFilterModel.trainType = trainType;
+                trainFilterModel.trainType = new List<string>(trainType);
 #pragma warning disable CS0618 
                 if (findTrainResult != null)
                 {

@@ -16,8 +16,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
         public List<string> weekDays = new List<string>();
 
         /// <summary>
-        /// Drops every choice. The lists are emptied in place, so lists shared with the filter
-        /// screen are emptied too.
+        /// Drops every choice. The lists are emptied in place.
         /// </summary>
         public void clearData()
         {
