@@ -438,6 +438,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                     day = DateTime.Now.ToString("dd");
                     month = DateTime.Now.ToString("MM");
                     year = DateTime.Now.ToString("yyyy");
+                    DateTextView.Hint = DateTime.Now.ToString("dd/MM/yyyy");
 
                 }
                 else
@@ -900,8 +901,8 @@ namespace RailApp.Droid.Fragments.SearchTrains
                     RailApp.Helpers.Application.Current.SavePropertiesAsync();
                 }
 
-                // A response of "Error" or "" skips both the navigation branch and the branch that
-                // hides the loader and re-enables the button.
+                // A response of "Error" or "" skips navigation; the loader is hidden, the button
+                // re-enabled and a toast shown.
                 if (response != "Error" && response != "")
                 {
                     RailApp.Services.SearchTrainMain oPerson = Newtonsoft.Json.JsonConvert.DeserializeObject<RailApp.Services.SearchTrainMain>(response);
@@ -951,6 +952,15 @@ namespace RailApp.Droid.Fragments.SearchTrains
                         MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.loader).Visibility = ViewStates.Gone;
                         RailApp.Helpers.NativeHelper.ShowToast(oPerson.Message);
                     }
+                }
+                else
+                {
+                    if (btnSEARCH_TRAIN != null)
+                    {
+                        btnSEARCH_TRAIN.Enabled = true;
+                    }
+                    MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.loader).Visibility = ViewStates.Gone;
+                    RailApp.Helpers.NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.anyError));
                 }
             }
             catch (System.Exception ex)
