@@ -102,8 +102,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
         bool sortOrder = true;
         /// <summary>
         /// Static row index for the more-options dialog. GotoFindOptions sets it just before
-        /// showing the dialog, and SearchOption reads it to pick the row. OnBindViewHolder also
-        /// overwrites it with each bound position.
+        /// showing the dialog, and SearchOption reads it to pick the row.
         /// </summary>
         private static int adapterPositionLocal = 0;
         /// <summary>
@@ -440,12 +439,12 @@ namespace RailApp.Droid.Fragments.SearchTrains
 
             // Prefers the station names the user searched with. When either one is empty or the
             // parameters are missing, it falls back to the first train's station codes in the
-            // response.
+            // response, when the response has any train.
             if (findTrainParams != null && findTrainParams.Source != "" && findTrainParams.Destination != "")
             {
                 sourceDestination.Text = findTrainParams.Source + "->" + findTrainParams.Destination;
             }
-            else
+            else if (result != null && result.Data != null && result.Data.Count >= 1)
             {
                 sourceDestination.Text = result.Data[0].SourceStationCode + "->" + result.Data[0].DestinationStationCode;
             }
@@ -509,7 +508,8 @@ namespace RailApp.Droid.Fragments.SearchTrains
         /// <summary>
         /// Repeats the search for a new date and replaces the full list and adapter with the
         /// result. The progress bar is shown first and hidden once the response is back. An
-        /// exception thrown before that point is only logged.
+        /// exception thrown before that point is logged, hides the progress bar and shows the
+        /// empty-state text.
         /// </summary>
         private async Task searchTrainDataAsync(string day, string month, string year, string trainNo, string sourceStationCode, string destStationCode)
         {
@@ -532,12 +532,13 @@ namespace RailApp.Droid.Fragments.SearchTrains
                 SearchTrainMain searchTrainResultData = JsonConvert.DeserializeObject<SearchTrainMain>(await processCall(160, data));
                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Gone;
                 // On success it overwrites findTrainGlobalObject and binds the new trains
-                // directly. findTrainLocalObject is left as it was.
+                // directly. findTrainLocalObject is cleared so the sort buttons use the shown list.
                 if (searchTrainResultData.Data != null && searchTrainResultData.Data.Count >= 1)
                 {
                     try
                     {
                         findTrainGlobalObject = searchTrainResultData.Data;
+                        findTrainLocalObject = null;
 
                         if (findTrainGlobalObject.Count == 1)
                         {
@@ -549,6 +550,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                         }
                         // Find TrainResult
                         no_records_text.Visibility = ViewStates.Gone;
+                        recyclerView.Visibility = ViewStates.Visible;
                         // The header switches to the station codes of the first returned train,
                         // not the typed station names.
                         sourceDestination.Text = searchTrainResultData.Data[0].SourceStationCode + "->" + searchTrainResultData.Data[0].DestinationStationCode;
@@ -566,12 +568,18 @@ namespace RailApp.Droid.Fragments.SearchTrains
                 }
                 else
                 {
+                    findTrainGlobalObject = null;
                     no_records_text.Visibility = ViewStates.Visible;
+                    recyclerView.Visibility = ViewStates.Gone;
+                    totalResults.Text = "0 " + context.GetString(Resource.String.Results);
                 }
             }
             catch (Exception ex)
             {
                 Log.Info("Exception ", ex.ToString());
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Gone;
+                no_records_text.Visibility = ViewStates.Visible;
+                recyclerView.Visibility = ViewStates.Gone;
             }
         }
 
@@ -995,9 +1003,6 @@ namespace RailApp.Droid.Fragments.SearchTrains
             public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
             {
                 var h = holder as MyView;
-                // Records the last bound position. This is not the row the user tapped;
-                // GotoFindOptions sets that separately.
-                adapterPositionLocal = position;
                 try
                 {
                     h.TrainName.Text = searchTrainList[position].TrainNumber + "  " + searchTrainList[position].TrainName;
