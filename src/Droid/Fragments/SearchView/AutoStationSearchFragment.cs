@@ -257,7 +257,7 @@ namespace RailApp.Droid.Fragments.SearchView
         {
             InputMethodManager inputManager = (InputMethodManager)MainActivity.Current.GetSystemService(Context.InputMethodService);
             inputManager.HideSoftInputFromWindow(searchView.WindowToken, HideSoftInputFlags.None);
-            onListItemClick.OnListItemClicked(data);
+            onListItemClick?.OnListItemClicked(data);
             Dismiss();
         }
         /// <summary>
@@ -267,7 +267,7 @@ namespace RailApp.Droid.Fragments.SearchView
         {
             InputMethodManager inputManager = (InputMethodManager)MainActivity.Current.GetSystemService(Context.InputMethodService);
             inputManager.HideSoftInputFromWindow(searchView.WindowToken, HideSoftInputFlags.None);
-            onListItemClick.OnListItemClicked(data);
+            onListItemClick?.OnListItemClicked(data);
             Dismiss();
         }
 
