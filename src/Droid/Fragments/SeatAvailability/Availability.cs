@@ -190,9 +190,9 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                 var bundle = new Bundle();
                 bundle.PutString(history_list_enum, JsonConvert.SerializeObject(history));
 
-                // The two pages are built only for the FIND_TRAIN flow, and both get the same
+                // The two pages are built for every flow, and both get the same
                 // bundle.
-                if (history == HISTORY.FIND_TRAIN)
+                if (fragments == null)
                 {
                     fragments = new Android.Support.V4.App.Fragment[] { (FindTrainChildFragment.newInstance(bundle)), (SeatAvailabilityHistoryFragment.newInstance(bundle)) };
 
