@@ -139,7 +139,10 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                 MainActivity.Current.SupportActionBar.Title = result != null ? result.TrainNumber + " " + result.TrainName : "";
                 MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             }
-            setHeader();
+            if (result != null)
+            {
+                setHeader();
+            }
             SetAnimation();
 
             // Quota codes and names are parallel arrays: the spinner shows quota_name, and the
@@ -169,6 +172,8 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                  // filtering and the adapter work are posted back to it.
                  Task.Run(async () =>
                  {
+                   try
+                   {
                      var response = await processCall(247, data);
                      List<SeatStatus> seatResults = JsonConvert.DeserializeObject<List<SeatStatus>>(response);
 
@@ -188,6 +193,15 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                          seatAvailabilityList.SetAdapter(seatCalAdapter);
                          seatCalAdapter.SetOnRecyclerButtonClickListener(this);
                      });
+                   }
+                   catch (Exception ex)
+                   {
+                       NativeHelper.LogException("Seat availability calendar load", ex);
+                       MainActivity.Current.RunOnUiThread(() =>
+                       {
+                           if (IsAdded) { NativeHelper.ShowToast(GetString(Resource.String.Seat_fetch_fail)); }
+                       });
+                   }
                  }).ConfigureAwait(true);
              };
 
@@ -274,7 +288,7 @@ namespace RailApp.Droid.Fragments.SeatAvailability
         /// <summary>
         /// Builds the column header. The first name, "Day/Date", goes into a left column weighted
         /// 0.2, and each class name goes into a right column weighted 0.8. Runs on every
-        /// OnCreateView and adds both layouts to seatClassLayout.
+        /// OnCreateView and replaces the contents of seatClassLayout with both layouts.
         /// </summary>
         private void setHeader()
         {
@@ -337,6 +351,7 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                 }
             }
 
+            seatClassLayout.RemoveAllViews();
             seatClassLayout.AddView(leftLayout);
             seatClassLayout.AddView(rightLayout);
         }
