@@ -101,6 +101,7 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                                 recyclerview_adapter = new FindTrainHistoryAdapter(MainActivity.Current, seatAvailabilityResponseList);
 
                                 recyclerView.SetAdapter(recyclerview_adapter);
+                                Activity?.InvalidateOptionsMenu();
                             });
 
                         }
