@@ -142,7 +142,8 @@ namespace RailApp.Droid.Fragments.Sports
             {
                 toolbar.SetBackgroundColor(Color.ParseColor("#125073"));
                 MainActivity.Current.SetSupportActionBar(toolbar);
-                MainActivity.Current.SupportActionBar.Title = cricketFeed.Team1 + " vs " + cricketFeed.Team2;
+                if (cricketFeed != null)
+                    MainActivity.Current.SupportActionBar.Title = cricketFeed.Team1 + " vs " + cricketFeed.Team2;
                 MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             }
             return fragmentView;
@@ -162,13 +163,14 @@ namespace RailApp.Droid.Fragments.Sports
             {
                 var responseData = JsonConvert.DeserializeObject<ScoreRootObject>(response);
                 SetData(responseData);
+                errorMessage.Visibility = ViewStates.Gone;
                 if (container1.Visibility == ViewStates.Gone)
                     container1.Visibility = ViewStates.Visible;
             }
             else
             {
-                ShowErrorText(GetString(Resource.String.nodata));
-                NativeHelper.ShowToast(GetString(Resource.String.server_down_error));
+                ShowErrorText(MainActivity.Current.GetString(Resource.String.nodata));
+                NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.server_down_error));
             }
 
             // Reached after either outcome, so the loader shown by OnCreateView or by the refresh
