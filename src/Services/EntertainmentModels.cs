@@ -85,6 +85,8 @@ namespace RailApp.Services
         public List<ScoreBatsman> Bowler4 { get; set; }
         public string Extras1 { get; set; }
         public string Extras2 { get; set; }
+        public string Extras3 { get; set; }
+        public string Extras4 { get; set; }
         public string FOW1 { get; set; }
         public string FOW2 { get; set; }
         public string FOW3 { get; set; }

@@ -430,7 +430,7 @@ namespace RailApp.Droid.Fragments.Sports
                 ScoreBatsman item = scoreCardAdapters[position];
                 Team itemTeam = item.team;
 
-                fifthViewHolder.Extras.Text = String.Format("Extras: {0}", itemTeam == Team.ONE ? item.scoreCardModel.Extras1 : item.scoreCardModel.Extras2);
+                fifthViewHolder.Extras.Text = String.Format("Extras: {0}", itemTeam == Team.ONE ? item.scoreCardModel.Extras1 : itemTeam == Team.TWO ? item.scoreCardModel.Extras2 : itemTeam == Team.THREE ? item.scoreCardModel.Extras3 : item.scoreCardModel.Extras4);
                 // Teams ONE and TWO read the 1- and 2-numbered FOW and DNB fields; THREE and FOUR
                 // read the 3- and 4-numbered ones.
                 if (itemTeam == Team.ONE || itemTeam == Team.TWO)
