@@ -157,6 +157,7 @@ namespace RailApp.Droid.Fragments.Sports
             {
                 var response = JsonConvert.DeserializeObject<FullScoreRootObject>(responseData);
                 SetData(response);
+                errorMessage.Visibility = ViewStates.Gone;
                 if (myContainer.Visibility == ViewStates.Gone)
                 {
                     myContainer.Visibility = ViewStates.Visible;
@@ -164,8 +165,8 @@ namespace RailApp.Droid.Fragments.Sports
             }
             else
             {
-                ShowErrorText(GetString(Resource.String.error_404));
-                NativeHelper.ShowToast(GetString(Resource.String.service_down));
+                ShowErrorText(MainActivity.Current.GetString(Resource.String.error_404));
+                NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.service_down));
             }
             progressBar.Visibility = ViewStates.Gone;
         }
@@ -299,6 +300,15 @@ namespace RailApp.Droid.Fragments.Sports
         public override Android.Support.V4.App.Fragment GetItem(int position)
         {
             return fragments[position];
+        }
+
+        /// <summary>
+        /// Ties each page's id to its fragment instance, so fragments from an earlier adapter are
+        /// not reused for these pages.
+        /// </summary>
+        public override long GetItemId(int position)
+        {
+            return fragments[position].GetHashCode();
         }
     }
 }
