@@ -133,6 +133,8 @@ namespace RailApp.Droid.Fragments.Sports
                 refreshScore.Click += (s, args) =>
                 {
 
+                    if (cricketFeed == null)
+                        return;
                     progressBar.Visibility = ViewStates.Visible;
                     GetData();
                 };
@@ -185,12 +187,13 @@ namespace RailApp.Droid.Fragments.Sports
                 {
                     myContainer.Visibility = ViewStates.Visible;
                 }
+                errorMessage.Visibility = ViewStates.Gone;
             }
 
             else
             {
-                ShowErrorText(GetString(Resource.String.no_match_found));
-                NativeHelper.ShowToast(GetString(Resource.String.some_api_error));
+                ShowErrorText(MainActivity.Current.GetString(Resource.String.no_match_found));
+                NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.some_api_error));
             }
             progressBar.Visibility = ViewStates.Gone;
         }
