@@ -137,6 +137,7 @@ namespace RailApp.Droid.Fragments.Sports
             }
             catch (Exception e)
             {
+                progressBar.Visibility = ViewStates.Gone;
                 NativeHelper.ShowToast("Internal Server Error!");
             }
         }
