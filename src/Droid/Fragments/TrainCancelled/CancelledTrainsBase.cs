@@ -181,10 +181,10 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             {
                 if (fragments[1].GetType() == typeof(TrainsDiverted))
                 {
-                    TrainsDiverted.newInstance(null).OnResume();
+                    fragments[1].OnResume();
                 }else if (fragments[1].GetType() == typeof(PartiallyCancelled))
                 {
-                    PartiallyCancelled.newInstance(null).OnResume();
+                    fragments[1].OnResume();
                 }
             }
         }
