@@ -31,10 +31,11 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         private List<DivertedTrainList> trainList;
         private PartiallyCancelledAdapter recyclerview_adapter;
         /// <summary>
-        /// Static, so every PartiallyCancelled instance shares this one RecyclerView reference, and
-        /// it is overwritten by whichever instance last ran OnCreateView.
+        /// Each PartiallyCancelled instance keeps its own RecyclerView reference, set when it
+        /// inflates its view in OnCreateView.
         /// </summary>
-        private static RecyclerView recyclerview;
+        private RecyclerView recyclerview;
+        private int latestRequest;
         private Spinner datespinner;
         private TextView numberOfTrains;
         private TextView errorText;
@@ -112,6 +113,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         }
         private async void GetTrains(CancelledTrainData cancelledTrainData)
         {
+            int requestNumber = ++latestRequest;
+
             try
             {
                 var data = Newtonsoft.Json.JsonConvert.SerializeObject(cancelledTrainData);
@@ -119,8 +122,9 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 // UI thread so the view updates below are allowed.
                 string call = await processCall(75, data);
                 // The fragment may have been detached while the request ran; GetString and the
-                // views need it attached, so a late reply is dropped.
-                if (IsAdded)
+                // views need it attached, so a late reply is dropped, as is a reply to an older
+                // request.
+                if (IsAdded && requestNumber == latestRequest)
                 {
                     // "Error" and an empty string are treated as failed replies; a null reply
                     // throws here and lands in the catch block.
@@ -145,6 +149,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                                 // strings separated by a space.
                                 numberOfTrains.Text = result.Data.TrainList.Count.ToString() + " " + GetString(Resource.String.andslashortrains).ToLower() + " " + GetString(Resource.String.cancelled).ToLower();
                                 totaltrains_layout.Visibility = ViewStates.Visible;
+                                HideTrainSearchError();
                                 SetAdapter(trainList);
                                 ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                             }
