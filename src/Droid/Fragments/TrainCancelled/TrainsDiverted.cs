@@ -31,10 +31,10 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         private LinearLayout totaltrains_layout;
         private TrainsDiverteddAdapter recyclerview_adapter;
         /// <summary>
-        /// Static: one RecyclerView reference for all TrainsDiverted instances, replaced each time
-        /// an instance inflates its view.
+        /// The RecyclerView of this instance's own view, set when the view is inflated.
         /// </summary>
-        private static RecyclerView recyclerview;
+        private RecyclerView recyclerview;
+        private int latestRequest;
         private Spinner datespinner;
         private TextView numberOfTrains;
         /// <summary>
@@ -48,7 +48,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         /// </summary>
         private ArrayAdapter<string> stationAdapter;
         /// <summary>
-        /// Also static, so this holds the host of the most recently attached TrainsDiverted.
+        /// Static, so this holds the host of the most recently attached TrainsDiverted.
         /// </summary>
         public static AppCompatActivity activity;
         public override void OnAttach(Context context)
@@ -108,6 +108,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         }
         private async void GetTrains(CancelledTrainData cancelledTrainData)
         {
+            int requestNumber = ++latestRequest;
 
             try
             {
@@ -116,8 +117,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 // continuation back to the UI thread for the view updates.
                 string call = await processCall(78, data);
                 // A reply that arrives after the fragment is detached is ignored, since GetString
-                // and the views need an attached fragment.
-                if (IsAdded)
+                // and the views need an attached fragment. A reply to an older request is ignored too.
+                if (IsAdded && requestNumber == latestRequest)
                 {
                     // A reply of "Error" or an empty string is treated as failure; a null reply
                     // throws and is logged by the catch block.
@@ -142,6 +143,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                                 // diverted_trains string.
                                 numberOfTrains.Text = result.Data.TrainList.Count.ToString() + " " + GetString(Resource.String.diverted_trains).ToLower();
                                 totaltrains_layout.Visibility = ViewStates.Visible;
+                                HideTrainSearchError();
                                 SetAdapter(trainList);
                                 ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                             }
