@@ -38,10 +38,10 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         private List<TrainList> trainList;
         private TrainsRescheduledAdapter recyclerview_adapter;
         /// <summary>
-        /// Static, so every instance of this fragment shares it; SetAdapter and the search error
-        /// helpers act on whichever view was found last.
+        /// The RecyclerView of this instance's own view, set when the view is inflated.
         /// </summary>
-        private static RecyclerView recyclerview;
+        private RecyclerView recyclerview;
+        private int latestRequest;
         private Spinner datespinner;
         private TextView numberOfTrains, errorText;
         private ArrayAdapter<string> stationAdapter;
@@ -124,6 +124,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         /// </summary>
         private async void GetTrains(CancelledTrainData cancelledTrainData)
         {
+            int requestNumber = ++latestRequest;
+
             try
             {
                 var json = JsonConvert.SerializeObject(cancelledTrainData);
@@ -133,8 +135,9 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 response = await processCall(77, json);
 
                 // The response may arrive after the user has left the screen, so GetString and the
-                // views are used only while the fragment is still attached.
-                if (IsAdded)
+                // views are used only while the fragment is still attached. A reply to an older
+                // request is ignored too.
+                if (IsAdded && requestNumber == latestRequest)
                 {
                     // The helper reports failure with the literal "Error" or with an empty string;
                     // both lead to the server-down toast.
@@ -159,6 +162,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                                 // space and the lower-cased were text.
                                 numberOfTrains.Text = ResTrainData.Data.TrainList.Count.ToString() + " " + GetString(Resource.String.trains) + " " + GetString(Resource.String.were).ToLower();
                                 totaltrains_layout.Visibility = ViewStates.Visible;
+                                HideTrainSearchError();
                                 SetAdapter(trainList);
 
                                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.loader).Visibility = ViewStates.Gone;
@@ -171,8 +175,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                                 // layout's visibility is not changed in this branch.
                                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.loader).Visibility = ViewStates.Gone;
 
-                                numberOfTrains.Text = ResTrainData.Data.TrainList.Count.ToString() + " " + GetString(Resource.String.trains) + " " + GetString(Resource.String.were).ToLower();
-                                trainList = ResTrainData.Data.TrainList;
+                                trainList = ResTrainData.Data.TrainList ?? new List<TrainList>();
+                                numberOfTrains.Text = trainList.Count.ToString() + " " + GetString(Resource.String.trains) + " " + GetString(Resource.String.were).ToLower();
                                 SetAdapter(trainList);
                             }
                         }
