@@ -9,7 +9,7 @@ namespace RailApp.Droid.Fragments.Utility
     {
         public static bool IsJson(string jsonData)
         {
-            return "{[".Contains(jsonData.Trim().Substring(0, 1));
+            return jsonData.Trim().Length > 0 && "{[".Contains(jsonData.Trim().Substring(0, 1));
         }
     }
 }
