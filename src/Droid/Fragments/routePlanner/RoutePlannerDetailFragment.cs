@@ -117,7 +117,7 @@ namespace RailApp.Droid.Fragments.routePlanner
 
                             // This loop gives extras only to legs 0 to 3, in the order the four
                             // styles were added.
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < Math.Min(4, responseList[0].TravelRouteDetail.Count); i++)
                             {
                                 responseList[0].TravelRouteDetail[i].extras = extraslist[i];
                             }
@@ -189,18 +189,24 @@ namespace RailApp.Droid.Fragments.routePlanner
 
             // Picasso loads the drawable resource id from extras into the icon and shows the
             // placeholder until that image is set.
+            if (data[position].extras != null)
+            {
             Picasso.With(context)
                .Load(data[position].extras.ImgId)
                 .Placeholder(Resource.Drawable.image_placeholder)
                 .Into(view.Img);
+            }
             view.FromStn.Text = data[position].FromStation;
             view.ToStn.Text = data[position].ToStation;
 
             // The background tints the whole row layout, and both station names share one text
             // color, so each leg takes its look from a single extras entry.
+            if (data[position].extras != null)
+            {
             view.Ll.SetBackgroundColor(Android.Graphics.Color.ParseColor(data[position].extras.BackClr));
             view.FromStn.SetTextColor(Android.Graphics.Color.ParseColor(data[position].extras.TextClr));
             view.ToStn.SetTextColor(Android.Graphics.Color.ParseColor(data[position].extras.TextClr));
+            }
 
             view.StnTime.Text = data[position].RouteHours;
             view.StnFare.Text = data[position].RoutePrice;
