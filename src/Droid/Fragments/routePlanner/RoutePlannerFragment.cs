@@ -93,8 +93,8 @@ namespace RailApp.Droid.Fragments.routePlanner
                     {
                         if (AutoCompleteStation.Text.Trim().Length > 3 && AutoCompleteDestt.Text.Trim().Length > 3)
                         {
-                            // The task is discarded, so the handler returns at once and exceptions
-                            // thrown inside RouteFinderAsync are not observed here.
+                            // The task is discarded, so the handler returns at once;
+                            // RouteFinderAsync logs its own exceptions and hides the progress bar.
                             _ = RouteFinderAsync(AutoCompleteStation.Text.Trim(), AutoCompleteDestt.Text.Trim());
                         }
                     };
@@ -113,6 +113,8 @@ namespace RailApp.Droid.Fragments.routePlanner
             routePlan_Object.tostation = dest;
 
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = Android.Views.ViewStates.Visible;
+            try
+            {
             // processCall resumes on the captured context, so the progress bar and toast below run
             // in the context where the click was handled.
             string callResult = await processCall(239, JsonConvert.SerializeObject(routePlan_Object));
@@ -140,6 +142,11 @@ namespace RailApp.Droid.Fragments.routePlanner
                 {
                     NativeHelper.ShowToast(GetString(Resource.String.m59));
                 }
+            }
+            }
+            catch (Exception e)
+            {
+                NativeHelper.LogException("Error", e);
             }
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = Android.Views.ViewStates.Gone;
         }
