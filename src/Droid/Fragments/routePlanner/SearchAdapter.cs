@@ -52,8 +52,7 @@ namespace RailApp.Droid.Fragments.routePlanner
             var name = convertView.FindViewById<TextView>(Resource.Id.stn_name);
             var code = convertView.FindViewById<TextView>(Resource.Id.stn_code);
             code.Visibility = ViewStates.Gone;
-            // Null entries, which the filter leaves at the end of its result array, hide the name
-            // text instead of showing it.
+            // Null entries hide the name text instead of showing it.
             if (items[position] != null)
             {
                 name.Text = items[position];
@@ -112,9 +111,8 @@ namespace RailApp.Droid.Fragments.routePlanner
             }
             else
             {
-                // The result array keeps the original length, with matches packed at the front and
-                // the rest left null. E.g. filtering ["Pune","Patna","Delhi"] by "pa" gives
-                // ["Patna", null, null].
+                // The result array holds only the matches, in their original order. E.g. filtering
+                // ["Pune","Patna","Delhi"] by "pa" gives ["Patna"].
                 string[] items = new string[originalData.Length];
                 int i = 0;
                 foreach (var item in originalData)
@@ -126,11 +124,11 @@ namespace RailApp.Droid.Fragments.routePlanner
                     }
                    
                 }
+                Array.Resize(ref items, i);
                 results.Values = items;
 
 
-                // Count is the array length, null slots included, so it is zero only when the
-                // original array is empty.
+                // Count is the number of matches, so it is zero when nothing matches.
                 results.Count = items.Length;
             }
 
