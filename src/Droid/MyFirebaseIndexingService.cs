@@ -8,7 +8,7 @@ using Android.Support.V4.App;
 
 namespace RailApp.Droid
 {
-    [Service(Exported = true)]
+    [Service(Exported = true, Permission = "android.permission.BIND_JOB_SERVICE")]
     [IntentFilter(new[] { "com.google.firebase.appindexing.UPDATE_INDEX" })]
     public class MyFirebaseIndexingService : JobIntentService
     {
