@@ -227,6 +227,8 @@ namespace RailApp.Helpers
                     }
                     else
                     {
+                        var lm = (LocationManager)activity.GetSystemService(Context.LocationService);
+                        if (!lm.IsProviderEnabled(LocationManager.GpsProvider) && !lm.IsProviderEnabled(LocationManager.NetworkProvider))
                         new Android.App.AlertDialog.Builder(activity)
                                     .SetPositiveButton("Yes", (sender, args) =>
                                     {
@@ -373,7 +375,7 @@ namespace RailApp.Helpers
                         var intent = new Intent(Android.App.Application.Context, typeof(GeoAlarmListener));
                         intent.PutExtra("message", message);
                         intent.PutExtra("title", "Geofence");
-                        var pendingIntent = PendingIntent.GetBroadcast(Android.App.Application.Context, alId, intent, PendingIntentFlags.Immutable | PendingIntentFlags.OneShot);
+                        var pendingIntent = PendingIntent.GetBroadcast(Android.App.Application.Context, alId, intent, PendingIntentFlags.OneShot);
                         LocationServices.GeofencingApi.AddGeofences(act.mClient, gReq, pendingIntent);
                     }
                 }
@@ -950,7 +952,7 @@ namespace RailApp.Helpers
 
         public static bool IsJson(string jsonData)
         {
-            return !string.IsNullOrEmpty(jsonData) && jsonData.Trim().Substring(0, 1).IndexOfAny(new char[] { '[', '{' }) == 0;
+            return !string.IsNullOrWhiteSpace(jsonData) && jsonData.Trim().Substring(0, 1).IndexOfAny(new char[] { '[', '{' }) == 0;
         }
 
         public static int[] runsday()

@@ -172,14 +172,13 @@ public class MetroCabsNearbyTests
             var unknown = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(221, "{\"Address\":\"Nowhere-XXXX\",\"Type\":\"Ola\"}"));
             Assert.Equal((false, "GeoLocation is not available."), (unknown.Status, unknown.Message));
             D.Wait();
-            Do(() => D.Tap("No"));
+            Assert.DoesNotContain("Location Permission", D.Dialogs);
 
             NativeHelper.geoLocation = null;
             var none = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(222, "ola & uber"));
             Assert.Equal((false, "GeoLocation is not available."), (none.Status, none.Message));
             D.Wait();
-            Assert.Contains("Location Permission", D.Dialogs);
-            Do(() => D.Tap("No"));
+            Assert.DoesNotContain("Location Permission", D.Dialogs);
         }
         finally { NativeHelper.geoLocation = saved; }
     }
