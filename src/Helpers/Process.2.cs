@@ -3335,8 +3335,8 @@ namespace RailApp.Helpers
 							if (railwayStation != null)
 							{
 								var olaUber = cabStationData.Type;
-								var latValue = System.Convert.ToDouble(railwayStation.Latitude);
-								var lonValue = System.Convert.ToDouble(railwayStation.Longitude);
+								var latValue = System.Convert.ToDouble(railwayStation.Latitude, CultureInfo.InvariantCulture);
+								var lonValue = System.Convert.ToDouble(railwayStation.Longitude, CultureInfo.InvariantCulture);
 								var addressValue = NativeHelper.CheckLocation(latValue, lonValue);
 								CabResult olaResultData = null;
 								CabResult uberResultData = null;
@@ -3732,8 +3732,8 @@ namespace RailApp.Helpers
 					{
 						geoalarm row = new geoalarm();
 						row.id = numberkeyValueEventId;
-						row.latitude = System.Convert.ToDouble(railwayStation.Latitude);
-						row.longitude = System.Convert.ToDouble(railwayStation.Longitude);
+						row.latitude = System.Convert.ToDouble(railwayStation.Latitude, CultureInfo.InvariantCulture);
+						row.longitude = System.Convert.ToDouble(railwayStation.Longitude, CultureInfo.InvariantCulture);
 						row.distance = System.Convert.ToInt32(temp.Distance);
 						// from_station is left empty, and to_station holds the station text from
 						// the payload.
@@ -4888,8 +4888,8 @@ namespace RailApp.Helpers
 													FirstOrDefault();
 												if (router_to_update != null)
 												{
-													router_to_update.latitude = System.Convert.ToDouble(train_route.Lattitude);
-													router_to_update.longitude = System.Convert.ToDouble(train_route.Longitude);
+													router_to_update.latitude = System.Convert.ToDouble(train_route.Lattitude, CultureInfo.InvariantCulture);
+													router_to_update.longitude = System.Convert.ToDouble(train_route.Longitude, CultureInfo.InvariantCulture);
 													if (router_to_update.platform == "")
 													{
 														router_to_update.platform = train_route.PlatForm;
@@ -4945,8 +4945,8 @@ namespace RailApp.Helpers
 											r1.halt = train_route.HaltTime;
 											r1.platform = train_route.PlatForm;
 											r1.arrived = false;
-											r1.latitude = System.Convert.ToDouble(train_route.Lattitude);
-											r1.longitude = System.Convert.ToDouble(train_route.Longitude);
+											r1.latitude = System.Convert.ToDouble(train_route.Lattitude, CultureInfo.InvariantCulture);
+											r1.longitude = System.Convert.ToDouble(train_route.Longitude, CultureInfo.InvariantCulture);
 
 											CurrentData.route.Add(r1);
 											i++;
@@ -4994,12 +4994,12 @@ namespace RailApp.Helpers
 					var currentStation = 0;
 					var stationDistance = 0;
 					var routeResponse = Data((int)RequestMode.TrainRoute, data);
-					if (routeResponse != null)
+					if (!string.IsNullOrEmpty(routeResponse))
 					{
 						// Unlike the current-station mode, this reply is parsed as a single
 						// RouteObjects, not a list.
 						var routeData = JsonConvert.DeserializeObject<RouteObjects>(routeResponse);
-						if (routeData.Status)
+						if (routeData != null && routeData.Status)
 						{
 							if (NativeHelper.geoLocation != null)
 							{
@@ -5011,7 +5011,7 @@ namespace RailApp.Helpers
 								// distances 5, 3, 3 and 8 pick index 2 with miniDistance 3.
 								foreach (var route in routeData.Data.RouteListObjectsList)
 								{
-									var distance = FindNearestLocation(latValue, lonValue, System.Convert.ToDouble(route.Lattitude), System.Convert.ToDouble(route.Longitude));
+									var distance = FindNearestLocation(latValue, lonValue, System.Convert.ToDouble(route.Lattitude, CultureInfo.InvariantCulture), System.Convert.ToDouble(route.Longitude, CultureInfo.InvariantCulture));
 									if (currentStation == 0)
 									{
 										miniDistance = distance;
@@ -5037,7 +5037,7 @@ namespace RailApp.Helpers
 							// station is at most the route's total distance, taken from the last
 							// station's Distance. Example: nearest 12 on a route of 500 passes;
 							// 600 would not.
-							if (miniDistance <= System.Convert.ToDouble(routeData.Data.RouteListObjectsList[routeData.Data.RouteListObjectsList.Count - 1].Distance))
+							if (string.IsNullOrEmpty(grabbed) && miniDistance <= System.Convert.ToDouble(routeData.Data.RouteListObjectsList[routeData.Data.RouteListObjectsList.Count - 1].Distance))
 							{
 								LiveStatusRunningRoot firstRoute = new LiveStatusRunningRoot();
 								firstRoute.Status = true;
@@ -5072,8 +5072,8 @@ namespace RailApp.Helpers
 									{
 										r1.arrived = false;
 									}
-									r1.latitude = System.Convert.ToDouble(train_route.Lattitude);
-									r1.longitude = System.Convert.ToDouble(train_route.Longitude);
+									r1.latitude = System.Convert.ToDouble(train_route.Lattitude, CultureInfo.InvariantCulture);
+									r1.longitude = System.Convert.ToDouble(train_route.Longitude, CultureInfo.InvariantCulture);
 									if (i == stationDistance)
 									{
 										r1.current = true;
@@ -5100,7 +5100,7 @@ namespace RailApp.Helpers
 								firstRoute.Data = CurrentData;
 								grabbed = JsonConvert.SerializeObject(firstRoute);
 							}
-							else
+							else if (string.IsNullOrEmpty(grabbed))
 							{
 								// A device farther than the whole route length gets a failure
 								// saying it is not in the train.
