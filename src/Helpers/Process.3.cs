@@ -1,6 +1,6 @@
 /*
  * Refreshes the stored store version and release notes. When no check date is saved yet, or the
- * saved date compares later than the current time, it fetches a JSON reply and reads it as
+ * saved date is earlier than today, it fetches a JSON reply and reads it as
  * UpdateText. On a successful reply that carries a version, it writes storeapp_version,
  * what_is_new and ver_update_date into Application.Current.Properties and saves them. Any
  * exception is logged and not rethrown.
@@ -37,9 +37,9 @@ namespace RailApp.Helpers
 					DateTime date_str = DateTime.ParseExact(Application.Current.Properties["ver_update_date"].ToString(),
 						"dd-MM-yyyy", null);
 					DateTime curr_date = DateTime.Now;
-					// Fetch only when the saved date is later than now; a date read from a day
-					// string is midnight, so the same day compares earlier than any time that day.
-					if (DateTime.Compare(date_str, curr_date) > 0)
+					// Fetch only when the saved date is earlier than today; a date read from a day
+					// string is midnight, so it is compared against the start of the current day.
+					if (DateTime.Compare(date_str, curr_date.Date) < 0)
 					{
 						var result = Data(409, "");
 						// The reply is deserialized again for each field read; this branch also
