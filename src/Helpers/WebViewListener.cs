@@ -185,7 +185,14 @@ namespace RailApp.Helpers
                                         }
 
                                     }
-                                    context.StartActivity(launchIntent);
+                                    try
+                                    {
+                                        context.StartActivity(launchIntent);
+                                    }
+                                    catch (ActivityNotFoundException)
+                                    {
+                                        context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse("http://play.google.com/store/apps/details?id=" + packageName)));
+                                    }
                                 }
                             }
                         }
@@ -396,7 +403,8 @@ namespace RailApp.Helpers
             ((Activity)MainActivity.Current).FindViewById<TextView>(Resource.Id.helpText).Visibility = ViewStates.Gone;
             ((Activity)MainActivity.Current).Window.SetBackgroundDrawable(new ColorDrawable(Color.White));
 
-            if (url.Contains("loginHome.jsf") || url.Contains("home"))
+            Android.Net.Uri pageUri = Android.Net.Uri.Parse(url);
+            if (url.Contains("loginHome.jsf") || (pageUri.Host == "www.selrovex.co.in" && url.Contains("home")))
             {
                 fillUserInfo(webView);
             }
