@@ -768,7 +768,7 @@ namespace RailApp.Services
             string[] SUPERFASTs = new string[] { "SUPERFAST", "SUVIDHA", "SF" ,"AC S F"};
             string[] RAJDHANIs = new string[] { "RAJDHANI" };
             string[] RATHs = new string[] { "RATH" };
-            string[] SHATABDIs = new string[] { "SHTBDI", "SATABDI" };
+            string[] SHATABDIs = new string[] { "SHTBDI", "SATABDI", "SHATABDI" };
 
             string[] EXPRESSs = new string[] { "MAIL_EXPRESS", "MAIL", "EXPRESS", "SPECIAL", "RAIL_MOTOR","EXP" };
             string[] SPECIALs = new string[] { "SPECIAL","SPL" };
