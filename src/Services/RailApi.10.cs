@@ -191,9 +191,9 @@ namespace RailApp.Services
                             result.TrainType = Enums.GetTrainType(obj.TrainType.ToUpper(), obj.TrainGroup.ToUpper());
                             decimal sourcedistance = 0;
                             // With ismultiple false this returns "number~name", or the bare number
-                            // when the lookup finds no numeric row; platforms are only looked up
-                            // when it is non-empty.
-                            var TrainName = GetTrainName(result.Number,false);
+                            // when the lookup finds no numeric row; only the number part is kept,
+                            // and platforms are only looked up when it is non-empty.
+                            var TrainName = GetTrainName(result.Number,false).Split('~')[0];
                             #endregion
                             #region Boarding Station
                             // The boarding stop is the first stop in the route list whose code
@@ -217,7 +217,7 @@ namespace RailApp.Services
                                 else
                                     result.DepartureHaltTime = "Start";
                                 if (!string.IsNullOrEmpty(TrainName))
-                                    result.DeparturePlatform = GetPlatFormNo(TrainName, result.FromStation);
+                                    result.DeparturePlatform = GetPlatFormNo(TrainName, result.FromStation).Split('^')[0];
                                 // Holds the boarding stop's cumulative distance from the origin
                                 // until the destination stop turns it into a difference.
                                 sourcedistance = Convert.ToDecimal(boardingstation.Distance);
@@ -246,7 +246,7 @@ namespace RailApp.Services
                                 else
                                     result.ArrivalHaltTime = "End";
                                 if (!string.IsNullOrEmpty(TrainName))
-                                    result.ArrivalPlatform = GetPlatFormNo(TrainName, result.ToStation);
+                                    result.ArrivalPlatform = GetPlatFormNo(TrainName, result.ToStation).Split('^')[0];
                             }
                             #endregion
                             // Distances under 1000 keep up to three decimals and longer ones are
