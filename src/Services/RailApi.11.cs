@@ -221,7 +221,7 @@ namespace RailApp.Services
                                 {
                                     year++;
                                 }
-                                year = owinForm["year"] != null ? int.Parse(owinForm["year"]) : year;
+                                year = !string.IsNullOrEmpty(owinForm["year"]) ? int.Parse(owinForm["year"]) : year;
                                 DateTime date = new DateTime(year, month, day);
                                 // The English day name is parsed into Enums.Weekday, and its
                                 // numeric value picks the character of the untouched running-days
