@@ -12,6 +12,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Linq;
+using System.Globalization;
 using System.Net.Http.Headers;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -376,18 +377,18 @@ namespace RailApp.Services
                             }
 
                             // A year value sent in the form replaces the computed year.
-                            year = owinForm["year"] != null ? int.Parse(owinForm["year"]) : year;
+                            year = !string.IsNullOrEmpty(owinForm["year"]) ? int.Parse(owinForm["year"]) : year;
 
                             DateTime date_traveling = new DateTime(year, month1, day1);
 
                             // Weekday numbers come from parsing the day name into Enums.Weekday
                             // and are used directly as positions in the FareFinder pattern, so the
                             // pattern order must match the enum order.
-                            int dayindexcurrent = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.ToString("dddd"));
-                            int dayindex1dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-1).ToString("dddd"));
-                            int dayindex2dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-2).ToString("dddd"));
-                            int dayindex3dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-3).ToString("dddd"));
-                            int dayindex4dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-4).ToString("dddd"));
+                            int dayindexcurrent = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.ToString("dddd", CultureInfo.InvariantCulture));
+                            int dayindex1dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-1).ToString("dddd", CultureInfo.InvariantCulture));
+                            int dayindex2dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-2).ToString("dddd", CultureInfo.InvariantCulture));
+                            int dayindex3dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-3).ToString("dddd", CultureInfo.InvariantCulture));
+                            int dayindex4dayago = (int)Enum.Parse(typeof(Enums.Weekday), date_traveling.AddDays(-4).ToString("dddd", CultureInfo.InvariantCulture));
 
                             // FareFinder keeps the unshifted pattern for the run's start day, so a
                             // train that reaches the source on day N must run N minus 1 days
