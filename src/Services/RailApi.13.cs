@@ -508,11 +508,11 @@ namespace RailApp.Services
                                                 if (!string.IsNullOrEmpty(classres))
                                                 {
                                                     int indexpos = 0;
-                                                    // The fare position depends on whether startingfatch
+                                                    // The fare position depends on whether startt
                                                     // is in the list; otherwise only flag position 4
                                                     // maps, to index 5, and an indexpos left at 0 adds
                                                     // no entry.
-                                                    if (new List<int> { 0, 1, 2, 3, 5, 6, 8, 9, 10, 11, 12 }.Contains(startingfatch))
+                                                    if (new List<int> { 0, 1, 2, 3, 5, 6, 8, 9, 10, 11, 12 }.Contains(startt))
                                                     {
                                                         indexpos = startt + 2;
                                                     }
