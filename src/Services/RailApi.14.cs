@@ -98,20 +98,20 @@ namespace RailApp.Services
                                             // second child div of div#Div. The third is tried
                                             // first, and the second is used when the row and cell
                                             // do not exist there.
-                                            if (dtls41.SelectSingleNode("div[3]/table/tr[4]/td[1]") != null)
+                                            if (dtls41?.SelectSingleNode("div[3]/table/tr[4]/td[1]") != null)
                                             {
                                                 dtls42 = dtls41.SelectSingleNode("div[3]/table/tr[4]/td[1]");
                                             }
                                             else
                                             {
-                                                dtls42 = dtls41.SelectSingleNode("div[2]/table/tr[4]/td[1]");
+                                                dtls42 = dtls41?.SelectSingleNode("div[2]/table/tr[4]/td[1]");
                                             }
                                             // Each facility counts as present ("1") only when its
                                             // label appears right after the &#10003; entity and a
                                             // &nbsp;. Otherwise it is "0".
-                                            obj.Pantry = dtls42.InnerText.Contains("&#10003;&nbsp;Pantry Car") ? "1" : "0";
-                                            obj.BoardCatering = dtls42.InnerText.Contains("&#10003;&nbsp;On-board Catering") ? "1" : "0";
-                                            obj.ECatering = dtls42.InnerText.Contains("&#10003;&nbsp;E-Catering") ? "1" : "0";
+                                            obj.Pantry = dtls42 != null && dtls42.InnerText.Contains("&#10003;&nbsp;Pantry Car") ? "1" : "0";
+                                            obj.BoardCatering = dtls42 != null && dtls42.InnerText.Contains("&#10003;&nbsp;On-board Catering") ? "1" : "0";
+                                            obj.ECatering = dtls42 != null && dtls42.InnerText.Contains("&#10003;&nbsp;E-Catering") ? "1" : "0";
 
                                             HtmlNode dtls43 = null;
                                             // The coach list uses the same
@@ -119,16 +119,16 @@ namespace RailApp.Services
                                             // cell. Each child with at least two children
                                             // contributes its second child's text, with &nbsp;
                                             // removed.
-                                            if (dtls41.SelectSingleNode("div[3]/table/tr[7]/td[1]/div[2]") != null)
+                                            if (dtls41?.SelectSingleNode("div[3]/table/tr[7]/td[1]/div[2]") != null)
                                             {
                                                 dtls43 = dtls41.SelectSingleNode("div[3]/table/tr[7]/td[1]/div[2]");
                                             }
                                             else
                                             {
-                                                dtls43 = dtls41.SelectSingleNode("div[2]/table/tr[7]/td[1]/div[2]");
+                                                dtls43 = dtls41?.SelectSingleNode("div[2]/table/tr[7]/td[1]/div[2]");
                                             }
 
-                                            foreach (var childNode in dtls43.ChildNodes)
+                                            foreach (var childNode in dtls43?.ChildNodes ?? Enumerable.Empty<HtmlNode>())
                                             {
                                                 if (childNode.ChildNodes.Count >= 2)
                                                 {
@@ -227,7 +227,7 @@ namespace RailApp.Services
                                             HtmlAgilityPack.HtmlDocument doc2 = new HtmlAgilityPack.HtmlDocument();
                                             doc2.LoadHtml(arrivals1);
                                             var dtls5 = doc2.DocumentNode.SelectSingleNode("//table[@class='acctable']");
-                                            if (dtls5 != null && dtls5.SelectNodes("tr").Count > 1)
+                                            if (dtls5 != null && dtls5.SelectNodes("tr").Count > 3)
                                             {
                                                 // Row index 2 of acctable holds the class headers
                                                 // (th), and row index 3 holds the matching fare
@@ -264,8 +264,8 @@ namespace RailApp.Services
 
                                                     // IsOnlyPassenger is set only when the whole class
                                                     // string is exactly four characters long and
-                                                    // contains "GEN,".
-                                                    if (availableclasses.Length == 4 && availableclasses.Contains("GEN,"))
+                                                    // contains "GEN".
+                                                    if (availableclasses.Length == 4 && availableclasses.Contains("GEN"))
                                                     {
                                                         obj.IsOnlyPassenger = true;
                                                     }
@@ -468,7 +468,7 @@ namespace RailApp.Services
                                 if (Cat.Length > 1)
                                 {
                                     obj.BoardCatering = Cat[1].Contains("&#10003;") ? "1" : "0";
-                                    obj.ECatering = Cat[2].Contains("&#10003;") ? "1" : "0";
+                                    obj.ECatering = Cat.Length > 2 && Cat[2].Contains("&#10003;") ? "1" : "0";
                                 }
                                 else
                                 {
@@ -689,6 +689,7 @@ namespace RailApp.Services
                                         chk3.AvgDelay = Row.ChildNodes.Count > 7 ? Row.ChildNodes[7].InnerText : "";
                                         chk3.Days = Row.ChildNodes.Count > 12 ? Row.ChildNodes[12].InnerText : "";
                                         chk1.Add(chk3);
+                                        GetstationCodeFrom = GetstationCodeFrom + chk3.StationCode + ",";
                                     }
                                     if (chk1 != null)
                                     {
