@@ -45,15 +45,15 @@ namespace RailApp.Services
             {
                 // The date arrives as dd-MMM-yyyy but the running request wants dd/MM/yyyy. For
                 // example, "07-Jan-2021"-style text parses and is reformatted with slashes. If
-                // parsing fails, dt keeps the raw form text. A null format provider means the
-                // month abbreviation is matched against the current culture.
+                // parsing fails, dt keeps the raw form text. The invariant culture is used so the
+                // English month abbreviation matches whatever the device culture is.
                 string dt = owinForm["full_date"];
                 if (!string.IsNullOrEmpty(dt))
                 {
                     DateTime dtval = DateTime.MinValue;
-                    if (DateTime.TryParseExact(owinForm["full_date"], "dd-MMM-yyyy", null, DateTimeStyles.None, out dtval))
+                    if (DateTime.TryParseExact(owinForm["full_date"], "dd-MMM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dtval))
                     {
-                        dt = dtval.ToString("dd/MM/yyyy");
+                        dt = dtval.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -371,6 +371,10 @@ namespace RailApp.Services
                     {
                         returnValue = 2;
                     }
+                }
+                else
+                {
+                    returnValue = 2;
                 }
             }
             catch (Exception ex)
