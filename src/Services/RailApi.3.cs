@@ -469,14 +469,14 @@ namespace RailApp.Services
                                     if (child.ChildNodes[3].ChildNodes.Count > 0)
                                     {
                                         // The cell's day and month are joined with "-" and the
-                                        // current year is appended, so "5 Mar" becomes "5-Mar-"
-                                        // plus DateTime.Now.Year. The year is always the current
-                                        // one, whatever the row says.
-                                        clsCancelledTrainObject.Time = child.ChildNodes[3].ChildNodes[0].InnerText.Trim().Replace(" ", "-") + "-" + DateTime.Now.Year.ToString();
+                                        // requested date's year is appended, so "5 Mar" becomes
+                                        // "5-Mar-" plus the year of owinForm["date"]. The year
+                                        // comes from the request, whatever the row says.
+                                        clsCancelledTrainObject.Time = child.ChildNodes[3].ChildNodes[0].InnerText.Trim().Replace(" ", "-") + "-" + owinForm["date"].Split('-').Last();
                                     }
                                     else
                                     {
-                                        clsCancelledTrainObject.Time = child.ChildNodes[3].InnerText.Trim().Replace(" ", "-") + "-" + DateTime.Now.Year.ToString();
+                                        clsCancelledTrainObject.Time = child.ChildNodes[3].InnerText.Trim().Replace(" ", "-") + "-" + owinForm["date"].Split('-').Last();
                                     }
                                     clsCancelledTrainObject.TrainType = child.ChildNodes[4].InnerText;
                                     clsCancelledTrainObject.Source = child.ChildNodes[5].InnerText.Trim();
@@ -869,12 +869,12 @@ namespace RailApp.Services
                                     if (child.ChildNodes[3].ChildNodes.Count > 0)
                                     {
                                         // The date is built as in ProcessDiverted: "5 Mar" becomes
-                                        // "5-Mar-" plus the current year.
-                                        clsRescheduledObject.StartDate = child.ChildNodes[3].ChildNodes[0].InnerText.Trim().Replace(" ", "-") + "-" + DateTime.Now.Year.ToString();
+                                        // "5-Mar-" plus the requested date's year.
+                                        clsRescheduledObject.StartDate = child.ChildNodes[3].ChildNodes[0].InnerText.Trim().Replace(" ", "-") + "-" + owinForm["date"].Split('-').Last();
                                     }
                                     else
                                     {
-                                        clsRescheduledObject.StartDate = child.ChildNodes[3].InnerText.Trim().Replace(" ", "-") + "-" + DateTime.Now.Year.ToString();
+                                        clsRescheduledObject.StartDate = child.ChildNodes[3].InnerText.Trim().Replace(" ", "-") + "-" + owinForm["date"].Split('-').Last();
                                     }
                                     clsRescheduledObject.Type = child.ChildNodes[4].InnerText;
                                     clsRescheduledObject.Source = child.ChildNodes[5].InnerText;
