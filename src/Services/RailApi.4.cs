@@ -346,14 +346,14 @@ namespace RailApp.Services
                                     // is used, so trailing markup inside the cell is dropped.
                                     if (item.ChildNodes[3].ChildNodes.Count > 0)
                                     {
-                                        // A cell "5 Mar" becomes "5-Mar-" followed by the current
-                                        // year. The year always comes from the device clock, not
-                                        // the page.
-                                        train.Time = item.ChildNodes[3].ChildNodes[0].InnerText.Trim().Replace(" ", "-") + "-" + DateTime.Now.Year.ToString();
+                                        // A cell "5 Mar" becomes "5-Mar-" followed by the year of
+                                        // the requested date. The year always comes from the
+                                        // request, not the page.
+                                        train.Time = item.ChildNodes[3].ChildNodes[0].InnerText.Trim().Replace(" ", "-") + "-" + owinForm["date"].Split('-').Last();
                                     }
                                     else 
                                     {
-                                        train.Time = item.ChildNodes[3].InnerText.Trim().Replace(" ", "-") + "-" + DateTime.Now.Year.ToString();
+                                        train.Time = item.ChildNodes[3].InnerText.Trim().Replace(" ", "-") + "-" + owinForm["date"].Split('-').Last();
                                     }
                                     train.TrainType = item.ChildNodes[4].InnerText;
                                     train.Source = item.ChildNodes[5].InnerText.Trim();
