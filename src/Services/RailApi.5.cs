@@ -352,7 +352,7 @@ namespace RailApp.Services
                                         // Distance is parsed from the text of the same tenth cell
                                         // that may hold the marker image, and stays 0 when that
                                         // text is empty or not a number.
-                                        var data = rowTrs[9].InnerText.Trim();
+                                        var data = rowTrs.Count > 9 ? rowTrs[9].InnerText.Trim() : "";
                                         if (!string.IsNullOrEmpty(data))
                                             int.TryParse(data, out result2);
                                         liveRoute.distance = result2;
