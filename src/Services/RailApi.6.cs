@@ -199,8 +199,8 @@ namespace RailApp.Services
 														else
 														{
 															// Picks the first requested class whose code appears
-															// anywhere in the echoed key.
-															var actSeat = seat.TrainSeat.Where(x => trainDetail.Contains(x.Class)).FirstOrDefault();
+															// in the class field of the echoed key.
+															var actSeat = seat.TrainSeat.Where(x => trainDetail.Contains("_" + x.Class + "_GN_")).FirstOrDefault();
 															if (actSeat != null && actSeat.Seat != "TD")
 															{
 																if (avlSeat.ToUpper() == "NOTAVAILABLE" || avlSeat.ToUpper() == "NOT AVAILABLE")
@@ -284,10 +284,10 @@ namespace RailApp.Services
 										}
 										else
 										{
-											// Same substring match as the multi-train path, giving
-											// the index of the first class code that appears in
-											// the echoed key.
-											var classIndexId = splitArray.ToList().FindIndex(x => trainDetail.Contains(x));
+											// Same match as the multi-train path, giving the index
+											// of the first class code that appears in the class
+											// field of the echoed key.
+											var classIndexId = splitArray.ToList().FindIndex(x => trainDetail.Contains("_" + x + "_GN_"));
 											if (classIndexId >= 0)
 											{
 												if (lst[classIndexId] != "TD")
