@@ -84,7 +84,7 @@ namespace RailApp.Services
                     if (seatMonth < (currentMonth - 4))
                         year = year + 1;
 
-                year = owinForm["year"] != null ? int.Parse(owinForm["year"]) : year;
+                year = !string.IsNullOrEmpty(owinForm["year"]) ? int.Parse(owinForm["year"]) : year;
 
                 string trainNumber, sourceStationCode, destinationStationCode, quotaCode, classCode;
 
@@ -353,7 +353,7 @@ namespace RailApp.Services
                     if (seatMonth < (currentMonth - 4))
                         year = year + 1;
 
-                year = owinForm["year"] != null ? int.Parse(owinForm["year"]) : year;
+                year = !string.IsNullOrEmpty(owinForm["year"]) ? int.Parse(owinForm["year"]) : year;
 
                 string trainNumber, sourceStationCode, destinationStationCode, classCode, quotaCode, concessionCode;
                 int age;
@@ -361,7 +361,7 @@ namespace RailApp.Services
                 trainNumber = (owinForm["lccp_trnno"] != null) ? owinForm["lccp_trnno"] : owinForm["trnno"];
                 sourceStationCode = (owinForm["lccp_srccode"] != null) ? owinForm["lccp_srccode"] : owinForm["srccode"];
                 destinationStationCode = (owinForm["lccp_dstncode"] != null) ? owinForm["lccp_dstncode"] : owinForm["dstncode"];
-                classCode = (owinForm["classopt"] != null) ? owinForm["classopt"] : owinForm["classopt"];
+                classCode = (owinForm["lccp_classopt"] != null) ? owinForm["lccp_classopt"] : owinForm["classopt"];
                 // Quota is taken from `lccp_frclass1`, then `quota`, then `frclass1`, in that
                 // order.
                 quotaCode = (owinForm["lccp_frclass1"] != null) ? owinForm["lccp_frclass1"] : (owinForm["quota"] != null) ? owinForm["quota"] : owinForm["frclass1"];
