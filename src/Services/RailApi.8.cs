@@ -5,7 +5,8 @@
  * link to a second page, and extracts platform and coach-position text into a PlatformInfo. The
  * refund and e-mail handlers write fixed replies. In every method the work runs synchronously
  * before the already-completed task is awaited, and the code is 0 on success, 1 when a PNR page
- * has neither data nor heading, and 3 after any caught exception.
+ * has neither data nor heading, 2 when the PNR page cannot be fetched, and 3 after any caught
+ * exception.
  */
 using System;
 using System.Collections.Generic;
@@ -114,7 +115,7 @@ namespace RailApp.Services
                 String trainNumberProper="";
                 String html = RailPost.PostData(String.Format("http://indiarailinfo.com/pnr/status/{0}", owinForm["pnrnumber"]), "", "", "", "GET", "", true, false, 90);
                 // "Error" and empty text are both treated as a failed fetch. In that case nothing
-                // is written to response here and the code stays 0.
+                // is written to response here and the code is 2.
                 if (html != "Error" && !String.IsNullOrEmpty(html))
                 {
                     doc.LoadHtml(html);
@@ -272,6 +273,10 @@ namespace RailApp.Services
                             responseCode = 1;
                         }
                     }
+                }
+                else
+                {
+                    responseCode = 2;
                 }
             }
             catch (Exception ex)
