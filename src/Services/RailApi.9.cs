@@ -33,8 +33,9 @@ namespace RailApp.Services
             try
             {
                 // Starts true and is cleared only when the train list or the segment document
-                // cannot be loaded, or when a key field ends up null. If it is false after
-                // parsing, GetPnrData is tried on the same result.
+                // cannot be loaded, when a full route page has no stops table, or when a key
+                // field ends up null. If it is false after parsing, GetPnrData is tried on the
+                // same result.
                 bool isSuccess = true;
                 RouteObject route = new RouteObject();
                 // TryParseExact writes DateTime.MinValue back when result.Date is not exactly in
@@ -131,10 +132,14 @@ namespace RailApp.Services
                                             fullRouteHtmlResponse = RailPost.PostData(string.Format("http://indiarailinfo.com/train/{0}", trainNumber),
                                                      "", "", "",
                                                      "GET", "", true, false, 90);
-                                            fullRouteHtmlResponse = fullRouteHtmlResponse.Replace("\n", "").Replace("\t", "");
+                                            fullRouteHtmlResponse = (fullRouteHtmlResponse ?? "").Replace("\n", "").Replace("\t", "");
                                             fullRouteHtml.OptionAutoCloseOnEnd = true;
                                             fullRouteHtml.LoadHtml(fullRouteHtmlResponse);
-                                            if (fullRouteHtml != null)
+                                            if (fullRouteHtml.DocumentNode.SelectSingleNode("//table[@class='newschtable']") == null)
+                                            {
+                                                isSuccess = false;
+                                            }
+                                            else if (fullRouteHtml != null)
                                             {
                                                 // The newschtable table lists the stops. Each
                                                 // darkrow row is one stop and is parsed by cell
@@ -291,7 +296,7 @@ namespace RailApp.Services
                                                                 if (services.Length > 1)
                                                                 {
                                                                     route.BoardCatering = services[1].Contains("&#10003;") ? "1" : "0";
-                                                                    route.ECatering = services[2].Contains("&#10003;") ? "1" : "0";
+                                                                    route.ECatering = services.Length > 2 && services[2].Contains("&#10003;") ? "1" : "0";
                                                                 }
                                                                 else
                                                                 {
