@@ -37,10 +37,10 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         LinearLayout totaltrains_layout;
         private Context context;
         /// <summary>
-        /// Static, so every instance of this fragment shares one list view, and SetAdapter and the
-        /// search error toggles act on the most recently inflated one.
+        /// The RecyclerView of this instance's own view, set when the view is inflated.
         /// </summary>
-        static RecyclerView recyclerview;
+        RecyclerView recyclerview;
+        int latestRequest;
         Spinner datespinner;
         TextView numberOfTrains;
         TextView errorText;
@@ -113,6 +113,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         /// </summary>
         private async void GetTrains(CancelledTrainData cancelledTrainData)
         {
+            int requestNumber = ++latestRequest;
+
             try
             {
                 string json = JsonConvert.SerializeObject(cancelledTrainData);
@@ -120,8 +122,9 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 string json_Data = await processCall(74, json);
 
                 // The reply can arrive after the fragment has been removed, so GetString and the
-                // views are only touched while it is still added.
-                if (IsAdded)
+                // views are only touched while it is still added. A reply to an older request is
+                // ignored too.
+                if (IsAdded && requestNumber == latestRequest)
                 {
                     // The literal Error and an empty reply are both treated as failure and shown
                     // as a generic error toast.
@@ -145,6 +148,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                                     numberOfTrains.Text = divertedRootObject.Data.TrainList.Count + " " + GetString(Resource.String.trains_cancelled).ToLower();
                                 }
                                 totaltrains_layout.Visibility = ViewStates.Visible;
+                                HideTrainSearchError();
                                 SetAdapter(trainList);
                                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                             }
