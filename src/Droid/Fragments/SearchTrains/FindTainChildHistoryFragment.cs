@@ -123,6 +123,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                                 // Count.
                                 recyclerview_adapter = new FindTrainHistoryAdapter(MainActivity.Current, searchTrainResponseList);
                                 recyclerView.SetAdapter(recyclerview_adapter);
+                                Activity?.InvalidateOptionsMenu();
 
 
                             });
