@@ -167,6 +167,11 @@ public class FareBookingTests
         Assert.Contains("userName0.value= \"Vikram S Rao\"", scripts[1]);
         Assert.Contains("userAge0.value= \"66\"", scripts[1]);
         Assert.DoesNotContain("Asha", scripts[1]);
+        // Vikram (66) was saved without a tap on the senior toggle; the edit form shows it ticked and saves the concession.
+        Assert.Contains("userConcession0.checked=true", scripts[1]);
+        // Another site's page with "home" in its address gets no stored login.
+        d.Navigate("webView", "https://www.google.com/search?q=home"); d.Wait();
+        Assert.Equal(2, d.WebLoads.Skip(before).Count(l => l.StartsWith("[webView] js ")));
     }
 
     [Fact]

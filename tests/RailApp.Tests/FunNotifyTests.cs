@@ -107,7 +107,9 @@ public class FunNotifyTests
         Do(() => D.Pick("tabs", 1));
         Assert.Contains("[team_name] TextView \"England 195/1 (60 ov)\"", D.Screen());
         Do(() => D.Tap("ngBtn"));
-        Assert.Contains("[team_name] TextView \"South Africa 101/2 (33 ov)\"", D.Screen());
+        screen = D.Screen();
+        Assert.Contains("[team_name] TextView \"South Africa 101/2 (33 ov)\"", screen);
+        Assert.Contains("[extra_id] TextView \"Extras: 6\"", screen);
         Do(() => D.Pick("tabs", 1));
         Assert.Contains("[team_name] TextView \"England 83/0 (9 ov)\"", D.Screen());
 

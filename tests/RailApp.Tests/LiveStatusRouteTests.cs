@@ -169,6 +169,10 @@ public class LiveStatusRouteTests
             var far = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(408, "12301"));
             Assert.False(far.Status);
             Assert.Equal("Seems like you are not in the current train.", far.Message);
+
+            NativeHelper.geoLocation = null;
+            var unknown = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(408, "12301"));
+            Assert.Equal((false, "GeoLocation is not available."), (unknown.Status, unknown.Message));
         }
         finally
         {

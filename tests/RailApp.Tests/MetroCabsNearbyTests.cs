@@ -93,6 +93,12 @@ public class MetroCabsNearbyTests
             Do(() => D.Tap("btn_search"));
             Assert.Contains("toast: Start and destination stations cannot be the same", D.Screen());
             Assert.Equal("Versova", D.TextOf("from_station"));
+
+            // The start picker closed without a choice: a station then picked for the end goes to the end field.
+            Do(() => D.Tap("from_station"));
+            Do(() => D.Back());
+            PickMetroStation("to_station", "Dahisar East");
+            Assert.Equal(("Versova", "Dahisar East"), (D.TextOf("from_station"), D.TextOf("to_station")));
         });
     }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using RailApp.Services;
 
@@ -27,6 +28,14 @@ public class RailApiTests
         string between = Run("mode=findtrain&src_stncode=NDLS&dstn_stncode=HWH");
         Assert.Contains("12301", between);
         Assert.DoesNotContain("12951", between);
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("hi-IN");
+            var day = DateTime.Now.AddDays(3);
+            Assert.Contains("12301", Run("mode=findtrain&src_stncode=NDLS&dstn_stncode=HWH&day=" + day.Day + "&month=" + day.Month));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
         string route = Run("mode=routebynumber&trnno=12621");
         Assert.Contains("\"StationCode\":\"BPL\"", route);
         string coach = Run("mode=coachlocator&TrainNo=12301");

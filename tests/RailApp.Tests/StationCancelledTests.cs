@@ -139,6 +139,11 @@ public class StationCancelledTests
         Do(() => D.Pick("tabslayout", 1));
         Assert.Equal(new[] { "12302 NEW DELHI RAJDHANI", Day(0), "Cancelled From", "ALD", "Cancelled To", "NDLS" }, Cards("recyclerview_cancelled", Id.txtTrainName,
             Id.txtStartTime, Id.txtDivertedsourceLable, Id.txtDivertedsource, Id.txtDivertedDestinationLable, Id.txtDivertedDestination).Single());
+        // A search with no match hides the list; trains of a day picked next show again.
+        Do(() => D.Menu("menu_search"));
+        Do(() => D.Type("menu_search", "xyz"));
+        Do(() => D.Pick("day_spinner", 3));
+        Assert.Equal("12621 TAMIL NADU EXPRESS", Cards("recyclerview_cancelled", Id.txtTrainName).Single()[0]);
         Do(() => D.Pick("day_spinner", 4));
         Assert.Equal("No trains cancelled", D.TextOf("number_of_trains"));
         Do(() => D.Pick("day_spinner", 3));
