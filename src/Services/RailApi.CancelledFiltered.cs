@@ -120,12 +120,12 @@ namespace RailApp.Services
                                 // first '[' replaces any message found above.
                                 if (iRow == 1)
                                 {
-                                    HtmlNode mHell = item.SelectSingleNode("td");
-                                    if (mHell != null)
+                                    HtmlNode captionCell = item.SelectSingleNode("td");
+                                    if (captionCell != null)
                                     {
                                         // For example "Rescheduled Trains [SRC-DSTN]" yields
                                         // "Rescheduled Trains ".
-                                        rescheduledTrains.Message = mHell.InnerText.Split('[')[0];
+                                        rescheduledTrains.Message = captionCell.InnerText.Split('[')[0];
                                     }
                                 }
                                 // Rows 1 and 2 are caption and header. Later rows need at least
@@ -522,10 +522,10 @@ namespace RailApp.Services
                                 // The caption row's text before the first '[' becomes the message.
                                 if (iRow == 1)
                                 {
-                                    HtmlNode mHell = item.SelectSingleNode("td");
-                                    if (mHell != null)
+                                    HtmlNode captionCell = item.SelectSingleNode("td");
+                                    if (captionCell != null)
                                     {
-                                        cancelledTrains.Message = mHell.InnerText.Split('[')[0];
+                                        cancelledTrains.Message = captionCell.InnerText.Split('[')[0];
                                     }
                                 }
                                 // Cell count decides the row shape. Four-cell rows are only taken

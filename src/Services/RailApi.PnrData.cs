@@ -193,7 +193,7 @@ namespace RailApp.Services
                             // With ismultiple false this returns "number~name", or the bare number
                             // when the lookup finds no numeric row; only the number part is kept,
                             // and platforms are only looked up when it is non-empty.
-                            var TrainName = GetTrainName(result.Number,false).Split('~')[0];
+                            var trainNumber = GetTrainName(result.Number,false).Split('~')[0];
                             #endregion
                             #region Boarding Station
                             // The boarding stop is the first stop in the route list whose code
@@ -216,8 +216,8 @@ namespace RailApp.Services
                                     result.DepartureHaltTime = boardingstation.HaltTime + " mins halt";
                                 else
                                     result.DepartureHaltTime = "Start";
-                                if (!string.IsNullOrEmpty(TrainName))
-                                    result.DeparturePlatform = GetPlatFormNo(TrainName, result.FromStation).Split('^')[0];
+                                if (!string.IsNullOrEmpty(trainNumber))
+                                    result.DeparturePlatform = GetPlatFormNo(trainNumber, result.FromStation).Split('^')[0];
                                 // Holds the boarding stop's cumulative distance from the origin
                                 // until the destination stop turns it into a difference.
                                 sourcedistance = Convert.ToDecimal(boardingstation.Distance);
@@ -245,8 +245,8 @@ namespace RailApp.Services
                                     result.ArrivalHaltTime = destinationstation.HaltTime + " mins halt";
                                 else
                                     result.ArrivalHaltTime = "End";
-                                if (!string.IsNullOrEmpty(TrainName))
-                                    result.ArrivalPlatform = GetPlatFormNo(TrainName, result.ToStation).Split('^')[0];
+                                if (!string.IsNullOrEmpty(trainNumber))
+                                    result.ArrivalPlatform = GetPlatFormNo(trainNumber, result.ToStation).Split('^')[0];
                             }
                             #endregion
                             // Distances under 1000 keep up to three decimals and longer ones are
@@ -405,9 +405,9 @@ namespace RailApp.Services
                                         var coachesCoveredPosition = fullCoachesList.Where(x => x.CoachCode == coachCode);
                                         if (coachesCoveredPosition!=null && coachesCoveredPosition.Count()>0)
                                         {
-                                            foreach (var postage in coachesCoveredPosition)
+                                            foreach (var coachPosition in coachesCoveredPosition)
                                             {
-                                                result.CoachPosition = result.CoachPosition + ((!string.IsNullOrEmpty(result.CoachPosition)) ? "," : "") + postage.Position;
+                                                result.CoachPosition = result.CoachPosition + ((!string.IsNullOrEmpty(result.CoachPosition)) ? "," : "") + coachPosition.Position;
                                             }
                                         }
                                     }                                

@@ -474,13 +474,13 @@ namespace RailApp.Services
                     if (htmlall != "Error")
                     {
                         htmlall = htmlall.Replace("\n", "").Replace("\t", "");
-                        HtmlAgilityPack.HtmlDocument theDreamDocument = new HtmlAgilityPack.HtmlDocument();
-                        theDreamDocument.LoadHtml(htmlall);
-                        if (theDreamDocument != null)
+                        HtmlAgilityPack.HtmlDocument htmlDocument = new HtmlAgilityPack.HtmlDocument();
+                        htmlDocument.LoadHtml(htmlall);
+                        if (htmlDocument != null)
                         {
                             // The first row with class rowM1 gives the resolved train number from
                             // cell 0 and the name from cell 2, with "- CANCELLED" removed.
-                            var divResult = theDreamDocument.DocumentNode.SelectSingleNode("//tr[@class='rowM1']");
+                            var divResult = htmlDocument.DocumentNode.SelectSingleNode("//tr[@class='rowM1']");
                             if (divResult != null && divResult.ChildNodes.Count > 1)
                             {
                                 newTrainNo = divResult.ChildNodes[0].InnerText.Trim();
@@ -508,13 +508,13 @@ namespace RailApp.Services
                     // still reports the TrainNo the caller sent.
                     var htmlall = RailPost.PostData(string.Format("http://indiarailinfo.com/train/{0}", newTrainNo), "", "", "", "GET", "", true, false, 90);
                     htmlall = htmlall.Replace("\n", "").Replace("\t", "");
-                    HtmlAgilityPack.HtmlDocument theDreamDocument = new HtmlAgilityPack.HtmlDocument();
-                    theDreamDocument.LoadHtml(htmlall);
+                    HtmlAgilityPack.HtmlDocument htmlDocument = new HtmlAgilityPack.HtmlDocument();
+                    htmlDocument.LoadHtml(htmlall);
                     // The "Error" check comes after parsing, but the text replacements leave
                     // "Error" unchanged, so a failed fetch still matches here and returns 1.
-                    if (htmlall != "Error" && theDreamDocument != null)
+                    if (htmlall != "Error" && htmlDocument != null)
                     {
-                        var reslt = theDreamDocument.DocumentNode.SelectSingleNode("//div[@id='Div']");
+                        var reslt = htmlDocument.DocumentNode.SelectSingleNode("//div[@id='Div']");
                         List<CoachPosition> allAryDetail = new List<CoachPosition>();
                         Coach allOb = new Coach();
 
@@ -534,7 +534,7 @@ namespace RailApp.Services
                                 // coach list returns 1.
                                 allOb.TrainNo = owinForm["TrainNo"];
                                 allOb.TrainName = trainName;
-                                var divResult = theDreamDocument.DocumentNode.SelectSingleNode("//div[@class='listingcapsulehalf']");
+                                var divResult = htmlDocument.DocumentNode.SelectSingleNode("//div[@class='listingcapsulehalf']");
                                 if (divResult != null)
                                 {
                                     // From and To come from the fourth row of the listing table,

@@ -263,10 +263,10 @@ namespace RailApp.Services
                     }
                     else
                     { 
-                        var plyFail = doc.DocumentNode.SelectSingleNode("//h2");
-                        if (plyFail != null)
+                        var errorHeading = doc.DocumentNode.SelectSingleNode("//h2");
+                        if (errorHeading != null)
                         {
-                            response.Content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new GenericSuccess() { Status = true, Message = plyFail.InnerText.ToLower().Trim(), SyncDate = (DateTime.UtcNow.AddMinutes(330)).ToString("dd-MM-yyyy HH:mm:ss") }));
+                            response.Content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new GenericSuccess() { Status = true, Message = errorHeading.InnerText.ToLower().Trim(), SyncDate = (DateTime.UtcNow.AddMinutes(330)).ToString("dd-MM-yyyy HH:mm:ss") }));
                         }
                         else
                         {

@@ -86,26 +86,26 @@ namespace RailApp.Services
                                     if (trainNumber != null)
                                     {
                                         Train _Train = new Train();
-                                        var staffs = new List<string>();
+                                        var detailTexts = new List<string>();
 
                                         // One extra page fetch per listed row, done synchronously
                                         // inside the loop.
-                                        string staffhtml = RailPost.PostData(string.Format("http://indiarailinfo.com/train/{0}", trainNumber));
-                                        staffhtml = staffhtml.Replace("\n", "").Replace("\t", "");
+                                        string trainPageHtml = RailPost.PostData(string.Format("http://indiarailinfo.com/train/{0}", trainNumber));
+                                        trainPageHtml = trainPageHtml.Replace("\n", "").Replace("\t", "");
 
-                                        var staffDoc = new HtmlDocument();
-                                        staffDoc.LoadHtml(staffhtml);
+                                        var trainPageDoc = new HtmlDocument();
+                                        trainPageDoc.LoadHtml(trainPageHtml);
                                         // When the train page fetch fails, the step is skipped and
                                         // the Train is still added to the list with none of its
                                         // fields set.
-                                        if (staffhtml != "Error" && staffDoc != null)
+                                        if (trainPageHtml != "Error" && trainPageDoc != null)
                                         {
 
 
                                             // The page lays its details out under div id "Div";
                                             // some pages have one fewer inner div, so each lookup
                                             // tries div[3] first and falls back to div[2].
-                                            var bdrtable = staffDoc.DocumentNode.SelectSingleNode("//div[@id='Div']");
+                                            var bdrtable = trainPageDoc.DocumentNode.SelectSingleNode("//div[@id='Div']");
                                             HtmlNode tbl = null;
                                             if (bdrtable.SelectSingleNode("div[3]/table/tr[4]/td[1]") != null)
                                             {
@@ -145,11 +145,11 @@ namespace RailApp.Services
                                             {
                                                 // Only children with at least two child nodes
                                                 // contribute; their second child's text, with &nbsp;
-                                                // removed, goes into staffs.
+                                                // removed, goes into detailTexts.
                                                 if (nodediv.ChildNodes.Count >= 2)
                                                 {
-                                                    var staffText = nodediv.ChildNodes[1].InnerText.Replace("&nbsp;", "");
-                                                    staffs.Add(staffText);
+                                                    var detailText = nodediv.ChildNodes[1].InnerText.Replace("&nbsp;", "");
+                                                    detailTexts.Add(detailText);
                                                 }
                                             }
 
@@ -160,7 +160,7 @@ namespace RailApp.Services
 
                                             #region Other detail
 
-                                            var traindata = staffDoc.DocumentNode.SelectSingleNode("//div[@class='listingcapsulehalf']");
+                                            var traindata = trainPageDoc.DocumentNode.SelectSingleNode("//div[@class='listingcapsulehalf']");
                                             // The second row's first cell is split on four encoded
                                             // spaces; parts 0, 2 and 3 are later read as "label:
                                             // value" for travel time, distance and speed.

@@ -83,14 +83,14 @@ namespace RailApp.Services
                                         // Second request for this row: the train's own page, which
                                         // holds the catering flags and coach list that the search
                                         // table lacks.
-                                        var tut = RailPost.PostData($"http://indiarailinfo.com/train/{TrainCode}", "", "", "", "GET");
-                                        tut = tut.Replace("\n", "").Replace("\t", "");
+                                        var trainPageHtml = RailPost.PostData($"http://indiarailinfo.com/train/{TrainCode}", "", "", "", "GET");
+                                        trainPageHtml = trainPageHtml.Replace("\n", "").Replace("\t", "");
                                         HtmlAgilityPack.HtmlDocument doc1 = new HtmlAgilityPack.HtmlDocument();
-                                        doc1.LoadHtml(tut);
+                                        doc1.LoadHtml(trainPageHtml);
                                         // PostData's text is compared with "Error". When it
                                         // matches, the Train is still added below, with only the
                                         // defaults it was created with.
-                                        if (tut != "Error" && doc1 != null)
+                                        if (trainPageHtml != "Error" && doc1 != null)
                                         {
                                             var dtls41 = doc1.DocumentNode.SelectSingleNode("//div[@id='Div']");
                                             HtmlNode dtls42 = null;
@@ -434,12 +434,12 @@ namespace RailApp.Services
                 {
                     RouteObject obj = new RouteObject();
                     List<string> TrainClassNew = new List<string>();
-                    var tut = RailPost.PostData($"http://indiarailinfo.com/train/{TrainCode}", "", "", "", "GET");
-                    tut = tut.Replace("\n", "").Replace("\t", "");
+                    var trainPageHtml = RailPost.PostData($"http://indiarailinfo.com/train/{TrainCode}", "", "", "", "GET");
+                    trainPageHtml = trainPageHtml.Replace("\n", "").Replace("\t", "");
 
                     HtmlAgilityPack.HtmlDocument doc1 = new HtmlAgilityPack.HtmlDocument();
-                    doc1.LoadHtml(tut);
-                    if (tut != "Error" && doc1 != null)
+                    doc1.LoadHtml(trainPageHtml);
+                    if (trainPageHtml != "Error" && doc1 != null)
                     {
                         // div#Div holds the summary tables. Without it nothing is written and the
                         // method returns 2.

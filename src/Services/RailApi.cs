@@ -247,10 +247,10 @@ namespace RailApp.Services
 										// The returned object carries the status code, the HTML
 										// text and the result, which replace the local values
 										// before they are stored.
-										var success6 = await ProcessPnrStatus(dtAccess, pnrErrorstr, pnrjsonstr, intAuto, pnrHtml, pnrSuccess);
-										success = success6.Flag;
-										pnrHtml = success6.Message;
-										pnrSuccess = success6.Result;
+										var pnrResult = await ProcessPnrStatus(dtAccess, pnrErrorstr, pnrjsonstr, intAuto, pnrHtml, pnrSuccess);
+										success = pnrResult.Flag;
+										pnrHtml = pnrResult.Message;
+										pnrSuccess = pnrResult.Result;
 										// The record is stored only for a known device, meaning a
 										// non-empty DeviceId and a positive DeviceType.
 										if (!string.IsNullOrEmpty(DeviceId) && DeviceType > 0)
