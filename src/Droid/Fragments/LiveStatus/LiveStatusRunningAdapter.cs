@@ -936,10 +936,10 @@ namespace RailApp.Droid.Fragments.LiveStatus
         /// </summary>
         public static Android.Support.V4.App.Fragment newInstance(Bundle bundle)
         {
-            LiveStatusRunningMap adventureMap = new LiveStatusRunningMap(); ;
+            LiveStatusRunningMap mapFragment = new LiveStatusRunningMap();
             if (bundle != null)
-                adventureMap.Arguments = bundle;
-            return adventureMap;
+                mapFragment.Arguments = bundle;
+            return mapFragment;
         }
 
         public override void OnCreate(Bundle savedInstanceState)

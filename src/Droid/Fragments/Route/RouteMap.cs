@@ -185,9 +185,7 @@ namespace RailApp.Droid.Fragments.Route
                                 .SetTitle(i.ToString() + ". " + latlon.StationName + " (" + latlon.StationCode + ")")
                                 .SetSnippet("Arr: " + latlon.ArrivalTime + "  Dep: " + latlon.DepartureTime + "  Halt: " + latlon.HaltTime + "  Dist: " + latlon.Distance)
                                 .SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.mappin_start));
-                            var chicago = GMap.AddMarker(
-                                mrkrOptions);
-                            MarkerList.Add(chicago);
+                            MarkerList.Add(GMap.AddMarker(mrkrOptions));
                         }
                         else if (i == latlongList.Count - 1)
                         {
@@ -197,9 +195,7 @@ namespace RailApp.Droid.Fragments.Route
                                 .SetTitle(i.ToString() + ". " + latlon.StationName + " (" + latlon.StationCode + ")")
                                 .SetSnippet("Arr: " + latlon.ArrivalTime + "  Dep: " + latlon.DepartureTime + "  Halt: " + latlon.HaltTime + "  Dist: " + latlon.Distance)
                                 .SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.mappin_end));
-                            var chicago6 = GMap.AddMarker(
-                                       mrkrOptions6);
-                            MarkerList.Add(chicago6);
+                            MarkerList.Add(GMap.AddMarker(mrkrOptions6));
 
                         }
                         else
@@ -208,9 +204,7 @@ namespace RailApp.Droid.Fragments.Route
                                             .SetPosition(latlng)
                                             .SetTitle(i.ToString() + ". " + latlon.StationName + " (" + latlon.StationCode + ")")
                                             .SetSnippet("Arr: " + latlon.ArrivalTime + "  Dep: " + latlon.DepartureTime + "  Halt: " + latlon.HaltTime + "  Dist: " + latlon.Distance);
-                            var chicago1 = GMap.AddMarker(
-                                mrkrOptions1);
-                            MarkerList.Add(chicago1);
+                            MarkerList.Add(GMap.AddMarker(mrkrOptions1));
                         }
 
                         i++;
