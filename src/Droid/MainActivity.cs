@@ -72,9 +72,9 @@ namespace RailApp.Droid
                 string number = intent.Extras != null ? intent.GetStringExtra("pnrnumber") : string.Empty;
                 if (!string.IsNullOrEmpty(number))
                 {
-                    Bundle blendObjects = new Bundle();
-                    blendObjects.PutString("fromNotif", number);
-                    bringFragment(this, Fragments.PNR.PNR.newInstance(blendObjects), true);
+                    Bundle bundle = new Bundle();
+                    bundle.PutString("fromNotif", number);
+                    bringFragment(this, Fragments.PNR.PNR.newInstance(bundle), true);
                 }
                 else
                 {
@@ -87,9 +87,9 @@ namespace RailApp.Droid
                             RailApp.Helpers.Application.Current.SavePropertiesAsync();
                         }
 
-                        Bundle blendObjects = new Bundle();
-                        blendObjects.PutString("notifURL", url);
-                        bringFragment(MainActivity.Current, NotificationMain.newInstance(blendObjects), true);
+                        Bundle bundle = new Bundle();
+                        bundle.PutString("notifURL", url);
+                        bringFragment(MainActivity.Current, NotificationMain.newInstance(bundle), true);
                     }
                     else
                     {

@@ -215,19 +215,19 @@ namespace RailApp.Droid.Fragments.LiveStatus
                                             }
 
 
-                                            foreach (RouteListObjectsList try21 in routeObj.Data.RouteListObjectsList)
+                                            foreach (RouteListObjectsList routeStop in routeObj.Data.RouteListObjectsList)
                                             {
                                                 LiveStatusRunningRoute liRunningStatusRoute = new LiveStatusRunningRoute();
-                                                liRunningStatusRoute.scharrdate = try21.ArrivalTime;
-                                                liRunningStatusRoute.schdepdate = try21.DepartureTime;
-                                                liRunningStatusRoute.stationname = try21.StationName;
-                                                liRunningStatusRoute.stationcode = try21.StationCode;
-                                                liRunningStatusRoute.distance = Convert.ToInt32(try21.Distance);
-                                                liRunningStatusRoute.halt = try21.HaltTime;
-                                                liRunningStatusRoute.platform = try21.PlatForm;
-                                                liRunningStatusRoute.day = Convert.ToInt32(try21.Days);
-                                                liRunningStatusRoute.latitude = Convert.ToDouble(try21.Lattitude, System.Globalization.CultureInfo.InvariantCulture);
-                                                liRunningStatusRoute.longitude = Convert.ToDouble(try21.Longitude, System.Globalization.CultureInfo.InvariantCulture);
+                                                liRunningStatusRoute.scharrdate = routeStop.ArrivalTime;
+                                                liRunningStatusRoute.schdepdate = routeStop.DepartureTime;
+                                                liRunningStatusRoute.stationname = routeStop.StationName;
+                                                liRunningStatusRoute.stationcode = routeStop.StationCode;
+                                                liRunningStatusRoute.distance = Convert.ToInt32(routeStop.Distance);
+                                                liRunningStatusRoute.halt = routeStop.HaltTime;
+                                                liRunningStatusRoute.platform = routeStop.PlatForm;
+                                                liRunningStatusRoute.day = Convert.ToInt32(routeStop.Days);
+                                                liRunningStatusRoute.latitude = Convert.ToDouble(routeStop.Lattitude, System.Globalization.CultureInfo.InvariantCulture);
+                                                liRunningStatusRoute.longitude = Convert.ToDouble(routeStop.Longitude, System.Globalization.CultureInfo.InvariantCulture);
                                                 liRunningStatusData.route.Add(liRunningStatusRoute);
                                             }
                                             liResponse.Data = liRunningStatusData;
@@ -405,7 +405,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
         /// Strips one leading and one trailing comma from the first response's TrainSRC; for
         /// example ",A,B," becomes "A,B". An empty list or an empty TrainSRC throws on indexing.
         /// </summary>
-        private List<LiveStatusResponse> sym(List<LiveStatusResponse> ls)
+        private List<LiveStatusResponse> trimSourceCommas(List<LiveStatusResponse> ls)
         {
             if (ls[0].TrainSRC[0] == ',')
             {

@@ -1,9 +1,9 @@
 /*
  * Shows a station list for the train number passed in Arguments as "trno". populate first sends a
  * fixed FindTrainInfo query through Process.Data with mode 160, and its first result is used only
- * when trno is empty. It then fetches that train's data with mode 65, strips edge commas with sym
- * and hands the list to LiveStatusGPSAdaper. All of these calls run synchronously inside
- * OnViewCreated.
+ * when trno is empty. It then fetches that train's data with mode 65, strips edge commas with
+ * trimSourceCommas and hands the list to LiveStatusGPSAdaper. All of these calls run synchronously
+ * inside OnViewCreated.
  */
 using System.Collections.Generic;
 using Android.App;
@@ -93,7 +93,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
                 data = Process.Data(65, num);
             }
 
-            List<LiveStatusResponse> results = sym(JsonConvert.DeserializeObject<List<LiveStatusResponse>>(data));
+            List<LiveStatusResponse> results = trimSourceCommas(JsonConvert.DeserializeObject<List<LiveStatusResponse>>(data));
 
             recyclerview = view.FindViewById<RecyclerView>(Resource.Id.recyclerview);
             recyclerview_layoutmanger = new LinearLayoutManager(cntx, LinearLayoutManager.Vertical, false);
@@ -105,7 +105,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
         /// Strips one leading and one trailing comma from the first response's TrainSRC, so the
         /// adapter's comma count matches the stations.
         /// </summary>
-        private List<LiveStatusResponse> sym(List<LiveStatusResponse> ls)
+        private List<LiveStatusResponse> trimSourceCommas(List<LiveStatusResponse> ls)
         {
             if (ls[0].TrainSRC[0] == ',')
             {

@@ -1013,13 +1013,13 @@ namespace RailApp.Droid.Fragments.PNR
                     {
                         // Built on cntx rather than MainActivity.Current, so this dialog relies on
                         // the constructor that sets the context.
-                        Android.App.AlertDialog box51 = new Android.App.AlertDialog.Builder(cntx).Create();
-                        box51.SetMessage(MainActivity.Current.Resources.GetString(Resource.String.alarm_expired));
-                        box51.SetButton(MainActivity.Current.GetString(Resource.String.ok), (c, ev) =>
+                        Android.App.AlertDialog expiredDialog = new Android.App.AlertDialog.Builder(cntx).Create();
+                        expiredDialog.SetMessage(MainActivity.Current.Resources.GetString(Resource.String.alarm_expired));
+                        expiredDialog.SetButton(MainActivity.Current.GetString(Resource.String.ok), (c, ev) =>
                         {
                         });
-                        box51.SetCancelable(false);
-                        box51.Show();
+                        expiredDialog.SetCancelable(false);
+                        expiredDialog.Show();
                     }
                 }
                 else if (DateTime.ParseExact(Mitems[position].Data.BoardingDate, "dd-MM-yyyy", null) >= DateTime.Today)
@@ -1035,13 +1035,13 @@ namespace RailApp.Droid.Fragments.PNR
                 }
                 else
                 {
-                    Android.App.AlertDialog box51 = new Android.App.AlertDialog.Builder(cntx).Create();
-                    box51.SetMessage(MainActivity.Current.Resources.GetString(Resource.String.alarm_expired));
-                    box51.SetButton(MainActivity.Current.GetString(Resource.String.ok), (c, ev) =>
+                    Android.App.AlertDialog expiredDialog = new Android.App.AlertDialog.Builder(cntx).Create();
+                    expiredDialog.SetMessage(MainActivity.Current.Resources.GetString(Resource.String.alarm_expired));
+                    expiredDialog.SetButton(MainActivity.Current.GetString(Resource.String.ok), (c, ev) =>
                     {
                     });
-                    box51.SetCancelable(false);
-                    box51.Show();
+                    expiredDialog.SetCancelable(false);
+                    expiredDialog.Show();
                 }
             }
             catch (Exception e)

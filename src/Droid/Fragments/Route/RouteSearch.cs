@@ -334,7 +334,7 @@ namespace RailApp.Droid.Fragments.Route
         /// example, ",AAA,BBB," becomes "AAA,BBB". Only ls[0] is changed, and the list is returned
         /// as it was passed in.
         /// </summary>
-        List<LiveStatusResponse> sym(List<LiveStatusResponse> ls)
+        List<LiveStatusResponse> trimSourceCommas(List<LiveStatusResponse> ls)
         {
             if (ls[0].TrainSRC[0] == ',')
             {

@@ -265,10 +265,10 @@ namespace RailApp.Droid.Fragments.Sports
             
             menu.Clear();
             menuInflater.Inflate(Resource.Menu.launchmenu, menu);
-            var launchRocket = menu.FindItem(Resource.Id.action_launch);
-            TextView launchtext = (TextView)launchRocket.ActionView.FindViewById(Resource.Id.hint);
+            var launchItem = menu.FindItem(Resource.Id.action_launch);
+            TextView launchtext = (TextView)launchItem.ActionView.FindViewById(Resource.Id.hint);
             launchtext.Text = "Score";
-            launchRocket.ActionView.Click += (object sender, EventArgs args) =>
+            launchItem.ActionView.Click += (object sender, EventArgs args) =>
             {
                 MainActivity.bringFragment(MainActivity.Current, ScoreCardFragment.newInstance(bundle),true);
             };

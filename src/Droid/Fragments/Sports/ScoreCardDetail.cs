@@ -260,7 +260,7 @@ namespace RailApp.Droid.Fragments.Sports
         /// later in that same bind.
         /// </summary>
         string fallOfWicketString;
-        string doNotPlay;
+        string didNotBat;
 
         /// <summary>
         /// Takes the list built in ScoreCardDetail.OnCreateView; the list's order decides the row
@@ -436,12 +436,12 @@ namespace RailApp.Droid.Fragments.Sports
                 if (itemTeam == Team.ONE || itemTeam == Team.TWO)
                 {
                     fallOfWicketString = itemTeam == Team.ONE ? item.scoreCardModel.FOW1 : item.scoreCardModel.FOW2;
-                    doNotPlay = itemTeam == Team.ONE ? item.scoreCardModel.DNB1 : item.scoreCardModel.DNB2;
+                    didNotBat = itemTeam == Team.ONE ? item.scoreCardModel.DNB1 : item.scoreCardModel.DNB2;
                 }
                 else if (itemTeam == Team.THREE || itemTeam == Team.FOUR)
                 {
                     fallOfWicketString = itemTeam == Team.THREE ? item.scoreCardModel.FOW3 : item.scoreCardModel.FOW4;
-                    doNotPlay = itemTeam == Team.THREE ? item.scoreCardModel.DNB3 : item.scoreCardModel.DNB4;
+                    didNotBat = itemTeam == Team.THREE ? item.scoreCardModel.DNB3 : item.scoreCardModel.DNB4;
                 }
                 // TextUtils.IsEmpty is true for both null and empty. A missing value therefore
                 // leaves the cell's existing text in place instead of printing the label with
@@ -450,9 +450,9 @@ namespace RailApp.Droid.Fragments.Sports
                 {
                     fifthViewHolder.FallOfWicket.Text = String.Format("Fall of Wicket: {0}", fallOfWicketString);
                 }
-                if (!TextUtils.IsEmpty(doNotPlay))
+                if (!TextUtils.IsEmpty(didNotBat))
                 {
-                    fifthViewHolder.DidNotBat.Text = String.Format("Did not Bat: {0}", doNotPlay);
+                    fifthViewHolder.DidNotBat.Text = String.Format("Did not Bat: {0}", didNotBat);
                 }
             }
         }

@@ -274,7 +274,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                     // deleting characters widens the list again.
                     var filter = e.NewText.Trim().ToLower();
 
-                    List<DivertedTrainList> matchingCountries = new List<DivertedTrainList>();
+                    List<DivertedTrainList> matchingTrains = new List<DivertedTrainList>();
                     foreach (var item in trainList)
                     {
                         // Names match by case-insensitive substring and numbers by prefix: "12"
@@ -282,14 +282,14 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                         // containing "Express". An empty query matches every train.
                         if (item.TrainName.ToLower().Contains(filter) || item.TrainNumber.StartsWith(filter))
                         {
-                            matchingCountries.Add(item);
+                            matchingTrains.Add(item);
                         }
 
                     }
-                    if (matchingCountries.Count != 0)
+                    if (matchingTrains.Count != 0)
                     {
                         HideTrainSearchError();
-                        SetAdapter(matchingCountries);
+                        SetAdapter(matchingTrains);
                     }
                     else
                     {

@@ -266,21 +266,21 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                     // afresh.
                     var filter = e.NewText.Trim().ToLower();
 
-                    List<DivertedTrainList> matchingCountries = new List<DivertedTrainList>();
+                    List<DivertedTrainList> matchingTrains = new List<DivertedTrainList>();
                     foreach (var item in trainList)
                     {
                         // Case-insensitive substring on the name and prefix on the number: query
                         // "16" matches "16031" but not "21603". An empty query keeps all trains.
                         if (item.TrainName.ToLower().Contains(filter) || item.TrainNumber.StartsWith(filter))
                         {
-                            matchingCountries.Add(item);
+                            matchingTrains.Add(item);
                         }
 
                     }
-                    if (matchingCountries.Count != 0)
+                    if (matchingTrains.Count != 0)
                     {
                         HideTrainSearchError();
-                        SetAdapter(matchingCountries);
+                        SetAdapter(matchingTrains);
                     }
                     else
                     {
