@@ -65,7 +65,7 @@ namespace RailApp.Helpers
 
             try
             {
-                FrameLayout mainView = ((Activity)MainActivity.Current).FindViewById<FrameLayout>(Resource.Id.mainView);
+                FrameLayout mainView = MainActivity.Current.FindViewById<FrameLayout>(Resource.Id.mainView);
                 if (mainView != null && mainView.ChildCount > 0)
                 {
                     WebView webView = mainView.GetChildAt(0).FindViewById<WebView>(Resource.Id.webView);
@@ -88,42 +88,42 @@ namespace RailApp.Helpers
 
                                 if (request_data.Title == "LiveStatus")
                                 {
-                                    ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                    MainActivity.Current.RunOnUiThread(() =>
                                     {
                                         MainActivity.bringFragment(MainActivity.Current, Fragments.LiveStatus.LiveStatusFragment.newInstance(null), true);
                                     });
                                 }
                                 else if (request_data.Title == "Live Status")
                                 {
-                                    ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                    MainActivity.Current.RunOnUiThread(() =>
                                     {
                                         MainActivity.bringFragment(MainActivity.Current, Fragments.LiveStatus.LiveStatusFragment.newInstance(null), true);
                                     });
                                 }
                                 else if (request_data.Title == "PNR Status")
                                 {
-                                    ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                    MainActivity.Current.RunOnUiThread(() =>
                                     {
                                         MainActivity.bringFragment(MainActivity.Current, Fragments.PNR.PNR.newInstance(null), true);
                                     });
                                 }
                                 else if (request_data.Title == "Route/Schedule")
                                 {
-                                    ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                    MainActivity.Current.RunOnUiThread(() =>
                                     {
                                         MainActivity.bringFragment(MainActivity.Current, Fragments.Route.RouteSearch.newInstance(null), true);
                                     });
                                 }
                                 else if (request_data.Title == "Set Alarm")
                                 {
-                                    ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                    MainActivity.Current.RunOnUiThread(() =>
                                     {
                                         MainActivity.bringFragment(MainActivity.Current, Fragments.Alarm.AlarmStationFragment.newInstance(null), true);
                                     });
                                 }
                                 else
                                 {
-                                    ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                    MainActivity.Current.RunOnUiThread(() =>
                                     {
                                         MainActivity.bringFragment(MainActivity.Current, Fragments.HtmlFragment.newInstance(null, request_data), true);
                                     });
@@ -200,7 +200,7 @@ namespace RailApp.Helpers
                         {
                             if (mode == 900)
                             {
-                                ((Activity)MainActivity.Current).Finish();
+                                MainActivity.Current.Finish();
                             }
                             else if (mode == 9)
                             {
@@ -229,7 +229,7 @@ namespace RailApp.Helpers
                                         {
                                             if ((int)Build.VERSION.SdkInt >= 19)
                                             {
-                                                ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                                MainActivity.Current.RunOnUiThread(() =>
                                                 {
                                                     webView.EvaluateJavascript(string.Format("javascript: CS2JS({0},{1},'{2}');", mode, JsString(name), response), null);
                                                 });
@@ -237,7 +237,7 @@ namespace RailApp.Helpers
                                             }
                                             else
                                             {
-                                                ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                                MainActivity.Current.RunOnUiThread(() =>
                                                 {
                                                     webView.LoadUrl(string.Format("javascript: CS2JS({0},{1},'{2}');", mode, JsString(name), response));
                                                 });
@@ -398,10 +398,10 @@ namespace RailApp.Helpers
         {
             base.OnPageFinished(webView, url);
 
-            ((Activity)MainActivity.Current).FindViewById<FrameLayout>(Resource.Id.mainView).Visibility = ViewStates.Visible;
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.indicator).Visibility = ViewStates.Gone;
-            ((Activity)MainActivity.Current).FindViewById<TextView>(Resource.Id.helpText).Visibility = ViewStates.Gone;
-            ((Activity)MainActivity.Current).Window.SetBackgroundDrawable(new ColorDrawable(Color.White));
+            MainActivity.Current.FindViewById<FrameLayout>(Resource.Id.mainView).Visibility = ViewStates.Visible;
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.indicator).Visibility = ViewStates.Gone;
+            MainActivity.Current.FindViewById<TextView>(Resource.Id.helpText).Visibility = ViewStates.Gone;
+            MainActivity.Current.Window.SetBackgroundDrawable(new ColorDrawable(Color.White));
 
             Android.Net.Uri pageUri = Android.Net.Uri.Parse(url);
             if (url.Contains("loginHome.jsf") || (pageUri.Host == "www.selrovex.co.in" && url.Contains("home")))
@@ -607,9 +607,9 @@ namespace RailApp.Helpers
         {
             if (newProgress == 100)
             {
-                ((Activity)MainActivity.Current).FindViewById<FrameLayout>(Resource.Id.mainView).Visibility = ViewStates.Visible;
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.indicator).Visibility = ViewStates.Gone;
-                ((Activity)MainActivity.Current).FindViewById<TextView>(Resource.Id.helpText).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<FrameLayout>(Resource.Id.mainView).Visibility = ViewStates.Visible;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.indicator).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<TextView>(Resource.Id.helpText).Visibility = ViewStates.Gone;
             }
         }
     }

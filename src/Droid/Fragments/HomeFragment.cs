@@ -265,11 +265,11 @@ namespace RailApp.Droid.Fragments
                     var json = RailApp.Helpers.Process.Data(-1);
                     if (json == "1")
                     {
-                        ((Activity)MainActivity.Current).RunOnUiThread(() => { progressBarRefresh.Visibility = ViewStates.Visible; });
+                        MainActivity.Current.RunOnUiThread(() => { progressBarRefresh.Visibility = ViewStates.Visible; });
                         
                     }
                   RailApp.Helpers.Process.Data(0, json);
-                    ((Activity)MainActivity.Current).RunOnUiThread(() => {  progressBarRefresh.Visibility = ViewStates.Gone; });
+                    MainActivity.Current.RunOnUiThread(() => {  progressBarRefresh.Visibility = ViewStates.Gone; });
                 });
 
                 updateText.Click += (object sender, System.EventArgs e) =>
@@ -299,7 +299,7 @@ namespace RailApp.Droid.Fragments
             }
             // Done on every OnCreateView, not only the first, because returning to home must
             // restore the colored toolbar, title and hidden up arrow that child screens change.
-            var toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+            var toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
             if (toolbar != null)
             {
                 toolbar.SetBackgroundColor(new Color(ContextCompat.GetColor(context, Resource.Color.app_color)));
@@ -743,7 +743,7 @@ namespace RailApp.Droid.Fragments
         private void SetShareAppLinksIntent()
         {
             string body = "Thanks Sent using Hotfoot App for Android : https://goo.gl/dC3mpD\nAlso available on iPhone & iPad : https://goo.gl/7SNYj0";
-            string subject = ((Context)MainActivity.Current).Resources.GetString(Resource.String.share_app_link);
+            string subject = MainActivity.Current.Resources.GetString(Resource.String.share_app_link);
             var uri = Android.Net.Uri.Parse("mailto:feedback@mailbox.example?subject=" + subject + "&body=" + Android.Net.Uri.Encode(body));
             Intent intent = new Intent(Intent.ActionSendto);
             intent.SetData(uri);
@@ -876,7 +876,7 @@ namespace RailApp.Droid.Fragments
             Android.App.AlertDialog alert = builder.Create();
             View customView = base.LayoutInflater.Inflate(Resource.Layout.RadioGroup, null);
             alert.SetView(customView);
-            alert.SetTitle(((Context)MainActivity.Current).GetString(Resource.String.setting_change_language));
+            alert.SetTitle(MainActivity.Current.GetString(Resource.String.setting_change_language));
             String[] languages;
             if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
             {
@@ -892,7 +892,7 @@ namespace RailApp.Droid.Fragments
             list.Adapter = adapter;
             list.ItemClick += OnListItemSelected;
 
-            alert.SetButton2(((Context)MainActivity.Current).GetString(Resource.String.label_cancel), (c, ev) =>
+            alert.SetButton2(MainActivity.Current.GetString(Resource.String.label_cancel), (c, ev) =>
             {
                 alert.Dismiss();
             });
@@ -910,79 +910,79 @@ namespace RailApp.Droid.Fragments
             try
             {
                 String stringValue = null;
-                string dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_en);
-                string dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_en);
-                string dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_en);
+                string dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_en);
+                string dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_en);
+                string dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_en);
 
                 if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
                 {
-                    String[] languageValues = ((Context)MainActivity.Current).Resources.GetStringArray(Resource.Array.languagevalue);
+                    String[] languageValues = MainActivity.Current.Resources.GetStringArray(Resource.Array.languagevalue);
                     stringValue = languageValues[e.Position];
                 }
                 else
                 {
-                    String[] languageValues = ((Context)MainActivity.Current).Resources.GetStringArray(Resource.Array.languagevalueold);
+                    String[] languageValues = MainActivity.Current.Resources.GetStringArray(Resource.Array.languagevalueold);
                     stringValue = languageValues[e.Position];
                 }
                 if (stringValue.Equals("en"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_en);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_en);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_en);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_en);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_en);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_en);
                 }
                 else if (stringValue.Equals("hi"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_hi);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_hi);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_hi);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_hi);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_hi);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_hi);
                 }
                 else if (stringValue.Equals("bn"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_bn);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_bn);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_bn);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_bn);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_bn);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_bn);
                 }
                 else if (stringValue.Equals("mr"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_mr);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_mr);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_mr);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_mr);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_mr);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_mr);
                 }
                 else if (stringValue.Equals("gu"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_gu);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_gu);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_gu);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_gu);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_gu);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_gu);
                 }
                 else if (stringValue.Equals("ml"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_ml);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_ml);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_ml);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_ml);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_ml);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_ml);
                 }
                 else if (stringValue.Equals("kn"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_kn);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_kn);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_kn);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_kn);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_kn);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_kn);
                 }
                 else if (stringValue.Equals("pa"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_pa);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_pa);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_pa);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_pa);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_pa);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_pa);
                 }
                 else if (stringValue.Equals("ta"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_ta);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_ta);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_ta);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_ta);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_ta);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_ta);
                 }
                 else if (stringValue.Equals("te"))
                 {
-                    dialogMsg = ((Context)MainActivity.Current).Resources.GetString(Resource.String.alert_change_language_te);
-                    dialogPositiveButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_ok_te);
-                    dialogNegativeButton = ((Context)MainActivity.Current).Resources.GetString(Resource.String.label_cancel_te);
+                    dialogMsg = MainActivity.Current.Resources.GetString(Resource.String.alert_change_language_te);
+                    dialogPositiveButton = MainActivity.Current.Resources.GetString(Resource.String.label_ok_te);
+                    dialogNegativeButton = MainActivity.Current.Resources.GetString(Resource.String.label_cancel_te);
                 }
 
                 Android.App.AlertDialog alertDialog = new Android.App.AlertDialog.Builder((Context)MainActivity.Current).Create();
@@ -992,8 +992,8 @@ namespace RailApp.Droid.Fragments
                 alertDialog.SetButton(dialogPositiveButton, (c, ev) =>
                 {
                     ChangeLanguage(MainActivity.Current, stringValue);
-                    ((Activity)MainActivity.Current).Finish();
-                    ((Context)MainActivity.Current).StartActivity(new Intent((Context)MainActivity.Current, typeof(MainActivity)));
+                    MainActivity.Current.Finish();
+                    MainActivity.Current.StartActivity(new Intent((Context)MainActivity.Current, typeof(MainActivity)));
                 });
                 alertDialog.SetButton2(dialogNegativeButton, (c, ev) =>
                 {

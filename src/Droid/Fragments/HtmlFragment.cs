@@ -65,21 +65,21 @@ namespace RailApp.Droid.Fragments
             {
                 string pageTitle = webData != null ? webData.Title : (Arguments != null ? Arguments.GetString("html_title") : null);
                 string pageUrl = webData != null ? webData.URL : (Arguments != null ? Arguments.GetString("html_url") : null);
-                ((Activity)MainActivity.Current).Title = "";
+                MainActivity.Current.Title = "";
                 // The title is cleared first, so a missing page title leaves it blank.
                 if (!string.IsNullOrEmpty(pageTitle))
                 {
-                    ((Activity)MainActivity.Current).Title = pageTitle;
+                    MainActivity.Current.Title = pageTitle;
                 }
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.pBarHTMLfragmentView).Visibility = ViewStates.Visible;
-                Android.Support.V7.Widget.Toolbar toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.pBarHTMLfragmentView).Visibility = ViewStates.Visible;
+                Android.Support.V7.Widget.Toolbar toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
                 // The toolbar is looked up on the activity and may be absent from its layout.
                 if (toolbar != null)
                 {
                     toolbar.SetBackgroundColor(Color.ParseColor("#125073"));
                     MainActivity.Current.SetSupportActionBar(toolbar);
                     // Copies the title set above, so it is either the page title or empty.
-                    MainActivity.Current.SupportActionBar.Title = ((Activity)MainActivity.Current).Title;
+                    MainActivity.Current.SupportActionBar.Title = MainActivity.Current.Title;
                 }
 
                 if (!string.IsNullOrEmpty(pageUrl))

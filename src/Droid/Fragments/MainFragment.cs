@@ -50,7 +50,7 @@ namespace RailApp.Droid.Fragments
         {
             // The label is found on the activity through MainActivity.Current, not on this
             // fragment's view.
-            TextView txtVer = ((Activity)MainActivity.Current).FindViewById<TextView>(Resource.Id.versionTextView);
+            TextView txtVer = MainActivity.Current.FindViewById<TextView>(Resource.Id.versionTextView);
             if (RailApp.Helpers.Application.Current.Properties.ContainsKey("appVersionValue"))
             {
                 // Joins the stored value with localVersion, e.g. "2.1" and "b" give "Ver: 2.1b";

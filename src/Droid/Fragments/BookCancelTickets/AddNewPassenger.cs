@@ -233,7 +233,7 @@ namespace RailApp.Droid.Fragments.BookCancelTickets
 
             // Takes over the activity's main toolbar with a fixed color, the add-passenger title
             // and an up arrow each time the view is created.
-            Toolbar pnrToolbar = ((Android.App.Activity)MainActivity.Current).FindViewById<Toolbar>(Resource.Id.mainToolbar);
+            Toolbar pnrToolbar = MainActivity.Current.FindViewById<Toolbar>(Resource.Id.mainToolbar);
             if (pnrToolbar != null)
             {
                 pnrToolbar.SetBackgroundColor(Color.ParseColor("#125073"));

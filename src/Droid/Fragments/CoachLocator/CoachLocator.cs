@@ -106,7 +106,7 @@ namespace RailApp.Droid.Fragments.CoachLocator
                     tv.Text = "";
                 };
 
-                ((ProgressBar)MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen)).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen).Visibility = ViewStates.Gone;
                 // The toolbar belongs to the host activity, so its colour, up arrow and title are
                 // set again each time this screen's view is created.
                 toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
@@ -186,7 +186,7 @@ namespace RailApp.Droid.Fragments.CoachLocator
                                             // another call; both result branches re-enable it
                                             // below.
                                             searchBtn.Enabled = false;
-                                            ((ProgressBar)MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen)).Visibility = ViewStates.Visible;
+                                            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen).Visibility = ViewStates.Visible;
 
                                             // Only the text before the first space is sent, e.g.
                                             // "12345 NDLS-BCT Express" gives "12345"; a number
@@ -218,14 +218,14 @@ namespace RailApp.Droid.Fragments.CoachLocator
                                                 }
                                                 else
                                                 {
-                                                    ((ProgressBar)MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen)).Visibility = ViewStates.Gone;
+                                                    MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen).Visibility = ViewStates.Gone;
                                                     NativeHelper.ShowToast(t1.Message);
                                                 }
 
                                             }
                                             else
                                             {
-                                                ((ProgressBar)MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen)).Visibility = ViewStates.Gone;
+                                                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen).Visibility = ViewStates.Gone;
                                                 NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.failure_toast));
                                             }
                                             searchBtn.Enabled = true;
@@ -264,7 +264,7 @@ namespace RailApp.Droid.Fragments.CoachLocator
                                 {
                                     System.Console.WriteLine(e);
                                     NativeHelper.LogException("CoachLoacator SearchButton", e);
-                                    ((ProgressBar)MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen)).Visibility = ViewStates.Gone;
+                                    MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressScreen).Visibility = ViewStates.Gone;
                                     searchBtn.Enabled = true;
                                 }
                             };

@@ -142,7 +142,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
             }
             // The toolbar belongs to the host activity, so it is reset on every display to show
             // this train's number and name.
-            Android.Support.V7.Widget.Toolbar toolbar = ((Android.App.Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+            Android.Support.V7.Widget.Toolbar toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
             if (toolbar != null)
             {
                 MainActivity.Current.SetSupportActionBar(toolbar);
@@ -517,7 +517,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                                         Bundle bndl = new Bundle();
                                         bndl.PutString("fare_data", JsonConvert.SerializeObject(fareRoot.Data));
                                         bndl.PutString("fareHistoryResult", JsonConvert.SerializeObject(new FareEnquiryHistroy { train = result.TrainNumber + " " + result.TrainName, from_code = result.SourceStationCode, to_code = result.DestinationStationCode, runsday = result.RunsOn, coach = result.TrainAvailableClasses }));
-                                        ((Android.App.Activity)MainActivity.Current).RunOnUiThread(() =>
+                                        MainActivity.Current.RunOnUiThread(() =>
                                         {
                                             MainActivity.bringFragment(MainActivity.Current, FareEnquiryHistoryDetailed.newInstance(bndl), true);
                                         });

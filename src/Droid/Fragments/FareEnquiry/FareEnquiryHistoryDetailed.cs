@@ -86,7 +86,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                 }
 
             }
-            Android.Support.V7.Widget.Toolbar toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+            Android.Support.V7.Widget.Toolbar toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
             if (toolbar != null)
             {
                 MainActivity.Current.SetSupportActionBar(toolbar);

@@ -173,7 +173,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
 
                 // Runs on every view creation, including when the cached view is reused, so
                 // returning to this screen restores its toolbar title and back arrow.
-                var toolbar = ((Android.App.Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+                var toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
 
                 if (toolbar != null)
                 {

@@ -124,11 +124,11 @@ namespace RailApp.Droid.Fragments.Guide
             }
 
 
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
 
             // The toolbar belongs to the activity. Each time this view is created, it is set again
             // as the support action bar with this screen's title and an up arrow.
-            Android.Support.V7.Widget.Toolbar toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.tool_bar);
+            Android.Support.V7.Widget.Toolbar toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.tool_bar);
             if (toolbar != null)
             {
                 toolbar.SetBackgroundColor(Android.Graphics.Color.ParseColor("#125073"));
@@ -148,7 +148,7 @@ namespace RailApp.Droid.Fragments.Guide
         {
             try
             {
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Visible;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Visible;
                 var response = await processCall(170, "");
                 // processCall returns the raw response text. "Error" and an empty string both mean
                 // no usable data, as does a false Status; in each case both URL fields keep their
@@ -166,7 +166,7 @@ namespace RailApp.Droid.Fragments.Guide
                         refundruleUrl = refundData[0].File_Url;
                     }
                 }
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
             }
             catch (Exception e)
             {
@@ -254,14 +254,14 @@ namespace RailApp.Droid.Fragments.Guide
             }
             else if (v.Id == Resource.Id.seatmap_card_view)
             {
-                ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                MainActivity.Current.RunOnUiThread(() =>
                 {
                     MainActivity.bringFragment(MainActivity.Current, SeatMap.newInstance(null), true, null);
                 });
             }
             else if (v.Id == Resource.Id.abbreviations_card_view)
             {
-                ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                MainActivity.Current.RunOnUiThread(() =>
                 {
                     // The seat map and abbreviations cards navigate through RunOnUiThread, like
                     // the home menu, without building a picture guide.
@@ -326,7 +326,7 @@ namespace RailApp.Droid.Fragments.Guide
         {
             try
             {
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Visible;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Visible;
                 if (mealMenueUrl == null)
                 {
                     GetURLInfo();
@@ -368,18 +368,18 @@ namespace RailApp.Droid.Fragments.Guide
                             request_data.Title = ret.Title;
                             request_data.isSELROVEX = true;
                             MainActivity.bringFragment(MainActivity.Current, HtmlFragment.newInstance(null, request_data), true, null);
-                            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+                            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
                         }
                         else
                         {
                             // A reply without a URL carries its reason in Message, which is shown
                             // as a toast.
                             ShowToast(ret.Message);
-                            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+                            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
                         }
                     }
                 }
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
             }
             catch (Exception e)
             {
@@ -396,7 +396,7 @@ namespace RailApp.Droid.Fragments.Guide
         {
             try
             {
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Visible;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Visible;
                 if (refundruleUrl == null)
                 {
                     GetURLInfo();
@@ -433,16 +433,16 @@ namespace RailApp.Droid.Fragments.Guide
                             request_data.Title = ret.Title;
                             request_data.isSELROVEX = true;
                             MainActivity.bringFragment(MainActivity.Current, HtmlFragment.newInstance(null, request_data), true, null);
-                            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+                            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
                         }
                         else
                         {
                             ShowToast(ret.Message);
-                            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+                            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
                         }
                     }
                 }
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
             }
             catch (Exception e)
             {

@@ -113,9 +113,9 @@ namespace RailApp.Droid.Fragments.Guide
                     parents.RemoveView(view);
                 }
             }
-            ((Activity)MainActivity.Current).Title = MainActivity.Current.GetString(Resource.String.app_name);
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
-            Android.Support.V7.Widget.Toolbar toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.tool_bar);
+            MainActivity.Current.Title = MainActivity.Current.GetString(Resource.String.app_name);
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progress_bar).Visibility = ViewStates.Gone;
+            Android.Support.V7.Widget.Toolbar toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.tool_bar);
             if (toolbar != null)
             {
                 toolbar.SetBackgroundColor(Color.ParseColor("#125073"));

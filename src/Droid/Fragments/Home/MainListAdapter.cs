@@ -164,19 +164,19 @@ namespace RailApp.Droid.Fragments.Home
                     {
                         // Case numbers are tile positions as built by the constructor's loop.
                         case 0:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, FindTrain.newInstance(null), true, null);
                             });
                             break;
                         case 1:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, PNR.PNR.newInstance(null), true, null);
                             });
                             break;
                         case 2:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, LiveStatusFragment.newInstance(null), true, null);
                             });
@@ -186,7 +186,7 @@ namespace RailApp.Droid.Fragments.Home
                         case 3:
                             Bundle seatbun = new Bundle();
                             seatbun.PutString("title", MainActivity.Current.GetString(Resource.String.seat_availability));
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current,FindTrainChildFragment.newInstance(seatbun), true, null);
                             });
@@ -194,19 +194,19 @@ namespace RailApp.Droid.Fragments.Home
                         case 4:
                             Bundle bun = new Bundle();
                             bun.PutString("title", MainActivity.Current.GetString(Resource.String.barth_availability));
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, FindTrainChildFragment.newInstance(bun), true, null);
                             });
                             break;
                         case 5:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, RouteSearch.newInstance(null), true, null);
                             });
                             break;
                         case 6:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, LiveStationStatus.newInstance(null), true, null);
                             });
@@ -218,7 +218,7 @@ namespace RailApp.Droid.Fragments.Home
                             Bundle cnclbundle = new Bundle();
                             var cancelled = Newtonsoft.Json.JsonConvert.SerializeObject(CancelledTrainsBase.CancelOrRescheduled.CANCELLED_TRAINS);
                             cnclbundle.PutString("cancelOrRescheduled", cancelled);
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, CancelledTrainsBase.newInstance(cnclbundle), true, null);
                             });
@@ -227,7 +227,7 @@ namespace RailApp.Droid.Fragments.Home
                             Bundle bundle = new Bundle();
                             var rescheduled = Newtonsoft.Json.JsonConvert.SerializeObject(CancelledTrainsBase.CancelOrRescheduled.RESCHEDULED_TRAINS);
                             bundle.PutString("cancelOrRescheduled", rescheduled);
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, CancelledTrainsBase.newInstance(bundle), true, null);
                             });
@@ -240,7 +240,7 @@ namespace RailApp.Droid.Fragments.Home
                             {
                                 var uri = Android.Net.Uri.Parse("https://www.selrovex.co.in/nget/train-search");
                                 var intent = new Intent(Intent.ActionView, uri);
-                                ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                MainActivity.Current.RunOnUiThread(() =>
                                 {
                                     MainActivity.Current.StartActivity(intent);
                                 });
@@ -251,45 +251,45 @@ namespace RailApp.Droid.Fragments.Home
                                 request_data.URL = "https://www.selrovex.co.in/nget/train-search";
                                 request_data.Title = MainActivity.Current.GetString(Resource.String.selrovex_black_box);
                                 request_data.isSELROVEX = true;
-                                ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                                MainActivity.Current.RunOnUiThread(() =>
                                 {
                                     MainActivity.bringFragment(MainActivity.Current, HtmlFragment.newInstance(null, request_data), true, null);
                                 });
                             }
                             break;
                         case 10:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, Fragments.CoachLocator.CoachLocator.newInstance(null), true, null);
                             });
                             break;
                         case 11:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, PlatformLocator.newInstance(null), true, null);
                             });
                             break;
                         case 12:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, SeatMap.newInstance(null), true, null);
                             });
                             break;
                         case 13:
                             
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, AlarmStationFragment.newInstance(null), true, null);
                             });
                             break;
                         case 14:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, Guide.Guide.newInstance(null), true, null);
                             });
                             break;
                         case 15:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, Fragments.Guide.More.newInstance(null), true, null);
                             });
@@ -298,7 +298,7 @@ namespace RailApp.Droid.Fragments.Home
                         // This includes -1, which RecyclerView reports when a holder has no
                         // position.
                         default:
-                            ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                            MainActivity.Current.RunOnUiThread(() =>
                             {
                                 MainActivity.bringFragment(MainActivity.Current, PNR.PNR.newInstance(null), true, null);
                             });

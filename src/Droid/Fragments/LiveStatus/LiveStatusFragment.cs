@@ -110,11 +110,11 @@ namespace RailApp.Droid.Fragments.LiveStatus
                         view.FindViewById<AutoCompleteTextView>(Resource.Id.autocomplete_train).Text = "";
                     };
 
-                    ((Activity)MainActivity.Current).Title = MainActivity.Current.Resources.GetString(Resource.String.livestatus);
+                    MainActivity.Current.Title = MainActivity.Current.Resources.GetString(Resource.String.livestatus);
 
                     // The progress bar belongs to the activity layout, not this fragment's view,
                     // so it is looked up through MainActivity.Current and hidden at start.
-                    progressBar = ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbarmain);
+                    progressBar = MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbarmain);
                     progressBar.Visibility = ViewStates.Gone;
                     // OnHistoryClick starts this animation to highlight the field after a history
                     // pick.
@@ -131,15 +131,15 @@ namespace RailApp.Droid.Fragments.LiveStatus
 
                     // The toolbar is found on the activity. Only when it exists does it become the
                     // action bar, with this screen's title and an up button.
-                    Android.Support.V7.Widget.Toolbar toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbargeneralsettings);
+                    Android.Support.V7.Widget.Toolbar toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbargeneralsettings);
                     if (toolbar != null)
                     {
                         toolbar.SetBackgroundColor(Color.ParseColor("#125073"));
                         MainActivity.Current.SetSupportActionBar(toolbar);
-                        MainActivity.Current.SupportActionBar.Title = ((Activity)MainActivity.Current).Title;
+                        MainActivity.Current.SupportActionBar.Title = MainActivity.Current.Title;
                         MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
                     }
-                    FrameLayout adView = ((Activity)MainActivity.Current).FindViewById<FrameLayout>(Resource.Id.adViewContainer);
+                    FrameLayout adView = MainActivity.Current.FindViewById<FrameLayout>(Resource.Id.adViewContainer);
 
                     actv = view.FindViewById<AutoCompleteTextView>(Resource.Id.autocomplete_train);
                     actv.Threshold = 1;
@@ -166,7 +166,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
                             InputMethodManager imm = (InputMethodManager)MainActivity.Current.GetSystemService(Context.InputMethodService);
                             imm.HideSoftInputFromWindow(actv.WindowToken, HideSoftInputFlags.None);
 
-                            string fullName = ((EditText)view.FindViewById<EditText>(Resource.Id.autocomplete_train)).Text;
+                            string fullName = view.FindViewById<EditText>(Resource.Id.autocomplete_train).Text;
                             if (!TextUtils.IsEmpty(fullName))
                             {
                                 // Text shorter than three characters does nothing here: there is
@@ -177,7 +177,7 @@ namespace RailApp.Droid.Fragments.LiveStatus
                                     // blocks repeated searches. It is enabled again below once
                                     // the request finishes.
                                     searchBtn.Enabled = false;
-                                    progressBar = ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbarmain);
+                                    progressBar = MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbarmain);
                                     progressBar.Visibility = ViewStates.Visible;
 
                                     // When filled from a PopularTrains, the text reads TrainNo, a

@@ -56,16 +56,16 @@ namespace RailApp.Droid.Fragments.LiveStatus
         /// </summary>
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
-            ((Activity)MainActivity.Current).Title = "Live Status - GPS";
+            MainActivity.Current.Title = "Live Status - GPS";
 
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbarmain).Visibility = ViewStates.Gone;
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbarmain).Visibility = ViewStates.Gone;
 
-            Android.Support.V7.Widget.Toolbar toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbargeneralsettings);
+            Android.Support.V7.Widget.Toolbar toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbargeneralsettings);
             if (toolbar != null)
             {
                 toolbar.SetBackgroundColor(Color.ParseColor("#125073"));
                 MainActivity.Current.SetSupportActionBar(toolbar);
-                MainActivity.Current.SupportActionBar.Title = ((Activity)MainActivity.Current).Title;
+                MainActivity.Current.SupportActionBar.Title = MainActivity.Current.Title;
                 MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             }
             // A missing "trno" gives null, and num.Equals in populate then throws.

@@ -515,7 +515,7 @@ namespace RailApp.Droid.Fragments.Movies
             {
                 toolbar.SetBackgroundColor(Color.ParseColor("#125073"));
                 MainActivity.Current.SetSupportActionBar(toolbar);
-                MainActivity.Current.SupportActionBar.Title = ((Android.App.Activity)MainActivity.Current).Title;
+                MainActivity.Current.SupportActionBar.Title = MainActivity.Current.Title;
                 MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             }
 
@@ -532,7 +532,7 @@ namespace RailApp.Droid.Fragments.Movies
                 if (!Movie_obj.Equals("null") && !MovieDetailsRes.Equals("null"))
                 {
                     RailApp.Services.results ItemList = JsonConvert.DeserializeObject<RailApp.Services.results>(Movie_obj);
-                    ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Visible;
+                    MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Visible;
                     // This runs synchronously on the UI thread despite its name.
                     GetMovieDetailsAsync(ItemList, view, MovieDetailsRes);
                 }
@@ -576,7 +576,7 @@ namespace RailApp.Droid.Fragments.Movies
 
 
                 MovieDesc.Text = MovieRes.overview;
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Gone;
                 // The cast list is built from the same detail JSON text.
                 setupcastView(DetailRes.ToString());
 
@@ -586,7 +586,7 @@ namespace RailApp.Droid.Fragments.Movies
                 // hidden after this whether or not an error occurred.
                 NativeHelper.LogException("Movie detail-->" + DetailRes, ex);
             }
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Gone;
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility = ViewStates.Gone;
         }
 
         private string CalcDuration(int runtime)

@@ -101,7 +101,7 @@ namespace RailApp.Droid.Fragments.NearBy
                     // empty bundle.
                     if (Convert.ToInt32(a1[0]) == 0)
                     {
-                        ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                        MainActivity.Current.RunOnUiThread(() =>
                         { MainActivity.bringFragment(MainActivity.Current, picsFragment.newInstance(null), true); });
                         return;
                     }
@@ -111,7 +111,7 @@ namespace RailApp.Droid.Fragments.NearBy
                         bundle.PutInt("image_id", Convert.ToInt32(a1[2]));
                     }
 
-                    ((Activity)MainActivity.Current).RunOnUiThread(() => { MainActivity.bringFragment(MainActivity.Current, NearByMapFragment.newInstance(bundle), true); });
+                    MainActivity.Current.RunOnUiThread(() => { MainActivity.bringFragment(MainActivity.Current, NearByMapFragment.newInstance(bundle), true); });
                 }
                 else
                 {

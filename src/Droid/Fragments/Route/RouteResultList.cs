@@ -85,11 +85,11 @@ namespace RailApp.Droid.Fragments.Route
             try
             {
 
-                ((Activity)MainActivity.Current).Title = MainActivity.Current.Resources.GetString(Resource.String.route_details_title);
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.pb1).Visibility = ViewStates.Gone;
+                MainActivity.Current.Title = MainActivity.Current.Resources.GetString(Resource.String.route_details_title);
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.pb1).Visibility = ViewStates.Gone;
                 // The toolbar belongs to the activity. It is recoloured and registered again as
                 // the support action bar so the title and the up arrow apply to this screen.
-                toolBar = ((Activity)MainActivity.Current).FindViewById<Toolbar>(Resource.Id.toolbar);
+                toolBar = MainActivity.Current.FindViewById<Toolbar>(Resource.Id.toolbar);
                 if (toolBar != null)
                 {
                     toolBar.SetBackgroundColor(Android.Graphics.Color.ParseColor("#125073"));

@@ -396,7 +396,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                     var findTrainParams = JsonConvert.SerializeObject(findData);
                     bndl.PutString("findTrainParams", findTrainParams);
 
-                    ((Activity)MainActivity.Current).RunOnUiThread(() =>
+                    MainActivity.Current.RunOnUiThread(() =>
                     {
 
                         MainActivity.bringFragment(MainActivity.Current, FindTrainResult.newInstance(bndl), true);

@@ -454,7 +454,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
             // support action bar, recolours it, sets the title and shows the up arrow.
             if (a.GetString("title") != null)
             {
-                var toolbar = ((Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
+                var toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
                 if (toolbar != null)
                 {
                     MainActivity.Current.SetSupportActionBar(toolbar);

@@ -205,14 +205,14 @@ namespace RailApp.Droid.Fragments.SeatAvailability
                 setViewPager(fragments, titles);
             }
 
-            var toolbar = ((Android.App.Activity)MainActivity.Current).FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar_history);
+            var toolbar = MainActivity.Current.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar_history);
             if (toolbar != null)
             {
                 MainActivity.Current.SetSupportActionBar(toolbar);
                 toolbar.SetBackgroundColor(Color.ParseColor("#125073"));
                 // The toolbar is titled with train_status, while the first tab uses
                 // available_status.
-                MainActivity.Current.SupportActionBar.Title = ((Context)MainActivity.Current).GetString(Resource.String.train_status);
+                MainActivity.Current.SupportActionBar.Title = MainActivity.Current.GetString(Resource.String.train_status);
                 MainActivity.Current.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             }
             return fragmentView;

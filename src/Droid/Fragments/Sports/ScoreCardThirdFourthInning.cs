@@ -92,7 +92,7 @@ namespace RailApp.Droid.Fragments.Sports
 
                 // The spinner is looked up on the host activity, so it is shared with other
                 // screens and has to be hidden after each fetch.
-                progressBar = ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressBar1);
+                progressBar = MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1);
                 progressBar.Visibility = ViewStates.Visible;
 
                 errorMessage = (TextView)view.FindViewById(Resource.Id.error_message);
@@ -147,10 +147,10 @@ namespace RailApp.Droid.Fragments.Sports
                 if (parent != null)
                     parent.RemoveView(view);
             }
-            ((Activity)MainActivity.Current).Title = ((Context)MainActivity.Current).GetString(Resource.String.sports);
+            MainActivity.Current.Title = MainActivity.Current.GetString(Resource.String.sports);
             // Runs on every OnCreateView, not only the first, so the shared toolbar is restyled
             // and retitled each time this screen comes back.
-            var toolbar = ((Activity)MainActivity.Current).FindViewById<Toolbar>(Resource.Id.toolbar_history);
+            var toolbar = MainActivity.Current.FindViewById<Toolbar>(Resource.Id.toolbar_history);
             if (toolbar != null)
             {
                 toolbar.SetBackgroundColor(Color.ParseColor("#125073"));

@@ -80,7 +80,7 @@ namespace RailApp.Droid.Fragments.Sports
                 rootView = inflater.Inflate(Resource.Layout.sports_list, container, false);
                 recyclerview = rootView.FindViewById<Android.Support.V7.Widget.RecyclerView>(Resource.Id.recyclerview);
 
-                progressBar = ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressBar1);
+                progressBar = MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar1);
                 refresh_sports = rootView.FindViewById<FloatingActionButton>(Resource.Id.refresh_sports);
                   // Fetches immediately on first creation. Later returns rely on SetMenuVisibility
                   // or the refresh button.

@@ -93,7 +93,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 numberOfTrains = rootView.FindViewById<TextView>(Resource.Id.number_of_trains);
                 numberOfTrains.Selected = true;
                 errorText = rootView.FindViewById<TextView>(Resource.Id.errorText);
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
                 datespinner.ItemSelected += Spinner_ItemSelected;
                 // Today's date as day, abbreviated month and four-digit year joined with hyphens;
                 // the month name follows the current culture.
@@ -151,11 +151,11 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                                 totaltrains_layout.Visibility = ViewStates.Visible;
                                 HideTrainSearchError();
                                 SetAdapter(trainList);
-                                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                             }
                             else
                             {
-                                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                                 // The list here is null or empty; SetAdapter still installs it so
                                 // rows from an earlier date disappear, since the adapter reports 0
                                 // items for either.
@@ -168,14 +168,14 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                         }
                         else
                         {
-                            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                             RailApp.Helpers.NativeHelper.ShowToast(result.Message);
                         }
                     }
                     else
                     {
-                        ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
-                        RailApp.Helpers.NativeHelper.ShowToast(((Context)MainActivity.Current).GetString(Resource.String.result_fail));
+                        MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                        RailApp.Helpers.NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.result_fail));
                     }
                 }
             }
@@ -221,7 +221,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         }
         private void Spinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
             Spinner spinner = (Spinner)sender;
             // The spinner item is the fulldate string from the server, so it is sent back
             // unchanged as the request date.
@@ -314,7 +314,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         public override void OnResume()
         {
             base.OnResume();
-            ((Activity)MainActivity.Current).InvalidateOptionsMenu();
+            MainActivity.Current.InvalidateOptionsMenu();
         }
     }
 }

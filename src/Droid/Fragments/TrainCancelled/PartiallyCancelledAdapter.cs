@@ -141,7 +141,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             // Disabling the card stops further taps from starting more requests until this one
             // finishes.
             v.Enabled = false;
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
             var result = await NativeHelper.processCall(156, trainNo);
             var RouteResults = JsonConvert.DeserializeObject<RouteObjects>(result);
             if (RouteResults.Status)
@@ -154,7 +154,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             }
             else
             {
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                 NativeHelper.ShowToast(RouteResults.Message);
             }
             // Reached on both branches once the reply is handled, so the card can be tapped again.

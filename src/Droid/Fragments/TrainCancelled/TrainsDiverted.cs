@@ -90,7 +90,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 errorText = rootView.FindViewById<TextView>(Resource.Id.errorText);
                 totaltrains_layout = rootView.FindViewById<LinearLayout>(Resource.Id.totaltrains_layout);
 
-                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
                 datespinner.ItemSelected += Spinner_ItemSelected;
                 // Request for today, written as two-digit day, abbreviated month in the current
                 // culture and four-digit year, separated by hyphens.
@@ -145,11 +145,11 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                                 totaltrains_layout.Visibility = ViewStates.Visible;
                                 HideTrainSearchError();
                                 SetAdapter(trainList);
-                                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                             }
                             else
                             {
-                                ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                                 numberOfTrains.Text = "No "+ GetString(Resource.String.diverted_trains).ToLower();
                                 // A null or empty list still goes to SetAdapter, which clears rows
                                 // from an earlier date because the adapter counts it as zero.
@@ -160,14 +160,14 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                         }
                         else
                         {
-                            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                             RailApp.Helpers.NativeHelper.ShowToast(result.Message);
                         }
                     }
                     else
                     {
-                        ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
-                        RailApp.Helpers.NativeHelper.ShowToast(((Context)MainActivity.Current).GetString(Resource.String.result_fail));
+                        MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                        RailApp.Helpers.NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.result_fail));
                     }
                 }
 
@@ -216,7 +216,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
  
         private void Spinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            ((Activity)MainActivity.Current).FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
+            MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
             Spinner spinner = (Spinner)sender;
             // The server's own fulldate string is sent back as the request date.
             var date = spinner.GetItemAtPosition(e.Position).ToString();
@@ -305,7 +305,7 @@ namespace RailApp.Droid.Fragments.TrainCancelled
         public override void OnResume()
         {
             base.OnResume();
-            ((Activity)MainActivity.Current).InvalidateOptionsMenu();
+            MainActivity.Current.InvalidateOptionsMenu();
         }
     }
 }
