@@ -166,7 +166,7 @@ namespace RailApp.Droid.Fragments.CoachLocator
                                 (MainActivity.Current.GetSystemService(Android.Content.Context.InputMethodService) as Android.Views.InputMethods.InputMethodManager).HideSoftInputFromWindow(actv.WindowToken, HideSoftInputFlags.None);
                                 try
                                 {
-                                    string txtView = ((TextView)fragmentView.FindViewById<EditText>(Resource.Id.editTxt)).Text;
+                                    string txtView = fragmentView.FindViewById<EditText>(Resource.Id.editTxt).Text;
 
                                     // An empty field shows a prompt toast, and nothing is searched
                                     // or saved.
