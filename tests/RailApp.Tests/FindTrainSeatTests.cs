@@ -8,7 +8,7 @@ using Servers;
 
 namespace RailApp.Tests;
 
-/// <summary>Trains between two stations (issue 8) and a train's seat availability (issue 9), through the screens,
+/// <summary>Trains between two stations and a train's seat availability, through the screens,
 /// then the train_seat and seat-calendar rules they rest on.</summary>
 [Collection("app")]
 public class FindTrainSeatTests

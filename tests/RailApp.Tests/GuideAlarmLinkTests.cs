@@ -5,7 +5,7 @@ using RailApp.Services;
 namespace RailApp.Tests;
 
 /// <summary>
-/// Guide, seat map and More (issue 14), the station arrival alarm (issue 15) and the deep links (issue 22) through the
+/// Guide, seat map and More, the station arrival alarm and the deep links through the
 /// screens, then the rule they rest on: the page download.
 /// </summary>
 [Collection("app")]

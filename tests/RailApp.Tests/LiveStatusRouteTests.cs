@@ -5,7 +5,7 @@ using RailApp.Services;
 namespace RailApp.Tests;
 
 /// <summary>
-/// Live running status of a train (issue 7) and a train's route (issue 11), through the screens, then the
+/// Live running status of a train and a train's route, through the screens, then the
 /// Process.Data branches they rest on: 156 route from the bundled data, 407 the "runs on" reply, 408 the GPS station.
 /// </summary>
 [Collection("app")]

@@ -5,7 +5,7 @@ using RailApp.Services;
 namespace RailApp.Tests;
 
 /// <summary>
-/// PNR status and the saved-PNR card actions (issue 6) through the screens, then the rules they rest on:
+/// PNR status and the saved-PNR card actions through the screens, then the rules they rest on:
 /// the flushed-PNR reply, a past trip's reminder, deleting a reminder and Process.Data 10/11/15.
 /// </summary>
 [Collection("app")]
