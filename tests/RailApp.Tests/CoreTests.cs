@@ -38,10 +38,10 @@ public class CoreTests
     [Fact]
     public void StationsAndRecentTrainsComeFromTheBundledDataAndTheUsersHistory()
     {
-        var stations = JArray.Parse(Process.Data(21, "kanpur"));
+        var stations = JArray.Parse(Process.Data((int)RequestMode.FetchSource, "kanpur"));
         Assert.Contains(stations, s => (string)s["StationCode"] == "CNB");
-        Assert.Equal("HWH", Process.Data(34, "Howrah Jn-HWH"));
-        Process.Data(401, "{\"TrainNo\":\"12951\",\"TrainName\":\"Mumbai Rajdhani\"}");
-        Assert.Contains("12951", Process.Data(402, ""));
+        Assert.Equal("HWH", Process.Data((int)RequestMode.SearchFromStation, "Howrah Jn-HWH"));
+        Process.Data((int)RequestMode.SaveRecentTrain, "{\"TrainNo\":\"12951\",\"TrainName\":\"Mumbai Rajdhani\"}");
+        Assert.Contains("12951", Process.Data((int)RequestMode.GetRecentTrain, ""));
     }
 }

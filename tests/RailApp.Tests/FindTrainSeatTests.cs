@@ -85,7 +85,7 @@ public class FindTrainSeatTests
         D.Back(); D.Wait(); D.Pick("tabs", 1); D.Wait();
         D.Tap("imageButton_Delete"); D.Tap("OK"); D.Wait();
         Assert.Equal(saved - 1, Count("recyclerView_findTrainHistory"));
-        Assert.Equal(saved - 1, JsonConvert.DeserializeObject<JArray>(Process.Data(23, "")).Count);
+        Assert.Equal(saved - 1, JsonConvert.DeserializeObject<JArray>(Process.Data((int)RequestMode.FetchSearchTrain, "")).Count);
 
         D.Pick("tabs", 0);
         D.Tap("edTO_TrainNumber"); D.Type("searchView", "1295"); D.Wait(); D.Pick("suggestionLst", 0);
@@ -135,7 +135,7 @@ public class FindTrainSeatTests
     [Fact]
     public void TrainSeatGivesEachClassTheSeatHostsStatusAndTheFare()
     {
-        string reply = Process.Data(155, JsonConvert.SerializeObject(new TrainSeatData { Source = "NDLS", Destination = "BPL", TrainOpt = "12621_NDLS_BPL_18_1_2A^SL~12001_NDLS_BPL_18_1_CC~" }));
+        string reply = Process.Data((int)RequestMode.TrainSeat, JsonConvert.SerializeObject(new TrainSeatData { Source = "NDLS", Destination = "BPL", TrainOpt = "12621_NDLS_BPL_18_1_2A^SL~12001_NDLS_BPL_18_1_CC~" }));
         var data = JObject.Parse(reply)["Data"];
         var date = Rail.DateFor("18", "1");
         foreach (var (no, cls) in new[] { ("12621", "2A"), ("12621", "SL"), ("12001", "CC") })

@@ -123,7 +123,7 @@ public class GuideAlarmLinkTests
     [Fact]
     public void TheDownloadKeepsOrFailsThePage()
     {
-        string Download(string url) => Process.Data(96, JsonConvert.SerializeObject(new HTML_RequestData { URL = url, Title = "Meal Menu", Subject = "page", Status = true }));
+        string Download(string url) => Process.Data((int)RequestMode.GetSocialPages, JsonConvert.SerializeObject(new HTML_RequestData { URL = url, Title = "Meal Menu", Subject = "page", Status = true }));
         var kept = JsonConvert.DeserializeObject<HTML_RequestData>(Download("http://api.raillinks.example/files/meal_menu/meal_menu.html"));
         Assert.Equal("Meal Menu", kept.Title);
         Assert.Contains("<h1>Meal menu</h1>", File.ReadAllText(kept.URL));

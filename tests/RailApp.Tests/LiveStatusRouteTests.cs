@@ -143,13 +143,13 @@ public class LiveStatusRouteTests
     [Fact]
     public void RouteByNumberReadsTheBundledTrainAndAnUnknownNumberFails()
     {
-        var route = JsonConvert.DeserializeObject<RouteObjects>(Process.Data(156, "12303"));
+        var route = JsonConvert.DeserializeObject<RouteObjects>(Process.Data((int)RequestMode.TrainRoute, "12303"));
         Assert.True(route.Status);
         Assert.Equal("Y,N,Y,Y,N,N,Y,", route.Data.RunsOn);
         Assert.Equal(new[] { "HWH", "MGS", "ALD", "CNB", "NDLS" }, route.Data.RouteListObjectsList.Select(s => s.StationCode));
         var cnb = route.Data.RouteListObjectsList[3];
         Assert.Equal(("21:05", "21:10", "1011"), (cnb.ArrivalTime, cnb.DepartureTime, cnb.Distance));
-        Assert.False(JsonConvert.DeserializeObject<RouteObjects>(Process.Data(156, "99999")).Status);
+        Assert.False(JsonConvert.DeserializeObject<RouteObjects>(Process.Data((int)RequestMode.TrainRoute, "99999")).Status);
     }
 
     [Fact]
@@ -159,19 +159,19 @@ public class LiveStatusRouteTests
         try
         {
             NativeHelper.geoLocation = new GeoLocation { Latitude = 25.30, Longitude = 83.10 };
-            var near = JsonConvert.DeserializeObject<LiveStatusRunningRoot>(Process.Data(408, "12301"));
+            var near = JsonConvert.DeserializeObject<LiveStatusRunningRoot>(Process.Data((int)RequestMode.HolidayLiveStatusTrain, "12301"));
             Assert.True(near.Status);
             Assert.Equal("3km Away from Mughal Sarai Jn", near.Data.message);
             Assert.Equal(new[] { true, true, true, true, false }, near.Data.route.Select(r => r.arrived));
             Assert.Equal(3, near.Data.route.FindIndex(r => r.current));
 
             NativeHelper.geoLocation = new GeoLocation { Latitude = 51.5, Longitude = 0.1 };
-            var far = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(408, "12301"));
+            var far = JsonConvert.DeserializeObject<GenericFailure>(Process.Data((int)RequestMode.HolidayLiveStatusTrain, "12301"));
             Assert.False(far.Status);
             Assert.Equal("Seems like you are not in the current train.", far.Message);
 
             NativeHelper.geoLocation = null;
-            var unknown = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(408, "12301"));
+            var unknown = JsonConvert.DeserializeObject<GenericFailure>(Process.Data((int)RequestMode.HolidayLiveStatusTrain, "12301"));
             Assert.Equal((false, "GeoLocation is not available."), (unknown.Status, unknown.Message));
         }
         finally

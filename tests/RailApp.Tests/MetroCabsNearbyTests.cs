@@ -110,18 +110,18 @@ public class MetroCabsNearbyTests
         {
             // Between New Delhi and Rajiv Chowk on the Yellow Line.
             NativeHelper.geoLocation = new GeoLocation { Latitude = 28.638, Longitude = 77.221 };
-            var reply = JsonConvert.DeserializeObject<MetroRootObject>(Process.Data(212, "{\"MetroType\":1,\"StationFrom\":\"Samaypur Badli\",\"StationTo\":\"INA\"}"));
+            var reply = JsonConvert.DeserializeObject<MetroRootObject>(Process.Data((int)RequestMode.GetMetroRoute, "{\"MetroType\":1,\"StationFrom\":\"Samaypur Badli\",\"StationTo\":\"INA\"}"));
             Assert.True(reply.Status);
             Assert.Equal(("New Delhi", "Rajiv Chowk", 28.638), (reply.Data[0].CurrStartStop, reply.Data[0].CurrEndStop, reply.Data[0].CurrLatitude));
 
-            var delhi = JsonConvert.DeserializeObject<List<MetroSearchHistory>>(Process.Data(211, "1"));
+            var delhi = JsonConvert.DeserializeObject<List<MetroSearchHistory>>(Process.Data((int)RequestMode.LoadMetroHistory, "1"));
             var row = delhi.Single(h => h.StationFrom == "Samaypur Badli" && h.StationTo == "INA");
             Assert.Equal("Rajiv Chowk", JsonConvert.DeserializeObject<List<MetroDatum>>(row.StationRoute)[0].CurrEndStop);
             Assert.DoesNotContain(Database.GetMetroHistory(6), h => h.StationTo == "INA");
-            Process.Data(248, row.Id.ToString());
+            Process.Data((int)RequestMode.DeleteMetro, row.Id.ToString());
             Assert.DoesNotContain(Database.GetMetroHistory(1), h => h.Id == row.Id);
 
-            var same = JsonConvert.DeserializeObject<MetroRootObject>(Process.Data(212, "{\"MetroType\":1,\"StationFrom\":\"INA\",\"StationTo\":\"ina\"}"));
+            var same = JsonConvert.DeserializeObject<MetroRootObject>(Process.Data((int)RequestMode.GetMetroRoute, "{\"MetroType\":1,\"StationFrom\":\"INA\",\"StationTo\":\"ina\"}"));
             Assert.False(same.Status);
             Assert.Equal("Source and destination stations are the same", same.Message);
         }
@@ -175,13 +175,13 @@ public class MetroCabsNearbyTests
             Assert.All(Process.ProcessCabLocation("Uber", Lat, Lon).products, p => Assert.InRange(p.eta, 1, 16));
 
             NativeHelper.geoLocation = new GeoLocation { Latitude = Lat, Longitude = Lon };
-            var unknown = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(221, "{\"Address\":\"Nowhere-XXXX\",\"Type\":\"Ola\"}"));
+            var unknown = JsonConvert.DeserializeObject<GenericFailure>(Process.Data((int)RequestMode.CabStation, "{\"Address\":\"Nowhere-XXXX\",\"Type\":\"Ola\"}"));
             Assert.Equal((false, "GeoLocation is not available."), (unknown.Status, unknown.Message));
             D.Wait();
             Assert.DoesNotContain("Location Permission", D.Dialogs);
 
             NativeHelper.geoLocation = null;
-            var none = JsonConvert.DeserializeObject<GenericFailure>(Process.Data(222, "ola & uber"));
+            var none = JsonConvert.DeserializeObject<GenericFailure>(Process.Data((int)RequestMode.CabLocation, "ola & uber"));
             Assert.Equal((false, "GeoLocation is not available."), (none.Status, none.Message));
             D.Wait();
             Assert.DoesNotContain("Location Permission", D.Dialogs);

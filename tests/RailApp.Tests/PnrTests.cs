@@ -98,7 +98,7 @@ public class PnrTests
         history = app.Device.Screen();
         Assert.DoesNotContain("\"2456789012\"", history);
         AssertCard(history, "4123456789", "Sleeper");
-        Assert.DoesNotContain("\"2456789012\"", Process.Data(11, ""));
+        Assert.DoesNotContain("\"2456789012\"", Process.Data((int)RequestMode.FetchPnr, ""));
         Assert.Contains(app.Servers.Log, l => l.StartsWith("POST http://api.raillinks.example/api/rail3x/deletepnr"));
     }
 
@@ -109,7 +109,7 @@ public class PnrTests
         Check("9999999999");
         Assert.Contains("toast: FLUSHED PNR / PNR NOT YET GENERATED", app.Device.Screen());
         Assert.NotNull(app.Device.Find("pnr_et"));
-        var reply = JsonConvert.DeserializeObject<pnrRootObject>(Process.Data(10, "9999999999"));
+        var reply = JsonConvert.DeserializeObject<pnrRootObject>(Process.Data((int)RequestMode.Pnr, "9999999999"));
         Assert.True(reply.Status);
         Assert.Null(reply.Data);
 
@@ -139,7 +139,7 @@ public class PnrTests
         app.Device.Pick("dynamicList", 3);
         app.Device.Wait();
         Assert.Equal(pending + 1, app.Device.Alarms.Count);
-        var saved = JsonConvert.DeserializeObject<List<alarm>>(Process.Data(70, ""));
+        var saved = JsonConvert.DeserializeObject<List<alarm>>(Process.Data((int)RequestMode.LoadAlarm, ""));
         Assert.Contains(saved, a => a.alarmpnr == "2301122334");
         var list = (Android.Support.V7.Widget.RecyclerView)app.Device.Find("alarmRecyclerView");
         int index = Enumerable.Range(0, list.GetAdapter().ItemCount).First(i => ((Android.Widget.TextView)list.FindViewHolderForAdapterPosition(i).ItemView.FindViewById(RailApp.Droid.Resource.Id.pnrnumber)).Text == "PNR # 2301122334");
@@ -148,6 +148,6 @@ public class PnrTests
         app.Device.Wait();
         Assert.DoesNotContain("PNR # 2301122334", app.Device.Screen());
         Assert.Equal(pending, app.Device.Alarms.Count);
-        Assert.DoesNotContain("2301122334", Process.Data(70, ""));
+        Assert.DoesNotContain("2301122334", Process.Data((int)RequestMode.LoadAlarm, ""));
     }
 }

@@ -111,7 +111,7 @@ public class StationCancelledTests
         Assert.Null(D.Find("rv_CoachPositions"));
         Assert.Equal(toasts, D.Toasts.Count);
         Assert.Contains(app.Servers.Log, l => l.Contains("LappGetTrainList/99999"));
-        var reply = JObject.Parse(Process.Data(157, "99999"));
+        var reply = JObject.Parse(Process.Data((int)RequestMode.TrainCoachLocator, "99999"));
         Assert.False((bool)reply["Status"]);
         Assert.Equal("#Railways server is busy. Please try later.", (string)reply["Message"]);
     }
