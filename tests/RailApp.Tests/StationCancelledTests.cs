@@ -36,6 +36,18 @@ public class StationCancelledTests
         Assert.Equal(expected, Plus(scheduled, minutes));
     }
 
+    /// <summary>Taps a card while route lookups reach a backend that answers with an error page: no crash, the error toast.</summary>
+    void TapWithTheBackendDown(string card)
+    {
+        var props = Application.Current.Properties;
+        object site = props["siteUrlValue"], scrapping = props["TrainScrapping"];
+        props["siteUrlValue"] = "http://backend-down.example/"; props["TrainScrapping"] = "0";
+        try { Do(() => D.Tap(card)); }
+        finally { props["siteUrlValue"] = site; props["TrainScrapping"] = scrapping; }
+        Assert.Equal("Something went wrong, please try again", D.Toasts.Last());
+        Assert.True(D.Find(card).Enabled);
+    }
+
     void PickStationAndSearch(int popular)
     {
         Do(() => D.Tap("editText"));
@@ -65,12 +77,30 @@ public class StationCancelledTests
         Assert.Equal("Train not in list", D.TextOf("errorText"));
         Do(() => D.Type("search", ""));
 
+        TapWithTheBackendDown("card_view");
+
+        // A filter that matched nothing does not hide the next station's trains.
+        Do(() => D.Type("search", "xyz"));
         PickStationAndSearch(1);
         var hwh = Cards("recyclerView", Id.TrainNoWithName, Id.SourceDestination);
         Assert.Contains(hwh, c => c[0].StartsWith("12302 ") && c[1] == "HWH/NDLS");
         Assert.DoesNotContain(hwh, c => c[0].StartsWith("12951 "));
         Do(() => D.Tap("card_view"));
         Assert.Equal(hwh[0][0], D.TextOf("rs_train_name"));
+
+        Do(() => D.Back());
+        // A stored name with a dash is shown whole, and the search sends the station's code.
+        Database.appDb.Execute("update RailwayStations set StationName = ? where StationCode = ?", "New Delhi - Ajmeri Gate", "NDLS");
+        try
+        {
+            Do(() => D.Tap("editText"));
+            Do(() => D.Type("searchView", "NDLS"));
+            Do(() => D.Pick("suggestionLst", 0));
+            Do(() => D.Tap("searchButton"));
+            Assert.Equal("New Delhi-Ajmeri Gate", D.TextOf("editText"));
+            Assert.Contains(Cards("recyclerView", Id.TrainNoWithName), c => c[0].StartsWith("12951 "));
+        }
+        finally { Database.appDb.Execute("update RailwayStations set StationName = ? where StationCode = ?", "New Delhi", "NDLS"); }
     }
 
     [Fact]

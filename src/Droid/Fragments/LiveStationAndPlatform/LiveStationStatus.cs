@@ -312,10 +312,10 @@ namespace RailApp.Droid.Fragments.LiveStationAndPlatform
                 string stncode = "";
                 try
                 {
-                    // Names ending in these suffixes were stored whole, with the code in
+                    // Names that contain a dash were stored whole, with the code in
                     // allStationCode. Any other text is split on dashes and the second part is
                     // taken as the code.
-                    if (stationCode.Text.ToString().Contains("-All") || stationCode.Text.ToString().Contains("-Preferred") || stationCode.Text.ToString().Contains("-Nearest"))
+                    if (stationNameCode != null && stationNameCode.StationName.Contains('-'))
                     {
                         stncode = allStationCode;
                     }
@@ -336,6 +336,7 @@ namespace RailApp.Droid.Fragments.LiveStationAndPlatform
                         {
                             this.statusList = rslts.Data;
                             this.numberOfTrains.Text = rslts.Result.ToString();
+                            HideTrainSearchError();
                             SetAdapter(statusList);
                         }
                         else
@@ -485,6 +486,8 @@ namespace RailApp.Droid.Fragments.LiveStationAndPlatform
             var tcode = statusList[adapterposition].TrainNumber;
 
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Visible;
+            try
+            {
             // Fetches the train's route with mode 156. On success the raw JSON, not the parsed
             // object, is passed to RouteResultList under "route_data", and the fragment is opened
             // through bringFragment.
@@ -505,6 +508,14 @@ namespace RailApp.Droid.Fragments.LiveStationAndPlatform
                 // toast.
                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
                 NativeHelper.ShowToast(routeResp.Message);
+            }
+            }
+            catch (Exception e)
+            {
+                System.Console.WriteLine(e);
+                NativeHelper.LogException("LiveStationStatusAdapter goToRouteAsync", e);
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
+                NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.anyError));
             }
         }
     }
