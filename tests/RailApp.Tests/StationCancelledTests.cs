@@ -165,10 +165,12 @@ public class StationCancelledTests
         Assert.Equal("No train found", D.TextOf("errorText"));
         Do(() => D.Type("action_search", "poorva"));
         Assert.Single(Cards("recycler_view", Id.trainName));
+        TapWithTheBackendDown("Card_View");
 
         Do(() => D.Pick("tabslayout", 1));
         Assert.Equal(new[] { "12302 NEW DELHI RAJDHANI", Day(0), "Cancelled From", "ALD", "Cancelled To", "NDLS" }, Cards("recyclerview_cancelled", Id.txtTrainName,
             Id.txtStartTime, Id.txtDivertedsourceLable, Id.txtDivertedsource, Id.txtDivertedDestinationLable, Id.txtDivertedDestination).Single());
+        TapWithTheBackendDown("card_view");
         // A search with no match hides the list; trains of a day picked next show again.
         Do(() => D.Menu("menu_search"));
         Do(() => D.Type("menu_search", "xyz"));

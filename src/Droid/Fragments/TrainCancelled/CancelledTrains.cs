@@ -389,6 +389,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             string trainNo = trainList[position].TrainNumber;
             v.Enabled = false;
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
+            try
+            {
 
             string responseRAW = await NativeHelper.processCall(156, trainNo);
             if (JsonConvert.DeserializeObject<RouteObjects>(responseRAW).Status)
@@ -401,6 +403,13 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             {
                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                 NativeHelper.ShowToast(JsonConvert.DeserializeObject<RouteObjects>(responseRAW).Message);
+            }
+            }
+            catch (Exception ex)
+            {
+                NativeHelper.LogException("CancelledTrainsAdapter goToRouteAsync", ex);
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.anyError));
             }
             v.Enabled = true;
         }

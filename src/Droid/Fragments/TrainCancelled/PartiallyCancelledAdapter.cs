@@ -142,6 +142,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             // finishes.
             v.Enabled = false;
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Visible;
+            try
+            {
             var result = await NativeHelper.processCall(156, trainNo);
             var RouteResults = JsonConvert.DeserializeObject<RouteObjects>(result);
             if (RouteResults.Status)
@@ -157,7 +159,14 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
                 NativeHelper.ShowToast(RouteResults.Message);
             }
-            // Reached on both branches once the reply is handled, so the card can be tapped again.
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.progressbar).Visibility = ViewStates.Gone;
+                NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.anyError));
+            }
+            // Reached once the reply is handled or has failed, so the card can be tapped again.
             v.Enabled = true;
         }
     }
