@@ -171,7 +171,7 @@ namespace Servers
 		{
 			string tableId = type == "EC" ? "fullCncldTrnsTblId" : "partialCncldTrnsTblId";
 			var body = new StringBuilder("<table id=\"" + tableId + "\"><tr><th>S.No</th><th>Train</th><th>Name</th><th>Start Date</th><th>Type</th><th>From</th><th>To</th>"
-				+ (type == "EC" ? "" : type == "ER" ? "<th>Delay</th><th>Rescheduled</th>" : "<th>From</th><th>To</th>") + "</tr>");
+				+ (type == "EC" ? "" : type == "ER" ? "<th>Rescheduled</th><th>Delay</th>" : "<th>From</th><th>To</th>") + "</tr>");
 			int n = 0;
 			foreach (var row in ExceptionRows(type))
 			{
@@ -181,7 +181,7 @@ namespace Servers
 			return Response.Html(Html.Page("Exceptional trains", body.ToString()));
 		}
 
-		/// <summary>Rows [no, name, start date "d MMM", type, src, dst, (from/delay), (to/new time)].</summary>
+		/// <summary>Rows [no, name, start date "d MMM", type, src, dst, (from/new time), (to/delay)].</summary>
 		IEnumerable<object[]> ExceptionRows(string type)
 		{
 			foreach (var ex in data.Exceptions.Where(e => e.Type == type))
@@ -200,8 +200,8 @@ namespace Servers
 					else if (type == "ER")
 					{
 						var (_, dep) = Rail.Scheduled(train.Source, start);
-						cells.Add(Rail.DelayText(ex.Delay));
 						cells.Add(dep.Value.AddMinutes(ex.Delay).ToString("HH:mm", CultureInfo.InvariantCulture));
+						cells.Add(Rail.DelayText(ex.Delay));
 					}
 					yield return cells.ToArray();
 				}

@@ -191,6 +191,7 @@ public class StationCancelledTests
         app.OpenTile("Rescheduled Trains");
         Assert.Equal(new[] { "12951 MUMBAI RAJDHANI", Day(0) + " " + dep12951, Day(0) + " " + Plus(dep12951, 95), "1:35 hrs" },
             Cards("trainrecycler", Id.trainnumberwithname, Id.startDate, Id.rescheduledDate, Id.delay).Single());
+        TapWithTheBackendDown("card_view");
         Do(() => D.Pick("datespinner", 4));
         Assert.Equal("0 Trains were rescheduled", D.TextOf("numberoftrains"));
         Do(() => D.Pick("datespinner", 3));

@@ -404,8 +404,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 viewHolder.Source.Text = trainList[position].Source;
                 viewHolder.Destination.Text = trainList[position].Destination;
                 viewHolder.StartDate.Text = trainList[position].StartDate + " " + Database.GetTrainDepartureTime(trainList[position].TrainNumber);
-                viewHolder.RescheduledDate.Text = trainList[position].StartDate + " " + trainList[position].Delay;
-                viewHolder.Delay.Text = trainList[position].ResDate;
+                viewHolder.RescheduledDate.Text = trainList[position].StartDate + " " + trainList[position].ResDate;
+                viewHolder.Delay.Text = trainList[position].Delay;
                 // goToRouteAsync reads the tag back. The listener is set on every bind because
                 // card views are reused for other positions.
                 viewHolder.Card_View.Tag = position;
@@ -532,6 +532,8 @@ namespace RailApp.Droid.Fragments.TrainCancelled
             var trainNo = trainList[pos].TrainNumber;
             MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.loader).Visibility = ViewStates.Visible;
             v.Enabled = false;            
+            try
+            {
             var response = await NativeHelper.processCall(156, trainNo);
             var routeResponse = JsonConvert.DeserializeObject<RouteObjects>(response);
             if (routeResponse.Status)
@@ -546,6 +548,13 @@ namespace RailApp.Droid.Fragments.TrainCancelled
                 // toast.
                 MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.loader).Visibility = ViewStates.Gone;
                 NativeHelper.ShowToast(routeResponse.Message);
+            }
+            }
+            catch (Exception e)
+            {
+                LogException("TrainsRescheduledAdapter goToRouteAsync", e);
+                MainActivity.Current.FindViewById<ProgressBar>(Resource.Id.loader).Visibility = ViewStates.Gone;
+                NativeHelper.ShowToast(MainActivity.Current.GetString(Resource.String.anyError));
             }
             v.Enabled = true;            
 
