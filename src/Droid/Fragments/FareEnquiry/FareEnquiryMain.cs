@@ -125,8 +125,7 @@ namespace RailApp.Droid.Fragments.FareEnquiry
                
                 viewPager = (ViewPager)fragmentView.FindViewById(Resource.Id.viewpager);
                 actionBarTitle = GetString(Resource.String.fare_enquiry_search_hint);
-                // These titles are replaced below for FIND_TRAIN; the initial array is kept only
-                // for other values.
+                // These titles are replaced below when the fragment array is built.
                 string[] titles =  { actionBarTitle ,  GetString(Resource.String.justhistory) };
                 tablayout = fragmentView.FindViewById<TabLayout>(Resource.Id.tabs);
 
@@ -148,9 +147,8 @@ namespace RailApp.Droid.Fragments.FareEnquiry
 
 
 
-                // Only FIND_TRAIN builds the fragment array; for any other value fragments is
-                // still null when setViewPager runs.
-                if (history == HISTORY.FIND_TRAIN)
+                // The fragment array is built for every HISTORY value.
+                if (fragments == null)
                 {
 
 

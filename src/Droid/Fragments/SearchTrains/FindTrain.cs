@@ -117,8 +117,8 @@ namespace RailApp.Droid.Fragments.SearchTrains
                 // The value is serialized again so that both child fragments read it with the same
                 // key and format.
                 bndl.PutString(history_list_enum, JsonConvert.SerializeObject(history));
-                // Create fragments based on the history type
-                if (history == HISTORY.FIND_TRAIN)
+                // Create fragments for every history type
+                if (fragments == null)
                 {
                     // The order sets the tab order: index 0 is the search page and index 1 is the
                     // history page, matching the titles array.
