@@ -59,6 +59,7 @@ public class FindTrainSeatTests
         Assert.Contains("\"14:40  Bhopal Jn\"", s);
         Assert.Contains("[weekFri] TextView \"F\" (background @textview_background_stroke)", s);
         Assert.Contains("\"21:05  New Delhi\"", s);
+        Assert.Contains("[Pantry] TextView \"Pantry\"", s);
         foreach (var (no, cls) in new[] { ("12001", "CC"), ("12001", "EC"), ("12621", "SL") })
             Assert.Contains("[fareText] TextView \"₹" + rail.FareTotal(app.Servers.Data.Train(no), "NDLS", "BPL", cls) + "\"", s);
 

@@ -1071,7 +1071,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                         h.fareAvailabilityContaine.SetAdapter(fareAvailabilityAdapter);
                     }
                     // The pantry row appears only when Pantry is set. "0" gets the no-pantry
-                    // picture and any other value gets the meal picture.
+                    // text and picture and any other value gets the pantry text and meal picture.
                     if (searchTrainList[position].Pantry != null)
                     {
                         h.Pantry.Visibility = ViewStates.Visible;
@@ -1082,7 +1082,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
                         }
                         else
                         {
-                            h.Pantry.Text = context.GetString(Resource.String.pantryAbsent).Remove(context.GetString(Resource.String.pantryAbsent).Length - 1);
+                            h.Pantry.Text = context.GetString(Resource.String.pantryPresent).Remove(context.GetString(Resource.String.pantryPresent).Length - 1);
                             h.pantryPicture.SetImageResource(Resource.Drawable.vectorCovoyMealIcon);
                         }
                     }
