@@ -68,6 +68,11 @@ public class FindTrainSeatTests
         Assert.Contains("\"1 Results\"", s);
         Assert.Contains("12001  Bhopal Shatabdi", s);
         Assert.DoesNotContain("12621  Tamil Nadu Express", s);
+        // Days or classes chosen after a reset are applied.
+        D.Menu("Filter"); D.Wait(); D.Menu("resetOption"); D.Tap("Yes"); D.Tap("SL"); D.Menu("applyOption"); D.Wait();
+        s = D.Screen();
+        Assert.Contains("\"1 Results\"", s);
+        Assert.Contains("12621  Tamil Nadu Express", s);
 
         D.Back(); D.Wait();
         SearchBetween(0, 1);

@@ -144,7 +144,7 @@ namespace RailApp.Droid.Fragments.SearchTrains
             }
 
             // Cleared on every view creation, so Apply builds a new model unless Reset is
-            // confirmed in this visit.
+            // confirmed in this visit and nothing is chosen after it.
             if (findTrainResult != null)
             {
                 findTrainResult.isFilterReset = false;
@@ -570,14 +570,14 @@ namespace RailApp.Droid.Fragments.SearchTrains
         }
 
         /// <summary>
-        /// Builds a new model only when Reset has not been confirmed in this visit. After a reset,
-        /// the null model that refreshScreen left on findTrainResult is kept. The train number is
-        /// taken from the search text by GetTrainNameNumber. Day, class and type selections are
-        /// copied, so later toggles change nothing until the next Apply.
+        /// Builds a new model unless Reset has been confirmed in this visit and nothing has been
+        /// chosen since; then the null model that refreshScreen left on findTrainResult is kept.
+        /// The train number is taken from the search text by GetTrainNameNumber. Day, class and
+        /// type selections are copied, so later toggles change nothing until the next Apply.
         /// </summary>
         private void applyFilterAndExit()
         {
-            if (!findTrainResult.isFilterReset)
+            if (!findTrainResult.isFilterReset || daysList.Count > 0 || classList.Count > 0 || trainType.Count > 0 || pantryAvailable || trainsSearch.Text.ToString() != "")
             {
                 TrainFilterModel trainFilterModel = new TrainFilterModel();
                 var TrainNumber = GetTrainNameNumber.getTrainNumberFromTrainFullName(trainsSearch.Text.ToString());
@@ -590,6 +590,8 @@ namespace RailApp.Droid.Fragments.SearchTrains
                 if (findTrainResult != null)
                 {
                     findTrainResult.trainFilterModel = trainFilterModel;
+                    // The results screen keeps its view and filters it, as after any Apply.
+                    findTrainResult.isFilterReset = false;
                 }
 #pragma warning restore CS0618 
             }
