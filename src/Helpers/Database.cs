@@ -268,13 +268,12 @@ namespace RailApp.Helpers
 
                             if (aUrls.Count > 0)
                             {
-                                // The newest DateUpdated plus one day becomes the next sync date.
-                                // For example, if the newest record is dated day D at
-                                // 10:15:00.000, the stored value is day D+1 at 10:15:00.000,
-                                // written as yyyy-MM-dd HH:mm:ss.fff. The next request then asks
-                                // only for records after that point.
+                                // The newest DateUpdated becomes the next sync date. For
+                                // example, if the newest record is dated day D at 10:15:00.000,
+                                // the stored value is day D at 10:15:00.000, written as
+                                // yyyy-MM-dd HH:mm:ss.fff. The next request then asks only for
+                                // records after that point.
                                 DateTime dd = aUrls.Max(x => x.DateUpdated);
-                                dd = dd.AddDays(1);
                                 var ss = dd.ToString("yyyy-MM-dd HH:mm:ss.fff");
                                 SQLite.TableQuery<Updated_Dates> t = appDb.Table<Updated_Dates>();
                                 var updatedt = t.Where(x => x.Name == "UrlCounter").FirstOrDefault();
@@ -321,7 +320,6 @@ namespace RailApp.Helpers
                             if (aUrls.Count > 0)
                             {
                                 DateTime dd = aUrls.Max(x => x.DateUpdated);
-                                dd = dd.AddDays(1);
                                 var ss = dd.ToString("yyyy-MM-dd HH:mm:ss.fff");
                                 SQLite.TableQuery<Updated_Dates> t = appDb.Table<Updated_Dates>();
                                 var updatedt = t.Where(x => x.Name == "ModeCounter").FirstOrDefault();
@@ -364,7 +362,6 @@ namespace RailApp.Helpers
                             if (aUrls.Count > 0)
                             {
                                 DateTime dd = aUrls.Max(x => x.DateUpdated);
-                                dd = dd.AddDays(1);
                                 var ss = dd.ToString("yyyy-MM-dd HH:mm:ss.fff");
                                 SQLite.TableQuery<Updated_Dates> t = appDb.Table<Updated_Dates>();
                                 var updatedt = t.Where(x => x.Name == "InfoCounter").FirstOrDefault();
@@ -408,7 +405,6 @@ namespace RailApp.Helpers
                             if (aUrls.Count > 0)
                             {
                                 DateTime dd = aUrls.Max(x => x.DateUpdated);
-                                dd = dd.AddDays(1);
                                 var ss = dd.ToString("yyyy-MM-dd HH:mm:ss.fff");
                                 SQLite.TableQuery<Updated_Dates> t = appDb.Table<Updated_Dates>();
                                 var updatedt = t.Where(x => x.Name == "StationCounter").FirstOrDefault();
@@ -457,7 +453,6 @@ namespace RailApp.Helpers
                                 if (aUrls.Count > 0)
                                 {
                                     DateTime dd = aUrls.Max(x => x.DateUpdated);
-                                    dd = dd.AddDays(1);
                                     var ss = dd.ToString("yyyy-MM-dd HH:mm:ss.fff");
                                     SQLite.TableQuery<Updated_Dates> t = appDb.Table<Updated_Dates>();
                                     var updatedt = t.Where(x => x.Name == "TrainCounter").FirstOrDefault();
@@ -506,7 +501,6 @@ namespace RailApp.Helpers
                                 if (aUrls.Count > 0)
                                 {
                                     DateTime dd = aUrls.Max(x => x.DateUpdated);
-                                    dd = dd.AddDays(1);
                                     var ss = dd.ToString("yyyy-MM-dd HH:mm:ss.fff");
                                     SQLite.TableQuery<Updated_Dates> t = appDb.Table<Updated_Dates>();
                                     var updatedt = t.Where(x => x.Name == "MetroCounter").FirstOrDefault();

@@ -36,6 +36,31 @@ public class CoreTests
     }
 
     [Fact]
+    public void ASyncFetchesARecordChangedWithinADayOfTheNewestOneItHas()
+    {
+        var url = app.Servers.Data.Urls.First(u => u.Id == 1);
+        string referer = url.Referer, updated = url.Updated;
+        var props = Application.Current.Properties;
+        var saved = new Dictionary<string, object>(props);
+        try
+        {
+            url.Referer = referer + "?v=2";
+            url.Updated = "2024-02-01 06:00:00";
+            Process.MainSync();
+            Assert.Equal(referer + "?v=2", Database.appDb.Find<GetUrls>(1L).Referer);
+        }
+        finally
+        {
+            url.Referer = referer;
+            url.Updated = "2024-02-01 12:00:00";
+            Process.MainSync();
+            url.Updated = updated;
+            props.Clear();
+            foreach (var kv in saved) props[kv.Key] = kv.Value;
+        }
+    }
+
+    [Fact]
     public void StationsAndRecentTrainsComeFromTheBundledDataAndTheUsersHistory()
     {
         var stations = JArray.Parse(Process.Data((int)RequestMode.FetchSource, "kanpur"));
