@@ -2,7 +2,8 @@
  * Builds the app's home screen: a pager of seven section fragments behind a custom-icon tab strip,
  * a side drawer of shortcuts, a notification badge, and an update prompt driven by stored version
  * values. OnCreateView inflates and wires the layout once, caches it, and on every call re-applies
- * the toolbar, drawer toggle and broadcast receivers; OnDestroy unregisters those receivers.
+ * the toolbar and drawer toggle. The broadcast receivers are registered on the first call, and
+ * OnDestroy unregisters them.
  * Counts and version data live in the shared Application.Current.Properties store, which the
  * drawer handlers reset and the static badge methods read. Static fields let the nested receivers,
  * which hold no fragment reference, refresh the badges when a local broadcast arrives.
@@ -315,6 +316,9 @@ namespace RailApp.Droid.Fragments
             // Syncs the hamburger indicator with the drawer's current open or closed state.
             mDrawerToggle.SyncState();
 
+            // Registered once per fragment instance, as OnDestroy unregisters only this pair.
+            if (notifMessageReceiver == null)
+            {
             notifMessageReceiver = new NotifBroadcastReceiver();
             // Local broadcasts stay inside the app; the action constants come from
             // MyFirebaseMessagingService, which sends these intents when a notification or
@@ -325,6 +329,7 @@ namespace RailApp.Droid.Fragments
             feedMessageReceiver = new FeedBroadcastReceiver();
             LocalBroadcastManager.GetInstance(MainActivity.Current).RegisterReceiver(feedMessageReceiver,
                 new IntentFilter(MyFirebaseMessagingService.FEEDBACK_ACTION));
+            }
 
             // Re-evaluated on every view creation so the update prompt reflects the latest stored
             // version values.
