@@ -159,7 +159,8 @@ public class FunNotifyTests
         string screen = D.Screen();
         Assert.Contains("[sentMsg] TextView \"Please add coach positions for 12301\"", screen);
         Assert.Contains("Glad you like the app (4/5).", screen);
-        app.Home();
+        Do(() => D.Tap("closeButton"));
+        Assert.NotNull(D.Find("displayList"));
     }
 
     [Fact]

@@ -89,6 +89,7 @@ namespace RailApp.Droid.Fragments.Home
                 {
                     if (dialog != null)
                         dialog.Dismiss();
+                    MainActivity.Current.OnBackPressed();
                 };
 
                 submitFeedbackButton.Click += async (s, args) =>
