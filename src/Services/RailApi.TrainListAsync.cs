@@ -733,6 +733,11 @@ namespace RailApp.Services
                             chk = 2;
                         }
                     }
+                    else
+                    {
+                        // The train page could not be fetched.
+                        chk = 2;
+                    }
                 }
                 else
                 {
