@@ -42,9 +42,10 @@ public class StationCancelledTests
         var props = Application.Current.Properties;
         object site = props["siteUrlValue"], scrapping = props["TrainScrapping"];
         props["siteUrlValue"] = "http://backend-down.example/"; props["TrainScrapping"] = "0";
+        int toasts = D.Toasts.Count;
         try { Do(() => D.Tap(card)); }
         finally { props["siteUrlValue"] = site; props["TrainScrapping"] = scrapping; }
-        Assert.Equal("Something went wrong, please try again", D.Toasts.Last());
+        Assert.Equal("Something went wrong, please try again", Assert.Single(D.Toasts.Skip(toasts)));
         Assert.True(D.Find(card).Enabled);
     }
 
